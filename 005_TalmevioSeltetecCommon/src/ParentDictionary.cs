@@ -1,0 +1,537 @@
+using System;
+using System.Collections.Generic;
+
+namespace Talmevio.Seltetec.Common
+{
+    /// <summary>
+    /// Dictionary whose values record this dictionary's Parent as owner; events carry the key, not
+    /// the value.
+    /// </summary>
+    public class ParentDictionary<ParentType, KeyType, ContainedType> : IDictionary<KeyType, ContainedType>,  IOwnable<ParentType>, ISeltetecCollectionEvents<KeyType>
+        where ParentType : class
+        where ContainedType : IOwnable<ParentType>
+    {
+        public event SeltetecCollectionEventHandler<KeyType> AfterInsert;
+        public event SeltetecCollectionEventHandler<KeyType> AfterRemove;
+        public event SeltetecCollectionCancelEventHandler<KeyType> BeforeInsert;
+        public event SeltetecCollectionCancelEventHandler<KeyType> BeforeRemove;
+
+        Dictionary<KeyType, ContainedType> internalCollection = new Dictionary<KeyType, ContainedType>();
+        private ParentType parent = null;
+
+        public ParentDictionary()
+        {
+        }
+
+        #region IOwnedParent<ParentType> Members
+
+        public ParentType Parent
+        {
+            get
+            {
+                return parent;
+            }
+            set
+            {
+                parent = value;
+            }
+        }
+
+        #endregion
+
+        #region ICollection<KeyValuePair> Members
+
+
+        public void Add(KeyValuePair<KeyType, ContainedType> item, object tag)
+        {
+            // The key reaches BeforeInsert; the value's Parent is set only once the insert is
+            // allowed.
+            if (OnBeforeInsert(item.Key, tag))
+            {
+                ContainedType xx = item.Value;
+                xx.Parent = parent;
+                // Dictionary.Add throws on a duplicate key after the value's Parent has already
+                // been set, and AfterInsert is then not raised.
+                internalCollection.Add(item.Key, item.Value);
+
+                OnAfterInsert(item.Key, tag);
+            }
+        }
+
+        /// <summary>
+        /// This overload and the two-argument Add keyed form never set the value's Parent, unlike
+        /// the KeyValuePair overloads.
+        /// </summary>
+        public void Add(KeyType key, ContainedType value, object tag)
+        {
+            if (OnBeforeInsert(key, tag))
+            {
+                internalCollection.Add(key, value);
+                OnAfterInsert(key, tag);
+            }
+        }
+
+
+
+        public void Add(KeyValuePair<KeyType, ContainedType> item)
+        {
+            if (OnBeforeInsert(item.Key, null))
+            {
+                ContainedType xx = item.Value;
+                xx.Parent = parent;
+                internalCollection.Add(item.Key, item.Value);
+
+                OnAfterInsert(item.Key, null);
+            }
+        }
+
+        public void Clear()
+        {
+            internalCollection.Clear();
+        }
+
+        public bool Contains(KeyValuePair<KeyType, ContainedType> item)
+        {
+            // The key and value are checked separately, so this is true if the value is stored
+            // under any key, not necessarily under item.Key.
+            return internalCollection.ContainsKey(item.Key) && internalCollection.ContainsValue(item.Value);
+        }
+
+        /// <summary>
+        /// Copies nothing; the array is left unchanged.
+        /// </summary>
+        public void CopyTo(KeyValuePair<KeyType, ContainedType>[] array, int arrayIndex)
+        {
+        }
+
+        public int Count
+        {
+            get { return internalCollection.Count; }
+        }
+
+        public bool IsReadOnly
+        {
+            get { return false; }
+        }
+
+
+        public bool Remove(KeyValuePair<KeyType, ContainedType> item)
+        {
+            bool success = false;
+
+            // Only the key is checked and removed; the value passed in has its Parent cleared even
+            // if a different value was stored under that key.
+            if (OnBeforeRemove(item.Key))
+            {
+                success = internalCollection.Remove(item.Key);
+
+                if (success)
+                {
+                    ContainedType xx = item.Value;
+                    xx.Parent = default(ParentType);
+                    OnAfterRemove(item.Key);
+                }
+            }
+
+            return success;
+        }
+
+
+        #endregion
+
+        #region IEnumerable<KeyValuePair> Members
+
+        public IEnumerator<KeyValuePair<KeyType, ContainedType>> GetEnumerator()
+        {
+            return internalCollection.GetEnumerator();
+        }
+
+        #endregion
+
+        #region IEnumerable Members
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+        {
+            return internalCollection.GetEnumerator();
+        }
+
+        #endregion
+
+
+        #region IDictionary<KeyType,ContainedType> Members
+
+        public void Add(KeyType key, ContainedType value)
+        {
+            if (OnBeforeInsert(key, null))
+            {
+                internalCollection.Add(key, value);
+                OnAfterInsert(key, null);
+            }
+        }
+
+        public bool ContainsKey(KeyType key)
+        {
+            return internalCollection.ContainsKey(key);
+        }
+
+        public ICollection<KeyType> Keys
+        {
+            get { return internalCollection.Keys; }
+        }
+
+        /// <summary>
+        /// Removing by key raises the events but leaves the removed value's Parent unchanged.
+        /// </summary>
+        public bool Remove(KeyType key)
+        {
+            if (OnBeforeRemove(key))
+            {
+                bool success = internalCollection.Remove(key);
+                if (success)
+                {
+                    OnAfterRemove(key);
+                }
+
+                return success;
+            }
+
+            return false;
+        }
+
+
+        public ICollection<ContainedType> Values
+        {
+            get { return internalCollection.Values; }
+        }
+
+        public ContainedType this[KeyType key]
+        {
+            get
+            {
+                return internalCollection[key];
+            }
+            set
+            {
+                // The setter adds or replaces without events and sets no Parent.
+                internalCollection[key] = value;
+            }
+        }
+
+        public bool TryGetValue(KeyType key, out ContainedType value)
+        {
+            return internalCollection.TryGetValue(key, out value);
+        }
+
+        #endregion
+
+        void OnAfterInsert(KeyType item, object tag)
+        {
+            if (AfterInsert != null)
+            {
+                AfterInsert(this, new SeltetecCollectionEventArgs<KeyType>(item, tag));
+            }
+        }
+
+        void OnAfterRemove(KeyType item)
+        {
+            if (AfterRemove != null)
+            {
+                AfterRemove(this, new SeltetecCollectionEventArgs<KeyType>(item));
+            }
+        }
+
+        private bool OnBeforeInsert(KeyType item, object tag)
+        {
+            if (BeforeInsert != null)
+            {
+                SeltetecCollectionCancelEventArgs<KeyType> args = new SeltetecCollectionCancelEventArgs<KeyType>(item, tag);
+                BeforeInsert(this, args);
+
+                if (args.ThrowException && args.Cancel)
+                {
+                    // A cancel throws only when the handler also set ThrowException; otherwise the
+                    // add returns quietly.
+                    throw new ApplicationException("Unable to insert item: " + args.CancelReason);
+                }
+
+                return !args.Cancel;
+            }
+
+            return true;
+        }
+
+        private bool OnBeforeRemove(KeyType item)
+        {
+            if (BeforeRemove != null)
+            {
+                // Remove events are built without a tag, so handlers always get the key alone.
+                SeltetecCollectionCancelEventArgs<KeyType> args = new SeltetecCollectionCancelEventArgs<KeyType>(item);
+                BeforeRemove(this, args);
+                return !args.Cancel;
+            }
+
+            return true;
+        }
+    }
+
+    /// <summary>
+    /// Untyped-owner form of the dictionary: the parent is held as object and values only need the
+    /// non-generic IOwnable.
+    /// </summary>
+    public class ParentDictionary<KeyType, ContainedType> : IDictionary<KeyType, ContainedType>, IOwnable, ISeltetecCollectionEvents<KeyType>
+        where ContainedType : IOwnable
+    {
+        public event SeltetecCollectionEventHandler<KeyType> AfterInsert;
+        public event SeltetecCollectionEventHandler<KeyType> AfterRemove;
+        public event SeltetecCollectionCancelEventHandler<KeyType> BeforeInsert;
+        public event SeltetecCollectionCancelEventHandler<KeyType> BeforeRemove;
+
+        Dictionary<KeyType, ContainedType> internalCollection = new Dictionary<KeyType, ContainedType>();
+        private object parent = null;
+
+
+        #region IOwnedParent Members
+
+        public object Parent
+        {
+            get
+            {
+                return parent;
+            }
+            set
+            {
+                parent = value;
+            }
+        }
+
+        #endregion
+
+        #region ICollection<KeyValuePair> Members
+
+
+        public void Add(KeyValuePair<KeyType, ContainedType> item, object tag)
+        {
+            if (OnBeforeInsert(item.Key, tag))
+            {
+                ContainedType xx = item.Value;
+                xx.Parent = parent;
+                internalCollection.Add(item.Key, item.Value);
+
+                OnAfterInsert(item.Key, tag);
+            }
+        }
+
+        public void Add(KeyType key, ContainedType value, object tag)
+        {
+            if (OnBeforeInsert(key, tag))
+            {
+                // In this class every Add overload sets the value's Parent, including the keyed
+                // forms.
+                value.Parent = parent;
+                internalCollection.Add(key, value);
+
+                OnAfterInsert(key, tag);
+            }
+        }
+
+
+
+        public void Add(KeyValuePair<KeyType, ContainedType> item)
+        {
+            if (OnBeforeInsert(item.Key, null))
+            {
+                ContainedType xx = item.Value;
+                xx.Parent = parent;
+                internalCollection.Add(item.Key, item.Value);
+
+                OnAfterInsert(item.Key, null);
+            }
+        }
+
+        public void Clear()
+        {
+            internalCollection.Clear();
+        }
+
+        public bool Contains(KeyValuePair<KeyType, ContainedType> item)
+        {
+            // True when the key exists and the value is stored under some key, not necessarily the
+            // same one.
+            return internalCollection.ContainsKey(item.Key) && internalCollection.ContainsValue(item.Value);
+        }
+
+        /// <summary>
+        /// Copies nothing; the array is left unchanged.
+        /// </summary>
+        public void CopyTo(KeyValuePair<KeyType, ContainedType>[] array, int arrayIndex)
+        {
+        }
+
+        public int Count
+        {
+            get { return internalCollection.Count; }
+        }
+
+        public bool IsReadOnly
+        {
+            get { return false; }
+        }
+
+
+        public bool Remove(KeyValuePair<KeyType, ContainedType> item)
+        {
+            bool success = false;
+
+            if (OnBeforeRemove(item.Key))
+            {
+                success = internalCollection.Remove(item.Key);
+
+                if (success)
+                {
+                    // The Parent is cleared on the value passed in, which may not be the instance
+                    // that was stored under the key.
+                    ContainedType xx = item.Value;
+                    xx.Parent = null;
+                    OnAfterRemove(item.Key);
+                }
+            }
+
+            return success;
+        }
+
+
+        #endregion
+
+        #region IEnumerable<KeyValuePair> Members
+
+        public IEnumerator<KeyValuePair<KeyType, ContainedType>> GetEnumerator()
+        {
+            return internalCollection.GetEnumerator();
+        }
+
+        #endregion
+
+        #region IEnumerable Members
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+        {
+            return internalCollection.GetEnumerator();
+        }
+
+        #endregion
+
+
+        #region IDictionary<KeyType,ContainedType> Members
+
+        public void Add(KeyType key, ContainedType value)
+        {
+            if (OnBeforeInsert(key, null))
+            {
+                value.Parent = parent;
+                internalCollection.Add(key, value);
+                OnAfterInsert(key, null);
+            }
+        }
+
+        public bool ContainsKey(KeyType key)
+        {
+            return internalCollection.ContainsKey(key);
+        }
+
+        public ICollection<KeyType> Keys
+        {
+            get { return internalCollection.Keys; }
+        }
+
+        /// <summary>
+        /// Removing by key raises the events but leaves the removed value's Parent unchanged.
+        /// </summary>
+        public bool Remove(KeyType key)
+        {
+            bool success = false;
+
+            if (OnBeforeRemove(key))
+            {
+                success = internalCollection.Remove(key);
+                if (success)
+                {
+                    OnAfterRemove(key);
+                }
+            }
+
+            return success;
+        }
+
+
+        public ICollection<ContainedType> Values
+        {
+            get { return internalCollection.Values; }
+        }
+
+        public ContainedType this[KeyType key]
+        {
+            get
+            {
+                return internalCollection[key];
+            }
+            set
+            {
+                // The setter adds or replaces without events and sets no Parent.
+                internalCollection[key] = value;
+            }
+        }
+
+        public bool TryGetValue(KeyType key, out ContainedType value)
+        {
+            return internalCollection.TryGetValue(key, out value);
+        }
+
+        #endregion
+
+        void OnAfterInsert(KeyType item, object tag)
+        {
+            if (AfterInsert != null)
+            {
+                AfterInsert(this, new SeltetecCollectionEventArgs<KeyType>(item, tag));
+            }
+        }
+
+        void OnAfterRemove(KeyType item)
+        {
+            if (AfterRemove != null)
+            {
+                AfterRemove(this, new SeltetecCollectionEventArgs<KeyType>(item));
+            }
+        }
+
+        private bool OnBeforeInsert(KeyType item, object tag)
+        {
+            if (BeforeInsert != null)
+            {
+                SeltetecCollectionCancelEventArgs<KeyType> args = new SeltetecCollectionCancelEventArgs<KeyType>(item, tag);
+                BeforeInsert(this, args);
+
+                if (args.ThrowException && args.Cancel)
+                {
+                    throw new ApplicationException("Unable to insert item: " + args.CancelReason);
+                }
+
+                return !args.Cancel;
+            }
+
+            return true;
+        }
+
+        private bool OnBeforeRemove(KeyType item)
+        {
+            if (BeforeRemove != null)
+            {
+                SeltetecCollectionCancelEventArgs<KeyType> args = new SeltetecCollectionCancelEventArgs<KeyType>(item);
+                BeforeRemove(this, args);
+                return !args.Cancel;
+            }
+
+            return true;
+        }
+    }
+}
