@@ -349,7 +349,7 @@ namespace Interop.XpdfPrint
 
         public void Dispose()
         {
-            Finalize();
+            ReleaseSinks();
             GC.SuppressFinalize(this);
         }
     }

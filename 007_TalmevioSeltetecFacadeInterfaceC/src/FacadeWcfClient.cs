@@ -7,7 +7,7 @@ using System.ServiceModel;
 using System.ServiceModel.Security;
 using System.Threading.Tasks;
 using Talmevio.Seltetec.Facade.Interface.Client.FacadeServiceReference;
-using FacadeSession = Talmevio.Seltetec.Security.FacadeSession;
+using FacadeSession = Talmevio.Seltetec.Facade.Interface.Client.FacadeSession;
 
 namespace Talmevio.Seltetec.Facade.Interface.Client
 {

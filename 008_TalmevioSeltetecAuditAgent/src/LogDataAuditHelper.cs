@@ -323,15 +323,15 @@ namespace Talmevio.Seltetec.Audit.Agent
                 switch (dr.RowState)
                 {
                     case DataRowState.Added:
-                        action = DataAuditRecordActionEnum.CreateRecord;
+                        action = DataAuditRecordActionEnum.Create;
                         break;
                     case DataRowState.Deleted:
-                        action = DataAuditRecordActionEnum.DeleteRecord;
+                        action = DataAuditRecordActionEnum.Delete;
                         break;
 
                     default:
                     case DataRowState.Modified:
-                        action = DataAuditRecordActionEnum.UpdateRecord;
+                        action = DataAuditRecordActionEnum.Update;
                         break;
                 }
 
@@ -368,7 +368,7 @@ namespace Talmevio.Seltetec.Audit.Agent
                             audit.AddFieldDetail(dc.ColumnName, dr[dc, DataRowVersion.Original].ToString(), dr[dc].ToString());
                     }
                 }
-                MessageProcessor.PostMessage(new SeltetecAuditMessage(SeltetecAuditEventTypeEnum.DataAuditEvent, MessagePriority.Low, audit, contextProperties) 
+                MessageProcessor.PostMessage(new SeltetecAuditMessage(SeltetecAuditEventTypeEnum.DataAudit, MessagePriority.Low, audit, contextProperties) 
                 { Label = "Data Audit: " + id.ToString() });
             }
         }
@@ -391,7 +391,7 @@ namespace Talmevio.Seltetec.Audit.Agent
 
             foreach (DataRow dr in transactionData.Rows)
             {
-                DataAuditRecordActionEnum action = DataAuditRecordActionEnum.TransactionRecord;
+                DataAuditRecordActionEnum action = DataAuditRecordActionEnum.TransactionEvent;
 
                 DataAuditEventRequest audit = new DataAuditEventRequest(id, tableName, action, seltetecDomainId, seltetecUserId, contextProperties);
 
@@ -400,7 +400,7 @@ namespace Talmevio.Seltetec.Audit.Agent
                     audit.AddFieldDetail(dc.ColumnName, string.Empty, dr[dc].ToString());
                 }
 
-                MessageProcessor.PostMessage(new SeltetecAuditMessage(SeltetecAuditEventTypeEnum.DataAuditEvent, MessagePriority.Low, audit, contextProperties) 
+                MessageProcessor.PostMessage(new SeltetecAuditMessage(SeltetecAuditEventTypeEnum.DataAudit, MessagePriority.Low, audit, contextProperties) 
                 { Label = "Data Transaction Audit: " + id.ToString() });
             }
         }

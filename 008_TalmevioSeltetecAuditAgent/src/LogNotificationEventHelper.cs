@@ -67,7 +67,7 @@ namespace Talmevio.Seltetec.Audit.Agent
                 NotificationEventRequest notificationEvent = new NotificationEventRequest(id, notificationRequestName, notificationRequestId, parameters, seltetecDomainId, seltetecUserId, contextProperties);
                 // The label carries the event id so a message can be matched to its caller while
                 // it sits in the queue.
-                MessageProcessor.PostMessage(new SeltetecAuditMessage(SeltetecAuditEventTypeEnum.Notification, System.Messaging.MessagePriority.Low, notificationEvent, contextProperties) { Label = "Notification Event: " + id.ToString() });
+                MessageProcessor.PostMessage(new SeltetecAuditMessage(SeltetecAuditEventTypeEnum.NotificationEvent, System.Messaging.MessagePriority.Low, notificationEvent, contextProperties) { Label = "Notification Event: " + id.ToString() });
             }
             catch (Exception ex)
             {

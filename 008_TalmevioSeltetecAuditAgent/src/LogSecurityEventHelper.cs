@@ -72,7 +72,7 @@ namespace Talmevio.Seltetec.Audit.Agent
                 SecurityEventRequest securityEvent = new SecurityEventRequest(id, eventType, message, seltetecDomainId, seltetecUserId, contextProperties);
                 // Security events use the same Low priority as traces and notifications, so they
                 // are not sent ahead of them.
-                MessageProcessor.PostMessage(new SeltetecAuditMessage(SeltetecAuditEventTypeEnum.Security, System.Messaging.MessagePriority.Low, securityEvent, contextProperties) { Label = "Security Event: " + id.ToString() });
+                MessageProcessor.PostMessage(new SeltetecAuditMessage(SeltetecAuditEventTypeEnum.SecurityEvent, System.Messaging.MessagePriority.Low, securityEvent, contextProperties) { Label = "Security Event: " + id.ToString() });
             }
             catch (Exception ex)
             {

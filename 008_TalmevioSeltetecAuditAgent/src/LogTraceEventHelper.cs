@@ -134,7 +134,7 @@ namespace Talmevio.Seltetec.Audit.Agent
                 TraceEventRequest traceEvent = new TraceEventRequest(id, traceVisibility, traceIdentifier, traceMessage, seltetecDomainId, seltetecUserId, contextProperties);
                 // Sent at Low priority like the other event types, with the id in the label for
                 // matching.
-                MessageProcessor.PostMessage(new SeltetecAuditMessage(SeltetecAuditEventTypeEnum.Trace, System.Messaging.MessagePriority.Low, traceEvent, contextProperties) { Label = "Trace Event: " + id.ToString() });
+                MessageProcessor.PostMessage(new SeltetecAuditMessage(SeltetecAuditEventTypeEnum.TraceEvent, System.Messaging.MessagePriority.Low, traceEvent, contextProperties) { Label = "Trace Event: " + id.ToString() });
             }
             catch (Exception ex)
             {

@@ -210,7 +210,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor
 
                 // The encryption provider is initialised before the profile service, because
                 // stored profile credentials are read through it.
-                encryptionProvider = new ProfileEncryptionProvider(registryService, RegistryRoot, "<profile-encryption-key>");
+                encryptionProvider = new ProfileEncryptionProvider(registryService, RegistryRoot, "2NfqZLh9vJCaQLiKO1owJQtxGLtYIUx4MrxA2f0FaK8=");
                 encryptionProvider.Initialize();
                 profileService = new SeltetecConnectionProfileService(registryService, encryptionProvider, RegistryRoot, RegistryGroupPolicyRoot);
                 profileService.Initialize();
@@ -361,7 +361,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor
                     logger.Debug("No profile found to switch to");
                     if (profileService.AllowUserProfiles)
                     {
-                        var newProfile = new SeltetecConnectionProfile(profileSecretStore: null, encryptionProvider: encryptionProvider);
+                        var newProfile = new SeltetecConnectionProfile(secretStore: null, encryptionProvider: encryptionProvider);
                         newProfile.Name = CreateNewProfileName(pensionGoldUri);
                         newProfile.Url = pensionGoldUri;
                         using (var connectionProfileForm = new ConnectionProfileForm(newProfile))
@@ -453,6 +453,22 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor
                 return string.Join(" ", uri.Host.Split(new[] { '.' }).Take(3));
             }
             return "New Connection";
+        }
+
+        /// <summary>
+        /// Called when Word loads the add-in. It keeps Word's application object and subscribes the
+        /// Word and Facade event handlers.
+        /// </summary>
+        public void OnConnection(object application, ext_ConnectMode connectMode, object addInInst, ref System.Array custom)
+        {
+            applicationObject = (Microsoft.Office.Interop.Word.Application)application;
+            addInInstance = addInInst;
+            applicationObject.DocumentOpen += OnDocumentOpen;
+            applicationObject.DocumentBeforeClose += OnBeforeDocumentClose;
+            applicationObject.DocumentBeforeSave += OnDocumentSave;
+            applicationObject.DocumentBeforePrint += OnBeforeDocumentPrint;
+            FacadeUtility.Instance.GetOptions += OnGetOptions;
+            FacadeUtility.Instance.ConnectionStateChanged += OnConnectionStateChanged;
         }
 
         /// <summary>

@@ -64,7 +64,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor
             TemplateEditor templateEditor,
             TemplateRecord template,
             SecurityService securityService,
-            Microsoft.Office.Interop.Word.WdSaveFormat? newTemplateFormat)
+            Microsoft.Office.Interop.Word.WdSaveFormat? newTemplateFormat = null)
         {
             EditTemplateForm form = new EditTemplateForm(applicationObject, templateEditor, template, securityService, newTemplateFormat);
             await form.InitializeAsync();

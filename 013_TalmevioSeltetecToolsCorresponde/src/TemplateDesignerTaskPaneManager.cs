@@ -18,6 +18,14 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor
       private List<CustomTaskPane> activePanes;
       private ISeltetecConnectionProfileService profileService;
       private TemplateEditor templateEditor;
+
+      public TemplateDesignerTaskPaneManager(Application applicationObject, ISeltetecConnectionProfileService profileService, TemplateEditor templateEditor) {
+         this.profileService = profileService;
+         this.templateEditor = templateEditor;
+         activePanes = new List<CustomTaskPane>();
+         applicationObject.DocumentBeforeClose += OnDocumentBeforeClose;
+      }
+
       /// <summary>
       /// Must be called before panes are created, since ctpFactory is only set here.
       /// </summary>
@@ -41,7 +49,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor
       }
 
       #region document events
-      private void OnDocumentBeforeClose(Document Doc, ref bool Cancel) {
+      private void OnDocumentBeforeClose(Microsoft.Office.Interop.Word.Document Doc, ref bool Cancel) {
          try {
             // Reading ActiveWindow can throw a COMException for a document that has no window.
             CloseTaskPane(Doc.ActiveWindow);
@@ -50,6 +58,23 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor
          }
       }
       #endregion
+      /// <summary>
+      /// Shows the designer pane of the window, creating it on first use; a pane the user hid is
+      /// shown again with the template it already holds.
+      /// </summary>
+      public void ShowTemplateDesigner(Window currentWindow, TemplateRecord template) {
+         var pane = activePanes.FirstOrDefault(ctp => ctp.Window == currentWindow);
+         if (pane == null) {
+            pane = ctpFactory.CreateCTP("SeltetecTemplateEditorWord2007.TemplateDesignerTaskPane", "Template Designer", currentWindow);
+            var designer = pane.ContentControl as ITemplateTaskPane;
+            designer.TemplateEditor = templateEditor;
+            designer.CurrentTemplate = template;
+            pane.VisibleStateChange += OnTaskPaneVisibilityChanged;
+            activePanes.Add(pane);
+         }
+         pane.Visible = true;
+      }
+
       public bool IsVisible(Window currentWindow) {
          // Panes are matched to a window by reference, so each Word window has its own pane.
          return activePanes.Any(ctp => ctp.Window == currentWindow && ctp.Visible);

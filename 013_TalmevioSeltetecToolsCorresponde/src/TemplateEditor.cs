@@ -349,6 +349,17 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor
             }
         }
 
+        /// <summary>
+        ///     Saves the template like SaveTemplateAsync(document), with the promotion download id
+        ///     items taken off the document first, so they are not stored with the template. The
+        ///     caller puts them back through the storer afterwards.
+        /// </summary>
+        public Task SaveTemplateAsync(Microsoft.Office.Interop.Word.Document document, DownloadPropertiesStorer downloadProperties)
+        {
+            downloadProperties.RemoveItems(document);
+            return SaveTemplateAsync(document);
+        }
+
         public Task SaveTemplateAsync(TemplateRecord template)
         {
             if (template == null)

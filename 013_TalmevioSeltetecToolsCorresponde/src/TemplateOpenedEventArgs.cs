@@ -18,7 +18,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor
 		/// <summary>
 		/// The instance of the document in Word.
 		/// </summary>
-		public Document Document { get; internal set; }
+		public Microsoft.Office.Interop.Word.Document Document { get; internal set; }
 
 		/// <summary>
 		/// Initializes a new instance of <see cref="TemplateOpenedEventArgs"/>.

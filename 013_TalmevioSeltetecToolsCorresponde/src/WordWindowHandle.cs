@@ -25,7 +25,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor
                 {
                     // Reading Caption can throw a COMException while Word is busy, which is why
                     // this is retried.
-                    win32Window = new WordWindow(FindWindow(WordClassName, applicationObject.Caption));
+                    win32Window = new WindowWrapper(FindWindow(WordClassName, applicationObject.Caption));
                     break;
                 }
                 catch (COMException)
@@ -43,21 +43,24 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor
         private static extern System.IntPtr FindWindow(string lpClassName, string lpWindowName);
 
 
-        private class WordWindow : IWin32Window
-        {
-            public System.IntPtr Handle { get; private set; }
-
-            public WordWindow(System.IntPtr handle)
-            {
-                Handle = handle;
-            }
-        }
-
         /// <summary>
         /// The window class name of Word's main window.
         /// </summary>
         private const string WordClassName = "OpusApp";
 
         #endregion
+    }
+
+    /// <summary>
+    /// A window handle given to Windows Forms as the owner of a dialog.
+    /// </summary>
+    public class WindowWrapper : IWin32Window
+    {
+        public System.IntPtr Handle { get; private set; }
+
+        public WindowWrapper(System.IntPtr handle)
+        {
+            Handle = handle;
+        }
     }
 }

@@ -3,11 +3,6 @@ using System;
 namespace Talmevio.Seltetec.Common.Communications
 {
 	/// <summary>
-	/// A callback
-	/// </summary>
-	public delegate void TcpPrefixReceivedCallback(TcpPrefix prefix, Exception ex, object state);
-
-	/// <summary>
 	/// the reason for the communication over the prefix layer
 	/// </summary>
     public enum TcpCommunicationReason

@@ -9,10 +9,10 @@ namespace Talmevio.Seltetec.Facade.Interface.Client.FacadeServiceReference {
             this.results = results;
         }
         
-        public Talmevio.Seltetec.Facade.Interface.Client.FacadeServiceReference.FacadeResponseCollection Result {
+        public Talmevio.Seltetec.Facade.Interface.FacadeResponseCollection Result {
             get {
                 this.RaiseExceptionIfNecessary();
-                return ((Talmevio.Seltetec.Facade.Interface.Client.FacadeServiceReference.FacadeResponseCollection)(this.results[0]));
+                return ((Talmevio.Seltetec.Facade.Interface.FacadeResponseCollection)(this.results[0]));
             }
         }
     }

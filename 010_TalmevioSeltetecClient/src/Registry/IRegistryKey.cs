@@ -56,7 +56,7 @@ namespace Talmevio.Seltetec.Client.Registry
         /// </summary>
         IRegistryKey OpenSubKey(string name);
 
-        IRegistryKey OpenSubKey(string name, bool writable);
+        IRegistryKey OpenSubKey(string name, bool writeable);
 
         IRegistryKey OpenSubKey(string name, RegistryKeyPermissionCheck permissionCheck);
 

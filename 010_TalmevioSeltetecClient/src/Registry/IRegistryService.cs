@@ -14,7 +14,7 @@ namespace Talmevio.Seltetec.Client.Registry
         //
         IRegistryKey OpenKey (string name);
 
-        IRegistryKey OpenKey(string name, bool writable);
+        IRegistryKey OpenKey(string name, bool writeable);
 
         IRegistryKey CurrentUser { get; }
 

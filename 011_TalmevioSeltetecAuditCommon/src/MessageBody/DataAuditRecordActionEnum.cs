@@ -117,7 +117,7 @@ namespace Talmevio.Seltetec.Audit.Common.MessageBody
     }
 
 	/// <summary>
-	/// Represents two possible visibility modes for trace messages.
+	/// Represents the visibility modes for trace messages.
 	/// </summary>
 	public enum TraceVisibilityEnum
 	{
@@ -125,7 +125,13 @@ namespace Talmevio.Seltetec.Audit.Common.MessageBody
 		Internal = 0,
 
 		/// <summary>Indicates that the event is intended for consumption by the client application.</summary>
-		External = 1
+		External = 1,
+
+		/// <summary>Indicates a low-importance event, recorded only in verbose mode.</summary>
+		Low = 2,
+
+		/// <summary>Indicates that the event records a warning.</summary>
+		Warning = 3
 	}
 
 	/// <summary>

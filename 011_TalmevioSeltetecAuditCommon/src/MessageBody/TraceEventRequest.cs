@@ -81,7 +81,7 @@ namespace Talmevio.Seltetec.Audit.Common.MessageBody
             XmlTextWriter writer = new XmlTextWriter(stringWriter);
             writer.WriteStartElement("Log");
             writer.WriteStartElement("TraceEvent");
-            // Writes the enum member name, Internal or External; an integer outside the enum is
+            // Writes the enum member name, such as Internal or Warning; an integer outside the enum is
             // written as its number.
             writer.WriteElementString("Visibility", TraceVisibility.ToString());
             writer.WriteElementString("Identifier", TraceIdentifier);

@@ -476,7 +476,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Forms
                         {
                             contextParameter.Value = Convert.ToInt32(customDialog.Key);
 
-                            if (contextParameter.DialogType == CustomDialogType.PilotPersonSearch)
+                            if (contextParameter.DialogType == CustomDialogType.PersonSearch)
                             {
                                 // Each search form exposes its fund key through a different
                                 // member, so the cast must match the dialog type; a FundSearch key
@@ -544,7 +544,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Forms
                     systemParameter.Value = Convert.ToInt32(parameter.Value);
                 }
             }
-            else if (dialogType == CustomDialogType.PilotPersonSearch && contextParams[SystemContextParameterType.AccountParty].Value > 0)
+            else if (dialogType == CustomDialogType.PersonSearch && contextParams[SystemContextParameterType.AccountParty].Value > 0)
             {
                 parameter.Value = contextParams[SystemContextParameterType.AccountParty].Value;
             }
@@ -615,7 +615,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Forms
                             parameter.Value = customDialog.Key;
                             label.Text = customDialog.DisplayValue;
 
-                            if (dialogType == CustomDialogType.PilotPersonSearch)
+                            if (dialogType == CustomDialogType.PersonSearch)
                                 contextParams[SystemContextParameterType.AccountParty].Value =
                                     Convert.ToInt32(customDialog.Key);
                             else if (dialogType == CustomDialogType.EmployerSearch)

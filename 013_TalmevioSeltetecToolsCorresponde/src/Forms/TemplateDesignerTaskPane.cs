@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Forms;
 using Talmevio.Seltetec.Common.Logging;
 using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Utility;
-using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Exceptions;
 using System.Drawing;
 using System.Threading.Tasks;
 // ReSharper disable LocalizableElement

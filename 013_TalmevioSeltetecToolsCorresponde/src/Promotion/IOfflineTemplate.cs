@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using Talmevio.Seltetec.Client.Documents;
 using System.Xml.Linq;
 
 namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Promotion

@@ -1,10 +1,7 @@
 using Microsoft.Office.Core;
 using Talmevio.Seltetec.Client.Profiles;
-using Talmevio.Seltetec.Document.Interoperability.Extensions;
-using Talmevio.Seltetec.Document.Interoperability.Utilities;
 using Talmevio.Seltetec.Facade.Interface.Client.Async;
 using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Forms;
-using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.TemplateLoader;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -12,7 +9,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
-using Talmevio.Seltetec.Document.Interoperability;
 using Word = Microsoft.Office.Interop.Word;
 using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.ExtensionMethods;
 using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Security;
@@ -58,9 +54,48 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Promotion
             }
         }
 
+        public PromotionManager(TemplateEditor templateEditor, Word.Application applicationObject, ITemplateContainer offlineTemplates, ITemplateContainer backupTemplates,
+            ISeltetecConnectionProfileService profileService, IConnectionProfileSwitcher profileSwitcher, SecurityService securityService)
+        {
+            this.templateEditor = templateEditor;
+            this.applicationObject = applicationObject;
+            this.offlineTemplates = offlineTemplates;
+            this.backupTemplates = backupTemplates;
+            this.profileService = profileService;
+            this.profileSwitcher = profileSwitcher;
+            this.securityService = securityService;
+
+            this.applicationObject.DocumentBeforeClose += OnDocumentBeforeClose;
+        }
+
         public void Initialize(ICTPFactory ctpFactory)
         {
             this.ctpFactory = ctpFactory;
+        }
+
+        /// <summary>
+        /// Each Word window gets its own Pending Promotions pane. A pane that already exists for
+        /// the window, for instance one the user hid, is refreshed and shown again.
+        /// </summary>
+        public void OpenTaskPane(Word.Window currentWindow)
+        {
+            var pane = activePanes.FirstOrDefault(ctp => ctp.Window == currentWindow);
+            if (pane == null)
+            {
+                pane = ctpFactory.CreateCTP("SeltetecTemplateEditorWord2007.PromotionTaskPane", "Pending Promotions", currentWindow);
+                var promotionUI = pane.ContentControl as IPromotionManagerUI;
+                promotionUI.ProfileService = profileService;
+                promotionUI.ProfileSwitcher = profileSwitcher;
+                promotionUI.TemplateEditor = templateEditor;
+                promotionUI.PromotionManager = this;
+                pane.VisibleStateChange += OnTaskPaneVisibilityChanged;
+                activePanes.Add(pane);
+            }
+            else
+            {
+                (pane.ContentControl as IPromotionManagerUI).RefreshUI();
+            }
+            pane.Visible = true;
         }
 
         public List<IOfflineTemplateInfo> OfflineTemplates

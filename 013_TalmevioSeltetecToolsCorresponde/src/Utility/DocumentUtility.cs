@@ -72,7 +72,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Utility
         /// Skipped in reading layout. Protect and Unprotect must use the same session password, so
         /// a document protected in one session cannot be unprotected by this code in a later one.
         /// </summary>
-        public static void ProtectDocument(Word.Document document)
+        public static void ProtectDocument(this Word.Document document)
         {
             if (document.ActiveWindow.View.ReadingLayout == false)
             {
@@ -82,7 +82,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Utility
             }
         }
 
-        public static void UnprotectDocument(Word.Document document)
+        public static void UnprotectDocument(this Word.Document document)
         {
             object password = DocumentUtility.ConvertToUnsecureString(sessionPassword);
             if (document.ProtectionType != Word.WdProtectionType.wdNoProtection)
@@ -91,7 +91,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Utility
             }
         }
 
-        public static bool IsSELTETECDocument(Word.Document document)
+        public static bool IsSELTETECDocument(this Word.Document document)
         {
             if (document == null)
                 return false;
@@ -118,7 +118,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Utility
 
         }
 
-        public static bool IsSELTETECTemplate(Word.Document document)
+        public static bool IsSELTETECTemplate(this Word.Document document)
         {
             return OfficeDocumentUtility.Instance.GetCustomProperty(document, DocumentProperties.SELTETECTemplate) != null;
         }

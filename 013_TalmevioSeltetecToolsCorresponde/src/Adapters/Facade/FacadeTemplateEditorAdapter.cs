@@ -718,13 +718,10 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Adapters.Facade
         /// <param name="isNewTemplate">True indicates this is a new template being saved for the first time; false indicates that the template is already stored in the configured template database and the user is updating it.</param>
         public override async Task<Guid> SaveTemplateAsync(TemplateRecord template, TemplateBusinessAttributes businessAttributes, TemplateLegacyOptions legacyOptions, IEnumerable<TemplateCategory> persistedCategories, IEnumerable<TemplateCategory> selectedCategories, EdmIndexes edmIndexes, bool isNewTemplate = true)
         {
-            // The child requests are built before the template is saved. A new template has no
-            // TemplateID yet, so some parameters still point at "Template.TemplateID" in a
-            // response.
-            FacadeRequestCollection childRequests = this.GetChildRecordSaveRequests(template, businessAttributes, legacyOptions, persistedCategories, selectedCategories, edmIndexes);
-            // The template must be saved first, because the rewrite below needs the TemplateID it
-            // assigns.
+            // The template is saved first, so the child requests are built with the TemplateID it
+            // assigns to a new template.
             await SaveTemplateAsync(template);
+            FacadeRequestCollection childRequests = this.GetChildRecordSaveRequests(template, businessAttributes, legacyOptions, persistedCategories, selectedCategories, edmIndexes);
             foreach (var childRequest in childRequests)
             {
                 foreach (var param in childRequest.Parameters)

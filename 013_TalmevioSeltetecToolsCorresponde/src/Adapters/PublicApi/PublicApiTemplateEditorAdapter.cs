@@ -305,7 +305,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Adapters.PublicA
             // The template row is saved first so that template.TemplateID holds the
             // server-assigned id. The document, category and EDM models built below all copy that
             // id.
-            await SaveTemplateAsync(template, isNewTemplate);
+            await SaveTemplateAsync(template);
             var inputModel = new TemplateEditorTemplatesSaveTemplateDetailInputModel
             {
                 Document = CreateTemplateDocumentModelForSave(template, businessAttributes, legacyOptions),
@@ -715,7 +715,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Adapters.PublicA
                     {
                         Id = Guid.NewGuid(),
                         Name = parameter.Name,
-                        DataType = { Value = SeltetecDataTypeEnum.Int },
+                        DataType = { Value = SeltetecDataTypeEnum.Int32 },
                         Category = DynamicUIParameterCategory.CustomDialog,
                         DisplayField = "CodeValue",
                         KeyField = "CodeKey",
@@ -753,7 +753,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Adapters.PublicA
                     {
                         Id = Guid.NewGuid(),
                         Name = inputName,
-                        DataType = { Value = SeltetecDataTypeEnum.Int },
+                        DataType = { Value = SeltetecDataTypeEnum.Int32 },
                         Category = DynamicUIParameterCategory.TextBox,
                         DisplayName = System.Text.RegularExpressions.Regex.Replace(inputName, "(?!^)([A-Z])", " $1"),
                         SubCategory = "",

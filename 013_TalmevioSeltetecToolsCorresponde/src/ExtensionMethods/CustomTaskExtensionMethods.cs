@@ -1,0 +1,74 @@
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using Talmevio.Seltetec.Facade.Interface.Client.Async;
+using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Properties;
+
+namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.ExtensionMethods
+{
+    /// <summary>
+    /// ShowWaitAfter with a message: if the task is still running after the delay, a small wait
+    /// window shows the message until the task ends. The window opens through the invoker, or on a
+    /// thread of its own when there is none.
+    /// </summary>
+    public static class CustomTaskExtensionMethods
+    {
+        public static Task<T> ShowWaitAfter<T>(this Task<T> task, int milliseconds, string message, ISynchronizeInvoke invoker = null, CancellationTokenSource cancellationTokenSource = null)
+        {
+            return task.ShowWaitAfter(milliseconds, context => ShowWaitForm(context.Task, message, invoker), cancellationTokenSource, null);
+        }
+
+        public static Task ShowWaitAfter(this Task task, int milliseconds, string message, ISynchronizeInvoke invoker = null, CancellationTokenSource cancellationTokenSource = null)
+        {
+            return task.ShowWaitAfter(milliseconds, context => ShowWaitForm(context.Task, message, invoker), cancellationTokenSource, null);
+        }
+
+        private static void ShowWaitForm(Task task, string message, ISynchronizeInvoke invoker)
+        {
+            Action show = () =>
+            {
+                using (var form = new WaitForm(message))
+                {
+                    // The close is queued once the window exists, so a task that ends first still
+                    // closes it.
+                    form.Shown += (sender, e) => task.ContinueWith(t => form.BeginInvoke((Action)form.Close), TaskScheduler.Default);
+                    form.ShowDialog();
+                }
+            };
+
+            if (invoker != null)
+            {
+                invoker.BeginInvoke(show, null);
+            }
+            else
+            {
+                var thread = new Thread(() => show());
+                thread.SetApartmentState(ApartmentState.STA);
+                thread.IsBackground = true;
+                thread.Start();
+            }
+        }
+
+        private class WaitForm : Form
+        {
+            public WaitForm(string message)
+            {
+                Text = "PensionGold";
+                FormBorderStyle = FormBorderStyle.FixedDialog;
+                ControlBox = false;
+                ShowInTaskbar = false;
+                StartPosition = FormStartPosition.CenterScreen;
+                AutoSize = true;
+                AutoSizeMode = AutoSizeMode.GrowAndShrink;
+                Padding = new Padding(12);
+                var panel = new FlowLayoutPanel { AutoSize = true, WrapContents = false };
+                panel.Controls.Add(new PictureBox { Image = Resources.hourglass, SizeMode = PictureBoxSizeMode.AutoSize });
+                panel.Controls.Add(new Label { Text = message, AutoSize = true, Anchor = AnchorStyles.Left, Font = new Font(Font.FontFamily, 10f) });
+                Controls.Add(panel);
+            }
+        }
+    }
+}

@@ -1,0 +1,110 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Talmevio.Seltetec.Client.Security;
+using Talmevio.Seltetec.Common.Logging;
+using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Utility;
+
+namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Security
+{
+    /// <summary>
+    /// Answers permission questions from the access XML that the active adapter's
+    /// PermissionRetriever returns for the "TemplateEditor" root. The right names are the
+    /// TemplateEditorPermission names. A template is governed by its categories under
+    /// TemplateEditor\Categories, and the nearest resource on a path decides.
+    /// </summary>
+    public class SecurityService
+    {
+        public const string SecurityRoot = "TemplateEditor";
+        private const string CategoriesRoot = SecurityRoot + "\\Categories";
+        private const string IndividualCorrespondence = "Individual Correspondence";
+
+        private readonly TemplateEditor templateEditor;
+        private readonly ILogger logger;
+        private readonly SecurityManager securityManager = new SecurityManager(SecurityRoot);
+        private bool initializeStarted;
+
+        public SecurityService(TemplateEditor templateEditor, ILoggingService loggingService)
+        {
+            this.templateEditor = templateEditor ?? throw new ArgumentNullException(nameof(templateEditor));
+            logger = loggingService?.GetLogger(nameof(SecurityService));
+        }
+
+        /// <summary>
+        /// Loads the permissions of the current profile's user. A failed load denies everything
+        /// until the next successful one.
+        /// </summary>
+        public async Task<bool> InitializeAsync()
+        {
+            initializeStarted = true;
+            bool success = await securityManager.InitializeAsync(templateEditor.GetAdapter().PermissionRetriever);
+            if (!success)
+                logger?.Error("Failed to retrieve permissions", securityManager.InitializationException);
+            return success;
+        }
+
+        /// <summary>
+        /// The user's own right, with no template involved.
+        /// </summary>
+        public bool Authorized(TemplateEditorPermission permission)
+        {
+            return Authorized(SecurityRoot, permission);
+        }
+
+        /// <summary>
+        /// The right on a resource path such as TemplateEditor\Categories\A\B.
+        /// </summary>
+        public Task<bool> AuthorizedAsync(string resourcePath, TemplateEditorPermission permission)
+        {
+            // Run off the caller's thread, because the manager waits while a load is in progress.
+            return Task.Run(() => Authorized(resourcePath, permission));
+        }
+
+        /// <summary>
+        /// The right must hold on TemplateEditor\Categories and on every "Individual
+        /// Correspondence" category of the template, that root left out of the path (as in
+        /// PromotionManager). Guid.Empty, a template not saved yet, checks the user's own right.
+        /// </summary>
+        public async Task<bool> AuthorizedAsync(Guid templateId, TemplateEditorPermission permission)
+        {
+            if (templateId == Guid.Empty)
+                return Authorized(permission);
+            if (!await AuthorizedAsync(CategoriesRoot, permission))
+                return false;
+
+            var categories = await templateEditor.GetAdapter().GetTemplateCategoryLoader().GetTemplateCategoriesAsync(templateId);
+            return categories.Values
+                .Select(category => category.Path.Split('\\'))
+                .Where(segments => string.Compare(segments[0], IndividualCorrespondence, StringComparison.InvariantCultureIgnoreCase) == 0)
+                .All(segments => Authorized(string.Join("\\", new[] { CategoriesRoot }.Concat(segments.Skip(1))), permission));
+        }
+
+        public Task<bool> AuthorizedAsync(ITemplateRecord template, TemplateEditorPermission permission)
+        {
+            return AuthorizedAsync(template?.TemplateID ?? Guid.Empty, permission);
+        }
+
+        /// <summary>
+        /// A correspondence document names its source template; a template open in the editor is
+        /// found by the document name.
+        /// </summary>
+        public Task<bool> AuthorizedAsync(Microsoft.Office.Interop.Word.Document document, TemplateEditorPermission permission)
+        {
+            Guid templateId = DocumentUtility.GetSourceTemplateID(document);
+            if (templateId == Guid.Empty && templateEditor.OpenTemplates.TryGetValue(document.Name, out TemplateRecord template))
+                templateId = template.TemplateID;
+            return AuthorizedAsync(templateId, permission);
+        }
+
+        /// <summary>
+        /// None asks for no right. Nothing is granted before the first load has started, since the
+        /// manager would otherwise wait for a load that never comes.
+        /// </summary>
+        private bool Authorized(string resourcePath, TemplateEditorPermission permission)
+        {
+            if (permission == TemplateEditorPermission.None)
+                return true;
+            return initializeStarted && securityManager.Authorized(resourcePath, permission.ToString(), false);
+        }
+    }
+}

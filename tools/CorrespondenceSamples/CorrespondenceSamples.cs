@@ -1,0 +1,112 @@
+using System;
+using System.IO;
+using System.IO.Packaging;
+using System.Xml;
+using Talmevio.Seltetec.Document.OfficeInteroperability;
+using Talmevio.Seltetec.Facade.Interface;
+
+namespace Talmevio.Seltetec.Tools.CorrespondenceSamples
+{
+    /// <summary>
+    /// Writes sample correspondence documents as the back end produces them: a letter whose
+    /// package carries its environment (FacadeUrl, PensionGoldUrl), its template (TemplateID) and
+    /// the distribution message to send back, one document for each send form.
+    /// Usage: CorrespondenceSamples [folder] [facade url] [PensionGold url]
+    /// </summary>
+    public static class CorrespondenceSamples
+    {
+        public const string DistributionContract = "DistributeCorrespondence";
+
+        public static int Main(string[] args)
+        {
+            string folder = args.Length > 0 ? args[0] : ".";
+            string facadeUrl = args.Length > 1 ? args[1] : "http://127.0.0.1:8080/Facade";
+            string pensionGoldUrl = args.Length > 2 ? args[2] : "http://127.0.0.1:8080/";
+            foreach (string path in Write(folder, facadeUrl, pensionGoldUrl))
+            {
+                Console.WriteLine(path);
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// Writes Correspondence_V2.docx (interface version 2), Correspondence_Current.docx (a
+        /// distribution method) and Correspondence_Old.docx (neither) into the folder.
+        /// </summary>
+        public static string[] Write(string folder, string facadeUrl, string pensionGoldUrl)
+        {
+            Directory.CreateDirectory(folder);
+            var v2 = CreateMessage(
+                "InterfaceVersion", 2,
+                "DistributionMethod", "Print",
+                "DistributionOverrideParameters$PrinterID", "P150");
+            var current = CreateMessage(
+                "AdditionalDistributionParameters$DistributionMethod", "Print",
+                "AdditionalDistributionParameters$EmailSubject", "Your benefit statement",
+                "AdditionalDistributionParameters$EmailText", "Please find your statement attached.",
+                "AdditionalDistributionParameters$EmailAddress", "member@example.com",
+                "DefaultDistributionParameter", "P150");
+            var old = CreateMessage(
+                "AdditionalDistributionParameters$EmailSubject", "Your benefit statement",
+                "AdditionalDistributionParameters$EmailText", "Please find your statement attached.",
+                "DefaultDistributionParameter", "P150");
+
+            return new[]
+            {
+                WriteDocument(Path.Combine(folder, "Correspondence_V2.docx"), v2, facadeUrl, pensionGoldUrl),
+                WriteDocument(Path.Combine(folder, "Correspondence_Current.docx"), current, facadeUrl, pensionGoldUrl),
+                WriteDocument(Path.Combine(folder, "Correspondence_Old.docx"), old, facadeUrl, pensionGoldUrl)
+            };
+        }
+
+        private static FacadeMessage CreateMessage(params object[] namesAndValues)
+        {
+            var request = new FacadeRequest(DistributionContract) { ActionType = "Execute" };
+            request.Parameters.AddWithValue("CorrespondenceName", "Benefit Statement");
+            for (int index = 0; index < namesAndValues.Length; index += 2)
+            {
+                request.Parameters.AddWithValue((string)namesAndValues[index], namesAndValues[index + 1]);
+            }
+            var message = new FacadeMessage();
+            message.Requests.Add(request);
+            return message;
+        }
+
+        private static string WriteDocument(string path, FacadeMessage message, string facadeUrl, string pensionGoldUrl)
+        {
+            using (var stream = new MemoryStream())
+            {
+                using (Package package = Package.Open(stream, FileMode.Create, FileAccess.ReadWrite))
+                {
+                    PackagePart body = package.CreatePart(new Uri("/word/document.xml", UriKind.Relative),
+                        "application/vnd.openxmlformats-officedocument.wordprocessingml.document.main+xml");
+                    package.CreateRelationship(body.Uri, TargetMode.Internal,
+                        "http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument", "rId1");
+                    using (var writer = XmlWriter.Create(body.GetStream(FileMode.Create, FileAccess.Write)))
+                    {
+                        const string w = "http://schemas.openxmlformats.org/wordprocessingml/2006/main";
+                        writer.WriteStartElement("w", "document", w);
+                        writer.WriteStartElement("body", w);
+                        foreach (string text in new[] { "Dear Sample Member,", "Your annual benefit statement is enclosed.", "Sincerely, The Pension Fund" })
+                        {
+                            writer.WriteStartElement("p", w);
+                            writer.WriteStartElement("r", w);
+                            writer.WriteElementString("t", w, text);
+                            writer.WriteEndElement();
+                            writer.WriteEndElement();
+                        }
+                        writer.WriteEndElement();
+                        writer.WriteEndElement();
+                    }
+
+                    OfficeDocumentUtility.Instance.AddToDocument(package, "FacadeUrl", facadeUrl);
+                    OfficeDocumentUtility.Instance.AddToDocument(package, "PensionGoldUrl", pensionGoldUrl);
+                    OfficeDocumentUtility.Instance.AddToDocument(package, "TemplateID", Guid.NewGuid().ToString());
+                    OfficeDocumentUtility.Instance.AddToDocument(package, "DistributeCorrespondenceMessage", message);
+                }
+                File.WriteAllBytes(path, stream.ToArray());
+            }
+            return Path.GetFullPath(path);
+        }
+    }
+}
