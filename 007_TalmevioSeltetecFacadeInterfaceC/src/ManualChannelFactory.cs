@@ -92,6 +92,12 @@ namespace Talmevio.Seltetec.Facade.Interface.Client
         protected override ServiceEndpoint CreateDescription()
         {
             ServiceEndpoint serviceEndpoint = base.CreateDescription();
+            // Mono's base constructor calls this before the fields are assigned; InitializeEndpoint
+            // builds the description again once they are.
+            if (this.configurationPath == null)
+            {
+                return serviceEndpoint;
+            }
 
             System.Configuration.Configuration configuration = ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap() { ExeConfigFilename = this.configurationPath }, ConfigurationUserLevel.None);
             ServiceModelSectionGroup group = ServiceModelSectionGroup.GetSectionGroup(configuration);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Talmevio.Seltetec.Document.OfficeInteroperability;
-using Talmevio.Seltetec.Document.OfficeInteroperability.AsposeWordsProvider;
 
 namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor
 {

@@ -1,18 +1,17 @@
 using System;
 using System.Collections.Generic;
-using Microsoft.Office.Core;
 using Talmevio.Seltetec.Document.OfficeInteroperability;
 
 namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor
 {
     /// <summary>
-    /// Keeps the promotion download id items of a template (custom document properties whose names
-    /// start with "PromotionDownloadId") across a save to the server: they are read from the active
-    /// document before the save, kept out of the stored template, and written back after it.
+    /// Keeps the promotion download id items of a template (custom document properties) across a
+    /// save to the server: they are read from the active document before the save, kept out of the
+    /// stored template, and written back after it.
     /// </summary>
     public class DownloadPropertiesStorer
     {
-        public const string PromotionDownloadIdPrefix = "PromotionDownloadId";
+        public static readonly string[] PromotionDownloadIdItems = { "PromotionDownloadId" };
 
         private readonly Microsoft.Office.Interop.Word.Application application;
         private readonly Dictionary<string, string> items = new Dictionary<string, string>();
@@ -27,13 +26,11 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor
         {
             document = application.ActiveDocument;
             items.Clear();
-            if (document.CustomDocumentProperties is DocumentProperties properties)
+            foreach (string name in PromotionDownloadIdItems)
             {
-                foreach (DocumentProperty property in properties)
-                {
-                    if (property.Name.StartsWith(PromotionDownloadIdPrefix, StringComparison.Ordinal))
-                        items[property.Name] = property.Value as string;
-                }
+                string value = OfficeDocumentUtility.Instance.GetCustomProperty(document, name);
+                if (value != null)
+                    items[name] = value;
             }
         }
 

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 
-using Talmevio.Seltetec.Facade.Interface.DataContract;
 using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Forms;
 
 namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor

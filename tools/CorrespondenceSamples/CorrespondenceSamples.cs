@@ -1,7 +1,6 @@
 using System;
 using System.IO;
-using System.IO.Packaging;
-using System.Xml;
+using System.IO.Compression;
 using Talmevio.Seltetec.Document.OfficeInteroperability;
 using Talmevio.Seltetec.Facade.Interface;
 
@@ -76,37 +75,38 @@ namespace Talmevio.Seltetec.Tools.CorrespondenceSamples
         {
             using (var stream = new MemoryStream())
             {
-                using (Package package = Package.Open(stream, FileMode.Create, FileAccess.ReadWrite))
+                using (var archive = new ZipArchive(stream, ZipArchiveMode.Create, true))
                 {
-                    PackagePart body = package.CreatePart(new Uri("/word/document.xml", UriKind.Relative),
-                        "application/vnd.openxmlformats-officedocument.wordprocessingml.document.main+xml");
-                    package.CreateRelationship(body.Uri, TargetMode.Internal,
-                        "http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument", "rId1");
-                    using (var writer = XmlWriter.Create(body.GetStream(FileMode.Create, FileAccess.Write)))
-                    {
-                        const string w = "http://schemas.openxmlformats.org/wordprocessingml/2006/main";
-                        writer.WriteStartElement("w", "document", w);
-                        writer.WriteStartElement("body", w);
-                        foreach (string text in new[] { "Dear Sample Member,", "Your annual benefit statement is enclosed.", "Sincerely, The Pension Fund" })
-                        {
-                            writer.WriteStartElement("p", w);
-                            writer.WriteStartElement("r", w);
-                            writer.WriteElementString("t", w, text);
-                            writer.WriteEndElement();
-                            writer.WriteEndElement();
-                        }
-                        writer.WriteEndElement();
-                        writer.WriteEndElement();
-                    }
-
-                    OfficeDocumentUtility.Instance.AddToDocument(package, "FacadeUrl", facadeUrl);
-                    OfficeDocumentUtility.Instance.AddToDocument(package, "PensionGoldUrl", pensionGoldUrl);
-                    OfficeDocumentUtility.Instance.AddToDocument(package, "TemplateID", Guid.NewGuid().ToString());
-                    OfficeDocumentUtility.Instance.AddToDocument(package, "DistributeCorrespondenceMessage", message);
+                    AddEntry(archive, "[Content_Types].xml",
+                        "<Types xmlns=\"http://schemas.openxmlformats.org/package/2006/content-types\">" +
+                        "<Default Extension=\"rels\" ContentType=\"application/vnd.openxmlformats-package.relationships+xml\"/>" +
+                        "<Default Extension=\"xml\" ContentType=\"application/xml\"/>" +
+                        "<Override PartName=\"/word/document.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.wordprocessingml.document.main+xml\"/></Types>");
+                    AddEntry(archive, "_rels/.rels",
+                        "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\">" +
+                        "<Relationship Id=\"rId1\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument\" Target=\"word/document.xml\"/></Relationships>");
+                    AddEntry(archive, "word/document.xml",
+                        "<w:document xmlns:w=\"http://schemas.openxmlformats.org/wordprocessingml/2006/main\"><w:body>" +
+                        "<w:p><w:r><w:t>Dear Sample Member,</w:t></w:r></w:p>" +
+                        "<w:p><w:r><w:t>Your annual benefit statement is enclosed.</w:t></w:r></w:p>" +
+                        "<w:p><w:r><w:t>Sincerely, The Pension Fund</w:t></w:r></w:p></w:body></w:document>");
                 }
+
+                OfficeDocumentUtility.Instance.AddToDocument(stream, "FacadeUrl", facadeUrl);
+                OfficeDocumentUtility.Instance.AddToDocument(stream, "PensionGoldUrl", pensionGoldUrl);
+                OfficeDocumentUtility.Instance.AddToDocument(stream, "TemplateID", Guid.NewGuid().ToString());
+                OfficeDocumentUtility.Instance.AddToDocument(stream, "DistributeCorrespondenceMessage", message);
                 File.WriteAllBytes(path, stream.ToArray());
             }
             return Path.GetFullPath(path);
+        }
+
+        private static void AddEntry(ZipArchive archive, string name, string xml)
+        {
+            using (var writer = new StreamWriter(archive.CreateEntry(name).Open()))
+            {
+                writer.Write("<?xml version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"?>" + xml);
+            }
         }
     }
 }

@@ -164,8 +164,9 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Forms
         /// <summary>
         /// Places a caption label and its field on one row of a group.
         /// </summary>
-        private static void AddField(Control parent, string caption, Control field, int top)
+        private static void AddField(Control parent, string caption, Control field, string name, int top)
         {
+            field.Name = name;
             parent.Controls.Add(new Label { AutoSize = true, Location = new System.Drawing.Point(9, top + 3), Text = caption });
             field.Location = new System.Drawing.Point(140, top);
             field.Size = new System.Drawing.Size(290, 20);
@@ -235,15 +236,15 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Forms
             this.facadeGroupBox.TabIndex = 3;
             this.facadeGroupBox.TabStop = false;
             this.facadeGroupBox.Text = "Facade";
-            AddField(this.facadeGroupBox, "Facade URL:", this.facadeUrlTextBox, 20);
+            AddField(this.facadeGroupBox, "Facade URL:", this.facadeUrlTextBox, "facadeUrlTextBox", 20);
             this.windowsAuthCheckBox.Text = "Use Windows authentication";
             this.windowsAuthCheckBox.CheckedChanged += new System.EventHandler(this.OnAuthenticationChanged);
-            AddField(this.facadeGroupBox, "", this.windowsAuthCheckBox, 46);
-            AddField(this.facadeGroupBox, "User Name:", this.userNameTextBox, 72);
+            AddField(this.facadeGroupBox, "", this.windowsAuthCheckBox, "windowsAuthCheckBox", 46);
+            AddField(this.facadeGroupBox, "User Name:", this.userNameTextBox, "userNameTextBox", 72);
             this.passwordTextBox.UseSystemPasswordChar = true;
-            AddField(this.facadeGroupBox, "Password:", this.passwordTextBox, 98);
-            AddField(this.facadeGroupBox, "Certificate Validation:", this.certificateModeComboBox, 124);
-            AddField(this.facadeGroupBox, "Certificate Value:", this.certificateValueTextBox, 150);
+            AddField(this.facadeGroupBox, "Password:", this.passwordTextBox, "passwordTextBox", 98);
+            AddField(this.facadeGroupBox, "Certificate Validation:", this.certificateModeComboBox, "certificateModeComboBox", 124);
+            AddField(this.facadeGroupBox, "Certificate Value:", this.certificateValueTextBox, "certificateValueTextBox", 150);
             // 
             // oAuthCheckBox
             // 
@@ -263,13 +264,13 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Forms
             this.apiGroupBox.TabIndex = 5;
             this.apiGroupBox.TabStop = false;
             this.apiGroupBox.Text = "Public API";
-            AddField(this.apiGroupBox, "Public API URL:", this.apiUrlTextBox, 20);
+            AddField(this.apiGroupBox, "Public API URL:", this.apiUrlTextBox, "apiUrlTextBox", 20);
             this.providerComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            AddField(this.apiGroupBox, "OAuth Provider:", this.providerComboBox, 46);
-            AddField(this.apiGroupBox, "Authority:", this.authorityTextBox, 72);
-            AddField(this.apiGroupBox, "Azure Tenant ID:", this.tenantIdTextBox, 98);
-            AddField(this.apiGroupBox, "Client ID:", this.clientIdTextBox, 124);
-            AddField(this.apiGroupBox, "Scopes:", this.scopesTextBox, 150);
+            AddField(this.apiGroupBox, "OAuth Provider:", this.providerComboBox, "providerComboBox", 46);
+            AddField(this.apiGroupBox, "Authority:", this.authorityTextBox, "authorityTextBox", 72);
+            AddField(this.apiGroupBox, "Azure Tenant ID:", this.tenantIdTextBox, "tenantIdTextBox", 98);
+            AddField(this.apiGroupBox, "Client ID:", this.clientIdTextBox, "clientIdTextBox", 124);
+            AddField(this.apiGroupBox, "Scopes:", this.scopesTextBox, "scopesTextBox", 150);
             // 
             // okButton
             // 

@@ -39,7 +39,8 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Forms
             {
                 text += Environment.NewLine + Environment.NewLine + baseException.Message;
             }
-            MessageBox.Show(owner, text, title, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            // A wrapper around no window (handle 0) stands for no owner.
+            MessageBox.Show(owner?.Handle == IntPtr.Zero ? null : owner, text, title, MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
     }
 }

@@ -6,8 +6,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Talmevio.Seltetec.Document.OfficeInteroperability;
-using Talmevio.Seltetec.Document.OfficeInteroperability.CommonControls;
-using Talmevio.Seltetec.Document.OfficeInteroperability.Extensions.ScreenProxyControls;
 using Talmevio.Seltetec.Facade.Interface;
 using Microsoft.Office.Interop.Word;
 using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Security;

@@ -122,7 +122,7 @@ namespace WordHost.Model
 
         /// <summary>
         /// Replaces the body with plain paragraphs, merge fields as simple fields; the last section
-        /// properties are kept.
+        /// properties are kept, formatting and tables are not.
         /// </summary>
         public void WriteBody(string text, List<WordField> fields)
         {

@@ -91,7 +91,7 @@ namespace WordHost.Model
                 package = File.ReadAllBytes(fileName);
                 document = new WordDocument(this, package, fileName, null);
             }
-            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException || ex is InvalidDataException || ex is System.Xml.XmlException)
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException || ex is InvalidDataException || ex is FormatException || ex is System.Xml.XmlException)
             {
                 throw new COMException($"Word could not open {fileName}: {ex.Message}", ex);
             }

@@ -9,9 +9,7 @@ using Talmevio.Seltetec.Facade.Interface;
 using Talmevio.Seltetec.Facade.Interface.Client;
 using Talmevio.Seltetec.Facade.Interface.Client.ErrorHandling;
 using Talmevio.Seltetec.Facade.Interface.Client.Security;
-using Talmevio.Seltetec.Facade.Interface.Shared.FundAdministration;
 using Talmevio.Seltetec.Security;
-using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Adapters.Facade.Models;
 using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Adapters.Models;
 using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.PE;
 using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Utility;
@@ -731,7 +729,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Adapters.Facade
                     // template save.
                     if (param.SourceName == "Template.TemplateID") // Possibly dependent on an ID not yet known
                     {
-                        param.Source = FacadeRequestParameterSource.Base;
+                        param.Source = FacadeRequestParameterSource.Value;
                         param.Value = template.TemplateID;
                     }
                 }
@@ -827,7 +825,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Adapters.Facade
                     createRequest.Parameters.Add(new FacadeRequestParameter
                     {
                         Name = "TemplateID",
-                        Source = FacadeRequestParameterSource.Response,
+                        Source = FacadeRequestParameterSource.PreviousSiblingRequest,
                         SourceName = "Template.TemplateID"
                     });
                     requests.Add(createRequest);
@@ -882,7 +880,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Adapters.Facade
                         request.Parameters.Add(new FacadeRequestParameter
                         {
                             Name = "TemplateID",
-                            Source = FacadeRequestParameterSource.Response,
+                            Source = FacadeRequestParameterSource.PreviousSiblingRequest,
                             SourceName = "Template.TemplateID"
                         });
                         requests.Add(request);
@@ -919,7 +917,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Adapters.Facade
                     request.Parameters.Add(new FacadeRequestParameter
                     {
                         Name = "TemplateID",
-                        Source = FacadeRequestParameterSource.Response,
+                        Source = FacadeRequestParameterSource.PreviousSiblingRequest,
                         SourceName = "Template.TemplateID"
                     });
                 }
