@@ -84,6 +84,12 @@ public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
 
     public void Dispose() { Registry.CurrentUser.DeleteSubKeyTree(RegistrySubKey, false); }
 
+    /// <summary>
+    /// Runs the steps on the thread pool: the add-in's start gave this thread a Windows Forms
+    /// context whose messages nothing pumps here.
+    /// </summary>
+    private static void Run(Func<Task> steps) => Task.Run(steps).GetAwaiter().GetResult();
+
     private T Field<T>(string name) => (T)typeof(Connect).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(connect);
 
     private TemplateEditor Editor => Field<TemplateEditor>("templateEditor");
@@ -115,7 +121,7 @@ public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
     }
 
     [Fact]
-    public async Task GenericProfileConnectsWithItsStoredTokenAsTheSignedInUser()
+    public void GenericProfileConnectsWithItsStoredTokenAsTheSignedInUser() => Run(async () =>
     {
         await SignInAsync(DateTimeOffset.Now);
 
@@ -124,10 +130,10 @@ public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
         var security = Field<SecurityService>("securityService");
         Assert.True(security.Authorized(TemplateEditorPermission.Author));
         Assert.False(await security.AuthorizedAsync(@"TemplateEditor\Categories\Payroll", TemplateEditorPermission.Author));
-    }
+    });
 
     [Fact]
-    public async Task TokenPastHalfItsLifeIsRefreshedAndStoredEncrypted()
+    public void TokenPastHalfItsLifeIsRefreshedAndStoredEncrypted() => Run(async () =>
     {
         var old = await SignInAsync(DateTimeOffset.Now.AddMinutes(-50));
         await connect.SetActiveProfileAsync(profile);
@@ -137,15 +143,15 @@ public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
         Assert.Contains(await Editor.GetUsersAsync(), user => user.DisplayName == "Alice Author");
         string raw = (string)Registry.CurrentUser.OpenSubKey(RegistrySubKey + @"\Profiles\PublicApiTest\PublicApi").GetValue("_token");
         Assert.DoesNotContain(refreshed.Substring(0, 20), raw);
-    }
+    });
 
     [Fact]
-    public async Task ExpiredTokenWhoseRefreshFailsIsDroppedForANewSignIn()
+    public void ExpiredTokenWhoseRefreshFailsIsDroppedForANewSignIn() => Run(async () =>
     {
         StoreToken("expired", DateTimeOffset.Now.AddHours(-2), DateTimeOffset.Now.AddHours(-1), "revoked");
 
         // The new sign-in opens the browser; Mono 6.8 cannot open it, so this throws there.
-        try { await Editor.GetUsersAsync(); } catch (Win32Exception) { }
+        try { await connect.SetActiveProfileAsync(profile); } catch (Win32Exception) { }
         Assert.DoesNotContain("revoked", StoredToken ?? "");
-    }
+    });
 }
