@@ -23,9 +23,11 @@ using Xunit;
 public class FacadeTests : IDisposable
 {
     private static readonly string RegistrySubKey = Connect.RegistryRoot.Substring(Connect.RegistryRoot.IndexOf('\\') + 1);
-    private readonly string store = Path.Combine(Path.GetTempPath(), "FacadeStore" + Guid.NewGuid().ToString("N"));
+    internal readonly string store = Path.Combine(Path.GetTempPath(), "FacadeStore" + Guid.NewGuid().ToString("N"));
     private readonly Process server;
     private readonly int port;
+
+    internal string FacadeUrl => $"http://127.0.0.1:{port}/FacadeService";
 
     public FacadeTests()
     {
@@ -53,9 +55,10 @@ public class FacadeTests : IDisposable
     }
 
     /// <summary>
-    /// Starts the add-in with an active Facade profile for the user and waits for its connection to end.
+    /// Starts the add-in in Word with an active Facade profile for the user (at this server unless another
+    /// URL is given) and waits for its connection to end.
     /// </summary>
-    private Connect ConnectAs(string userName, string password)
+    internal Connect ConnectAs(string userName, string password, WordApplication word = null, string facadeUrl = null)
     {
         // Add-ins started earlier in this test process left their handlers on the shared FacadeUtility.
         foreach (string eventName in new[] { "GetOptions", "ConnectionStateChanged" })
@@ -67,7 +70,7 @@ public class FacadeTests : IDisposable
         var encryption = (IProfileEncryptionProvider)typeof(Connect).GetField("encryptionProvider", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(connect);
         profiles.CreateProfile(new SeltetecConnectionProfile(null, encryption)
         {
-            Name = "Local Facade", FacadeUrl = $"http://127.0.0.1:{port}/FacadeService", WindowsAuth = false, Username = userName, Password = password
+            Name = "Local Facade", FacadeUrl = facadeUrl ?? FacadeUrl, WindowsAuth = false, Username = userName, Password = password
         });
         profiles.ActiveProfile = profiles.GetProfile("Local Facade");
 

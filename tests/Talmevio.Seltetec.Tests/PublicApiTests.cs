@@ -1,19 +1,16 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
-using System.Net.Http;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Text.Json;
+using System.Threading;
 using System.Threading.Tasks;
-using IdentityModel.OidcClient;
 using Microsoft.Win32;
 using Talmevio.Seltetec.Client.Profiles;
 using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor;
-using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Security;
 using Xunit;
 
 /// <summary>
@@ -94,64 +91,51 @@ public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
 
     private TemplateEditor Editor => Field<TemplateEditor>("templateEditor");
 
-    private string StoredToken => profile.SecretStore.ReadSecret("_token");
+    private Dictionary<string, JsonElement> StoredToken => JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(profile.SecretStore.ReadSecret("_token") ?? "null");
 
-    /// <summary>
-    /// Signs in at the replacement as 001's GenericAccessTokenProvider does, doing the browser's part
-    /// (following the authorization redirect) here, since Mono 6.8's Process.Start opens no address;
-    /// the tokens are stored for the profile as the provider stores them, issued at the time given.
-    /// </summary>
-    private async Task<Dictionary<string, object>> SignInAsync(DateTimeOffset issued)
-    {
-        var client = new OidcClient(new OidcClientOptions { ClientId = "template-editor", Authority = server.Authority, Scope = "openid template-editor", LoadProfile = false, RedirectUri = "http://localhost:60000/" });
-        var state = await client.PrepareLoginAsync();
-        Uri redirect;
-        using (var browser = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
-            redirect = (await browser.GetAsync(state.StartUrl)).Headers.Location;
-        var result = await client.ProcessResponseAsync(redirect.PathAndQuery, state);
-        Assert.False(result.IsError, result.Error);
-        return StoreToken(result.AccessToken, issued, issued + (result.AccessTokenExpiration - DateTimeOffset.Now), result.RefreshToken);
-    }
-
-    private Dictionary<string, object> StoreToken(string accessToken, DateTimeOffset issued, DateTimeOffset expiration, string refreshToken)
+    private void StoreToken(string accessToken, DateTimeOffset issued, DateTimeOffset expiration, string refreshToken)
     {
         var token = new Dictionary<string, object> { ["AccessToken"] = accessToken, ["AccessTokenIssued"] = issued, ["AccessTokenExpiration"] = expiration, ["RefreshToken"] = refreshToken };
         profile.SecretStore.WriteSecret("_token", JsonSerializer.Serialize(token));
-        return token;
     }
 
     [Fact]
-    public void GenericProfileConnectsWithItsStoredTokenAsTheSignedInUser() => Run(async () =>
+    public void FirstConnectionSignsInThroughTheBrowserAndARestartUsesTheStoredToken() => Run(async () =>
     {
-        await SignInAsync(DateTimeOffset.Now);
-
+        string browserLog = Path.Combine(server.StoreFolder, "xdg-open.log");
+        Environment.SetEnvironmentVariable("XDG_OPEN_LOG_DIR", server.StoreFolder);
         Assert.True(await connect.SetActiveProfileAsync(profile));
+
         Assert.Equal(ProfileName + " (connected)", connect.GetCurrentProfileLabel(null));
-        var security = Field<SecurityService>("securityService");
-        Assert.True(security.Authorized(TemplateEditorPermission.Author));
-        Assert.False(await security.AuthorizedAsync(@"TemplateEditor\Categories\Payroll", TemplateEditorPermission.Author));
+        Assert.StartsWith(server.Authority + "/authorize?", File.ReadAllText(browserLog));
+        var author = new ProfileTests.RibbonControl { Id = "newTemplateButton", Tag = "p:Author" };
+        Assert.True(connect.UserHasAccess(author));
+
+        var restarted = ProfileTests.StartAddIn();
+        Assert.True(SpinWait.SpinUntil(() => restarted.UserHasAccess(author), TimeSpan.FromSeconds(30)));
+        Assert.Single(File.ReadAllLines(browserLog));
     });
 
     [Fact]
     public void TokenPastHalfItsLifeIsRefreshedAndStoredEncrypted() => Run(async () =>
     {
-        var old = await SignInAsync(DateTimeOffset.Now.AddMinutes(-50));
         await connect.SetActiveProfileAsync(profile);
+        string first = StoredToken["AccessToken"].GetString();
+        StoreToken(first, DateTimeOffset.Now.AddMinutes(-50), DateTimeOffset.Now.AddMinutes(10), StoredToken["RefreshToken"].GetString());
 
-        var refreshed = JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(StoredToken)["AccessToken"].GetString();
-        Assert.NotEqual(old["AccessToken"], refreshed);
         Assert.Contains(await Editor.GetUsersAsync(), user => user.DisplayName == "Alice Author");
+        string refreshed = StoredToken["AccessToken"].GetString();
+        Assert.NotEqual(first, refreshed);
         string raw = (string)Registry.CurrentUser.OpenSubKey(RegistrySubKey + @"\Profiles\PublicApiTest\PublicApi").GetValue("_token");
-        Assert.DoesNotContain(refreshed.Substring(0, 20), raw);
+        Assert.DoesNotContain(refreshed.Substring(refreshed.Length - 20), raw);
     });
 
     [Fact]
-    public void ExpiredTokenWhoseRefreshFailsIsDroppedForANewSignIn() => Run(async () =>
+    public void ExpiredTokenWhoseRefreshFailsIsReplacedByANewSignIn() => Run(async () =>
     {
         StoreToken("expired", DateTimeOffset.Now.AddHours(-2), DateTimeOffset.Now.AddHours(-1), "revoked");
 
-        // The new sign-in opens the browser; Mono 6.8 cannot open it, so this throws there.
-        try { await connect.SetActiveProfileAsync(profile); } catch (Win32Exception) { }
-        Assert.DoesNotContain("revoked", StoredToken ?? "");
+        Assert.True(await connect.SetActiveProfileAsync(profile));
+        Assert.NotEqual("revoked", StoredToken["RefreshToken"].GetString());
     });
 }

@@ -10,7 +10,8 @@ namespace Talmevio.Seltetec.Tools.CorrespondenceSamples
     /// Writes sample correspondence documents as the back end produces them: a letter whose
     /// package carries its environment (FacadeUrl, PensionGoldUrl), its template (TemplateID) and
     /// the distribution message to send back, one document for each send form.
-    /// Usage: CorrespondenceSamples [folder] [facade url] [PensionGold url]
+    /// Usage: CorrespondenceSamples [folder] [facade url] [PensionGold url]; the addresses default to
+    /// the stand-ins ./start runs (stubs/FacadeServer, stubs/PublicApiServer).
     /// </summary>
     public static class CorrespondenceSamples
     {
@@ -19,8 +20,8 @@ namespace Talmevio.Seltetec.Tools.CorrespondenceSamples
         public static int Main(string[] args)
         {
             string folder = args.Length > 0 ? args[0] : ".";
-            string facadeUrl = args.Length > 1 ? args[1] : "http://127.0.0.1:8080/Facade";
-            string pensionGoldUrl = args.Length > 2 ? args[2] : "http://127.0.0.1:8080/";
+            string facadeUrl = args.Length > 1 ? args[1] : "http://127.0.0.1:8731/FacadeService";
+            string pensionGoldUrl = args.Length > 2 ? args[2] : "http://127.0.0.1:8732/";
             foreach (string path in Write(folder, facadeUrl, pensionGoldUrl))
             {
                 Console.WriteLine(path);
