@@ -297,7 +297,26 @@ namespace FacadeServer
                 }
             }
 
+            Inherit(access);
             return access.ToString();
+        }
+
+        /// <summary>
+        /// The client reads the rights of the nearest resource on a path only, so each resource carries
+        /// the rights of its parent that it does not set itself.
+        /// </summary>
+        private static void Inherit(XElement parent)
+        {
+            foreach (XElement child in parent.Elements(AccessNamespace + "resource"))
+            {
+                List<string> own = child.Elements().Where(right => right.Name != AccessNamespace + "resource").Select(right => (string)right.Attribute("right")).ToList();
+                foreach (XElement right in parent.Elements().Where(right => right.Name != AccessNamespace + "resource" && !own.Contains((string)right.Attribute("right"))).ToList())
+                {
+                    child.AddFirst(new XElement(right));
+                }
+
+                Inherit(child);
+            }
         }
 
         private DataSet TemplateContract(FacadeRequest request)
@@ -447,7 +466,9 @@ namespace FacadeServer
         {
             string contractName = Text(request, "ContractName");
             DataTable inputs = Select("ContractInputs", request).DefaultView.ToTable("ContractInputs", false, "Name", "Optional");
-            if (inputs.Rows.Count == 0 && !store.Live("BapContract").Any(row => Same(row["ContractName"], contractName)))
+            // A contract that reads a store table (a list of a parameter prompt) may take no inputs.
+            if (inputs.Rows.Count == 0 && !store.Live("BapContract").Any(row => Same(row["ContractName"], contractName))
+                && (store[contractName] == null || PrivateTables.Contains(contractName)))
             {
                 throw new InvalidOperationException($"The contract '{contractName}' was not found.");
             }

@@ -1,12 +1,14 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Word;
+using Application = System.Windows.Forms.Application;
 using Talmevio.Seltetec.Client.Profiles;
 using Talmevio.Seltetec.Client.Profiles.Security;
 using Talmevio.Seltetec.Document.OfficeInteroperability;
@@ -67,22 +69,69 @@ public class CorrespondenceTests : IDisposable
     /// </summary>
     private static void Until(Func<bool> condition, Action<Form> answer = null, System.Action run = null)
     {
-        EventHandler idle = (s, e) => { foreach (var form in Application.OpenForms.Cast<Form>().ToList()) answer?.Invoke(form); };
+        // Past the time allowed, every dialog is closed so that none is left waiting.
+        var watch = Stopwatch.StartNew();
+        EventHandler idle = (s, e) =>
+        {
+            foreach (var form in Application.OpenForms.Cast<Form>().ToList())
+                if (!Seen.Contains(form.GetType() + ":" + form.Text + ":" + string.Join("|", form.Controls.Cast<Control>().Select(c => c.Text)))) Seen.Add(form.GetType() + ":" + form.Text + ":" + string.Join("|", form.Controls.Cast<Control>().Select(c => c.Text)));
+            foreach (var form in Application.OpenForms.Cast<Form>().ToList())
+                if (watch.Elapsed < TimeSpan.FromSeconds(60)) answer?.Invoke(form); else form.Close();
+        };
         Application.Idle += idle;
         try
         {
             run?.Invoke();
-            for (var watch = Stopwatch.StartNew(); !condition() && watch.Elapsed < TimeSpan.FromSeconds(60); Thread.Sleep(20))
+            for (; !condition() && watch.Elapsed < TimeSpan.FromSeconds(60); Thread.Sleep(20))
             {
                 Application.DoEvents();
                 idle(null, EventArgs.Empty);
             }
         }
         finally { Application.Idle -= idle; }
-        Assert.True(condition());
+        Assert.True(condition(), string.Join("\n", Seen));
     }
+    static System.Collections.Generic.List<string> Seen = new System.Collections.Generic.List<string>();
 
     private static void Click(Form form, string button) => ((Button)form.Controls.Find(button, true)[0]).PerformClick();
+
+    /// <summary>
+    /// Opens the sample as the user does and waits until the add-in has made it editable.
+    /// </summary>
+    private Microsoft.Office.Interop.Word.Document OpenEditable(string path)
+    {
+        var document = word.Documents.Open(path);
+        Until(() => document.ProtectionType == WdProtectionType.wdNoProtection);
+        return document;
+    }
+
+    /// <summary>
+    /// Answers the send form the way a user does: Save and Review on the version 2 form, OK on the others.
+    /// </summary>
+    private static void Send(Form form)
+    {
+        if (!form.Enabled) return;
+        if (form is SendCorrespondenceFormV2)
+        {
+            var methods = (ComboBox)form.Controls.Find("distributionMethodComboBox", true)[0];
+            if (methods.Items.Count == 0) return;
+            methods.SelectedItem = "Save and Review";
+            Click(form, "okButton");
+        }
+        else if (form is SendCorrespondenceForm || form is OldSendCorrespondenceForm)
+            Click(form, "sendButton");
+    }
+
+    /// <summary>
+    /// The one distribution message the Facade replacement kept, and the text of the document it carried.
+    /// </summary>
+    private string[] Delivered()
+    {
+        string received = Directory.GetDirectories(Path.Combine(facade.store, "Distributions")).Single();
+        using (var package = new ZipArchive(File.OpenRead(Path.Combine(received, "Document.docx"))))
+        using (var reader = new StreamReader(package.GetEntry("word/document.xml").Open()))
+            return new[] { File.ReadAllText(Path.Combine(received, "Message.xml")), reader.ReadToEnd() };
+    }
 
     [Fact]
     public void OpeningSwitchesToTheDocumentsProfileAndLeavesItEditableForAnEditor()
@@ -116,6 +165,7 @@ public class CorrespondenceTests : IDisposable
             if (!(form is ConnectionProfileForm) || offeredName != null) return;
             offeredName = form.Controls.Find("nameTextBox", true)[0].Text;
             form.Controls.Find("facadeUrlTextBox", true)[0].Text = facade.FacadeUrl;
+            ((CheckBox)form.Controls.Find("windowsAuthCheckBox", true)[0]).Checked = false;
             form.Controls.Find("userNameTextBox", true)[0].Text = "alice";
             form.Controls.Find("passwordTextBox", true)[0].Text = "alice-pw";
             Click(form, "okButton");
@@ -124,5 +174,52 @@ public class CorrespondenceTests : IDisposable
         Assert.Equal("pg test example", offeredName);
         Assert.Equal(facade.FacadeUrl, Profiles(connect).ActiveProfile.FacadeUrl);
         Assert.Equal("pg test example", Profiles(connect).ActiveProfile.Name);
+    }
+
+    [Theory]
+    [InlineData(0, typeof(SendCorrespondenceFormV2), "2004")]
+    [InlineData(1, typeof(SendCorrespondenceForm), "Mailroom Printer")]
+    [InlineData(2, typeof(OldSendCorrespondenceForm), "P150")]
+    public void SendingBackOpensTheFormOfItsMessageVersionAndDeliversTheMessageWithTheDocument(int sample, Type form, string sent)
+    {
+        var connect = Start("alice");
+        OpenEditable(samples[sample]);
+        Type opened = null;
+        Until(() => word.Documents.Count == 0, f => { opened = opened ?? (f.GetType().Name.Contains("Send") ? f.GetType() : null); Send(f); },
+            () => connect.OnSaveToPensionGold(new ProfileTests.RibbonControl { Id = "saveToPensionGoldButton" }));
+
+        Assert.Equal(form, opened);
+        var delivered = Delivered();
+        Assert.Contains(sent, delivered[0]);
+        Assert.Contains("Dear Sample Member,", delivered[1]);
+    }
+
+    [Fact]
+    public void ClosingAnUnsentCorrespondenceAsksToSendItAndYesSendsIt()
+    {
+        Start("alice");
+        var document = OpenEditable(samples[2]);
+        string asked = null;
+        Until(() => word.Documents.Count == 0, form =>
+        {
+            var yes = form.Controls.OfType<Button>().FirstOrDefault(button => button.Text.Replace("&", "") == "Yes");
+            if (yes != null && asked == null) { asked = form.Controls.OfType<Label>().FirstOrDefault()?.Text ?? form.Text; yes.PerformClick(); }
+            Send(form);
+        }, () => document.Close());
+
+        Assert.NotNull(asked);
+        Assert.Contains("Dear Sample Member,", Delivered()[1]);
+    }
+
+    [Fact]
+    public void PrintingRecordsHasPrintedAndTheSendIsThenToHistoryOnly()
+    {
+        var connect = Start("alice");
+        var document = OpenEditable(samples[1]);
+        Assert.True(((WordDocument)document).PrintOut());
+        Assert.Equal("True", OfficeDocumentUtility.Instance.GetCustomProperty(document, "HasPrinted"));
+
+        Until(() => word.Documents.Count == 0, Send, () => connect.OnSaveToPensionGold(new ProfileTests.RibbonControl { Id = "saveToPensionGoldButton" }));
+        Assert.Contains("History", Delivered()[0]);
     }
 }

@@ -32,16 +32,43 @@ public class FacadeTests : IDisposable
     public FacadeTests()
     {
         Registry.CurrentUser.DeleteSubKeyTree(RegistrySubKey, false);
+        server = StartServer(store, "", out port);
+    }
+
+    internal static string Root
+    {
+        get
+        {
+            string root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "Seltetec.slnx")))
+                root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
+            return root;
+        }
+    }
+
+    /// <summary>
+    /// Starts the Facade stand-in on a free port with the store folder given and, in arguments, any other settings.
+    /// </summary>
+    internal static Process StartServer(string store, string arguments, out int port)
+    {
         var probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
         port = ((IPEndPoint)probe.LocalEndpoint).Port;
         probe.Stop();
-        string root = AppDomain.CurrentDomain.BaseDirectory;
-        while (!File.Exists(Path.Combine(root, "Seltetec.slnx")))
-            root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
-        string exe = Path.Combine(root, "stubs", "FacadeServer", "bin", "Debug", "FacadeServer.exe");
-        server = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" --port {port} --store \"{store}\"") { UseShellExecute = false, RedirectStandardOutput = true });
+        string exe = Path.Combine(Root, "stubs", "FacadeServer", "bin", "Debug", "FacadeServer.exe");
+        var server = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" --port {port} --store \"{store}\" {arguments}") { UseShellExecute = false, RedirectStandardOutput = true });
         Assert.StartsWith("Facade stand-in listening", server.StandardOutput.ReadLine());
+        return server;
+    }
+
+    /// <summary>
+    /// Add-ins started earlier in this test process left their handlers on the shared FacadeUtility.
+    /// </summary>
+    internal static void ResetFacadeUtility()
+    {
+        foreach (string eventName in new[] { "GetOptions", "ConnectionStateChanged" })
+            typeof(FacadeUtility).GetField(eventName, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(FacadeUtility.Instance, null);
+        FacadeUtility.Instance.Disconnect();
     }
 
     public void Dispose()
@@ -60,10 +87,7 @@ public class FacadeTests : IDisposable
     /// </summary>
     internal Connect ConnectAs(string userName, string password, WordApplication word = null, string facadeUrl = null)
     {
-        // Add-ins started earlier in this test process left their handlers on the shared FacadeUtility.
-        foreach (string eventName in new[] { "GetOptions", "ConnectionStateChanged" })
-            typeof(FacadeUtility).GetField(eventName, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(FacadeUtility.Instance, null);
-        FacadeUtility.Instance.Disconnect();
+        ResetFacadeUtility();
 
         var connect = new Connect();
         var profiles = (SeltetecConnectionProfileService)typeof(Connect).GetField("profileService", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(connect);
@@ -75,7 +99,7 @@ public class FacadeTests : IDisposable
         profiles.ActiveProfile = profiles.GetProfile("Local Facade");
 
         Array custom = new object[0];
-        connect.OnConnection(new WordApplication(), ext_ConnectMode.ext_cm_Startup, null, ref custom);
+        connect.OnConnection(word ?? new WordApplication(), ext_ConnectMode.ext_cm_Startup, null, ref custom);
         var ended = new ManualResetEventSlim();
         FacadeUtility.Instance.ConnectionStateChanged += (s, e) =>
         {

@@ -1,11 +1,23 @@
 using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Diagnostics;
+using System.IO;
+using System.IO.Packaging;
 using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using System.Xml.Linq;
+using Microsoft.Office.Interop.Word;
+using Application = System.Windows.Forms.Application;
 using Talmevio.Seltetec.Client.Profiles;
 using Talmevio.Seltetec.Common;
 using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor;
 using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Forms;
+using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.PE;
 using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Promotion;
 using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Utility;
 using WordHost.Model;
@@ -16,8 +28,11 @@ using Xunit;
 /// and the merge itself need the Facade replacement.
 /// </summary>
 [Collection("Word add-in")]
-public class MergeTests
+public class MergeTests : IDisposable
 {
+    private FacadeTests facade;
+    private Connect connect;
+
     private class Host : SeltetecHostInformation
     {
         public override string ProductInternalName => "Merge Tests";
@@ -94,5 +109,190 @@ public class MergeTests
         {
             Assert.Equal("42", next.Controls.Find(name.Replace(" ", "") + "FieldControl", true)[0].Text);
         }
+    }
+
+    public void Dispose() => facade?.Dispose();
+
+    private static WordApplication Word => (WordApplication)Connect.applicationObject;
+
+    private TemplateEditor Editor => (TemplateEditor)typeof(Connect).GetField("templateEditor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(connect);
+
+    private static T Get<T>(object owner, string field) => (T)owner.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+
+    private static Control Find(Control form, string name) => form.Controls.Find(name, true)[0];
+
+    private static void Click(Control form, string button) => ((Button)Find(form, button)).PerformClick();
+
+    /// <summary>
+    /// Starts the add-in against the Facade replacement, with the prompt's saved values replaced by
+    /// those given, and opens a new template of the data contract saved there; its text shows each
+    /// merge field as «name».
+    /// </summary>
+    private TemplateRecord OpenTemplate(string dataContract, string text = "", Dictionary<string, object> savedValues = null)
+    {
+        var options = OptionsUtility.GetOptions().Where(option => !option.Key.StartsWith("Parameter_")).Concat(savedValues ?? new Dictionary<string, object>());
+        OptionsUtility.SaveOptions(options.ToDictionary(option => option.Key, option => option.Value));
+        object missing = Type.Missing;
+        object path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".docx");
+        var writer = new WordApplication();
+        var blank = writer.Documents.Add(ref missing, ref missing, ref missing, ref missing);
+        string[] parts = Regex.Split(text, "«(.*?)»");
+        for (int index = 0; index < parts.Length; index++)
+        {
+            if (index % 2 == 0) writer.Selection.TypeText(parts[index]);
+            else MergeFieldUtility.InsertMergeField(writer, parts[index]);
+        }
+        blank.SaveAs2(ref path);
+        blank.Close(WdSaveOptions.wdDoNotSaveChanges);
+
+        facade = new FacadeTests();
+        SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+        connect = facade.ConnectAs("alice", "alice-pw");
+        var template = new TemplateRecord(Word) { Name = "Merge Test " + Guid.NewGuid().ToString("N"), Description = "Merge test letter", TemplateData = Convert.ToBase64String(File.ReadAllBytes((string)path)), DataContract = dataContract };
+        Task.Run(() => Editor.GetAdapter().SaveTemplateAsync(template)).Wait();
+        Editor.OpenTemplate(template).Saved = true;
+        return template;
+    }
+
+    /// <summary>
+    /// Runs the action, then this thread's messages, answering each open form on every turn (modal
+    /// ones included) until the condition holds; a message box is closed and its text kept.
+    /// </summary>
+    private static void Until(Func<bool> condition, Action<Form> answer, Action run)
+    {
+        var messages = new List<string>();
+        EventHandler idle = (s, e) =>
+        {
+            foreach (var form in Application.OpenForms.Cast<Form>().ToList())
+            {
+                if (form.GetType().Name != "MessageBoxForm") answer(form);
+                else if (form.Visible) { messages.Add(Get<string>(form, "msgbox_text")); form.Close(); }
+            }
+        };
+        Application.Idle += idle;
+        try
+        {
+            run();
+            for (var watch = Stopwatch.StartNew(); !condition() && watch.Elapsed < TimeSpan.FromSeconds(60); Thread.Sleep(20))
+            {
+                Application.DoEvents();
+                idle(null, EventArgs.Empty);
+            }
+        }
+        finally { Application.Idle -= idle; }
+        Assert.True(condition(), string.Join("\n", messages));
+    }
+
+    /// <summary>
+    /// Calls the add-in's action of the first button of the menu XML the test picks, as Word does.
+    /// </summary>
+    private void Choose(string menu, Func<XElement, bool> button)
+    {
+        XElement chosen = XElement.Parse(menu).Descendants().First(button);
+        typeof(Connect).GetMethod((string)chosen.Attribute("onAction")).Invoke(connect, new object[] { new ProfileTests.RibbonControl { Id = (string)chosen.Attribute("id"), Tag = (string)chosen.Attribute("tag") } });
+    }
+
+    /// <summary>
+    /// Searches in a person, employer or vendor search dialog, then takes the first row found.
+    /// </summary>
+    private static void Search(Form dialog, string field, string text)
+    {
+        if (((DataGridView)Find(dialog, "searchResultsDataGridView")).Rows.Count > 0)
+        {
+            Click(dialog, "okButton");
+            return;
+        }
+
+        Get<TextBox>(dialog, field).Text = text;
+        Click(dialog, "searchButton");
+    }
+
+    [Fact]
+    public void FieldsAndRegionsInsertedFromTheMenusAreSavedAsMergeFields()
+    {
+        var template = OpenTemplate("BenefitPaymentLetter");
+        template.MergeDatabase = new DataSet { Tables = { new DataTable("Benefit") { Columns = { "MonthlyAmount" } } } };
+        var menu = new ProfileTests.RibbonControl { Id = "pgFieldsContextMenu" };
+
+        Choose(connect.GetLoadDataMenu(menu), button => (string)button.Attribute("tag") == "Benefit");
+        Word.ActiveDocument.Fields[2].Select();
+        Word.Selection.SetRange(Word.Selection.Start, Word.Selection.Start);
+        Choose(connect.GetPgContextMenuItems(menu), button => (string)button.Attribute("label") == "MonthlyAmount");
+        Word.ActiveDocument.Fields[2].Select();
+        Word.Selection.SetRange(Word.Selection.Start + 1, Word.Selection.Start + 1);
+        connect.FormatMergeFieldClick(new ProfileTests.RibbonControl { Id = "formatCurrencyButton", Tag = "Format.Currency" });
+        Word.ActiveDocument.Fields[3].Select();
+        Word.Selection.SetRange(Word.Selection.End, Word.Selection.End);
+        Until(() => Word.ActiveDocument.Fields.Count == 4, form => { Find(form, "inputTextBox").Text = "FirstName"; Click(form, "okButton"); },
+            () => Choose(connect.GetPgContextMenuItems(menu), button => (string)button.Attribute("label") == "Field"));
+
+        string before = template.TemplateData;
+        Until(() => template.TemplateData != before, form => { }, () => connect.OnSaveTemplate(new ProfileTests.RibbonControl { Id = "saveTemplateButton" }));
+        XDocument body;
+        using (var package = Package.Open(new MemoryStream(Convert.FromBase64String(template.TemplateData)), FileMode.Open, FileAccess.Read))
+            body = XDocument.Load(package.GetPart(new Uri("/word/document.xml", UriKind.Relative)).GetStream());
+        string codes = string.Concat(body.Descendants().Select(element => element.Name.LocalName == "instrText" ? element.Value : (string)element.Attributes().FirstOrDefault(a => a.Name.LocalName == "instr")));
+        Assert.Matches(@"^\s*MERGEFIELD TableStart:Benefit\s+MERGEFIELD MonthlyAmount \\# ""\$,0\.00;\(\$,0\.00\)""\s+MERGEFIELD TableEnd:Benefit\s+MERGEFIELD FirstName\s*$", codes);
+    }
+
+    [Fact]
+    public void SampleDataIsLoadedThroughThePromptAndItsSearchDialogs()
+    {
+        var template = OpenTemplate("BenefitPaymentLetter");
+        Control built = null;
+        Until(() => template.MergeDatabase != null, form =>
+        {
+            switch (form)
+            {
+                case FundSearchForm fund:
+                    Get<ComboBox>(fund, "fundNameComboBox").SelectedIndex = 0;
+                    Click(fund, "okButton");
+                    break;
+                case PersonSearchForm person: Search(person, "lastNameTextBox", "Smith"); break;
+                case EmployerSearchForm employer: Search(employer, "nameTextBox", "Acme"); break;
+                case VendorSearchForm vendor: Search(vendor, "businessNameTextBox", "First National"); break;
+                case ParameterPromptForm prompt when Application.OpenForms.Count == 1:
+                    // Each dialog's choice rebuilds the prompt: its last control is new once it is done.
+                    Control last = prompt.Controls.Find("ParagraphKeyFieldControl", true).SingleOrDefault();
+                    if (last == null || last == built) break;
+                    built = last;
+                    var unset = prompt.Controls.Find("parametersPanel", true)[0].Controls.OfType<LinkLabel>().FirstOrDefault(label => label.Text == "[Not Selected]");
+                    if (unset != null)
+                    {
+                        typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(unset, new object[] { EventArgs.Empty });
+                        break;
+                    }
+                    ((ComboBox)Find(prompt, "LetterTypeFieldControl")).SelectedValue = "5002";
+                    ((ComboBox)last).SelectedValue = 3;
+                    Click(prompt, "okButton");
+                    break;
+            }
+        }, () => connect.OnLoadDataForTemplate(new ProfileTests.RibbonControl { Id = "loadTemplateDataButton" }));
+
+        string Single(string table, string column) => (string)template.MergeDatabase.Tables[table].Rows.Cast<DataRow>().Single()[column];
+        Assert.Equal("Carpenters Pension Fund", Single("Fund", "FundName"));
+        Assert.Equal("John Smith", Single("AccountParty", "Name"));
+        Assert.Equal("Acme Construction", Single("Employer", "EmployerName"));
+        Assert.Equal("First National Bank", Single("Vendor", "Name"));
+        Assert.Equal("Payment to payee", Single("LetterParagraph", "Title"));
+        Assert.Contains("label=\"LetterParagraph\"", connect.GetLoadDataMenu(new ProfileTests.RibbonControl { Id = "loadDataMenu" }));
+    }
+
+    [Fact]
+    public void PreviewOpensAPdfOfTheLetterMergedWithTheValuesGiven()
+    {
+        string logFolder = Path.Combine(Path.GetTempPath(), "MergeTests" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(logFolder);
+        Environment.SetEnvironmentVariable("XDG_OPEN_LOG_DIR", logFolder);
+        var saved = new Dictionary<string, object> { ["Parameter_FundKey"] = 1, ["Parameter_AccountPartyKey"] = 100, ["Parameter_EmployerKey"] = 10, ["Parameter_VendorPartyKey"] = 200, ["Parameter_LetterType"] = "5002", ["Parameter_ParagraphKey"] = 3 };
+        OpenTemplate("BenefitPaymentLetter", "Dear «FirstName» «LastName»,\r«TableStart:Benefit»«BenefitType»: «MonthlyAmount»«TableEnd:Benefit»\r«Text» Payee: «TableStart:Vendor»«Name»«TableEnd:Vendor»", saved);
+
+        string log = Path.Combine(logFolder, "xdg-open.log");
+        Until(() => File.Exists(log), form => { if (form is ParameterPromptForm) Click(form, "okButton"); },
+            () => connect.OnPreviewLetter(new ProfileTests.RibbonControl { Id = "previewLetterButton" }));
+
+        string pdf = File.ReadAllText(File.ReadAllLines(log).Single());
+        string text = string.Join("\n", Regex.Matches(pdf, @"\((.*)\) Tj").Cast<Match>().Select(line => Regex.Unescape(line.Groups[1].Value)));
+        Assert.Equal("Dear John Smith,\nNormal Retirement: 2150.00\nSurvivor Annuity: 1075.00\nYour monthly benefit will be paid to the payee named in this letter. Payee: First National Bank", text);
     }
 }

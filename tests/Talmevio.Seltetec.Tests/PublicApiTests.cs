@@ -2,16 +2,23 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Text.Json;
 using System.Threading;
-using System.Threading.Tasks;
+using Microsoft.Office.Interop.Word;
 using Microsoft.Win32;
 using Talmevio.Seltetec.Client.Profiles;
+using Talmevio.Seltetec.Facade.Interface;
 using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor;
+using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Adapters;
+using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Utility;
+using WordHost.Model;
+using WordHost.Shell;
 using Xunit;
+using Task = System.Threading.Tasks.Task;
 
 /// <summary>
 /// The Public API replacement and its sign-in (stubs/PublicApiServer), started per test class.
@@ -50,12 +57,19 @@ public class PublicApiServer : IDisposable
     }
 }
 
+/// <summary>
+/// The add-in in the Word stand-in with a Generic OAuth profile pointing at the replacement: the
+/// sign-in through the browser stand-in, the token's rules, and the jobs over the Public API.
+/// </summary>
 [Collection("Word add-in")]
 public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
 {
     private const string ProfileName = "Public API Test";
     private static readonly string RegistrySubKey = Connect.RegistryRoot.Substring(Connect.RegistryRoot.IndexOf('\\') + 1);
+    private static readonly Guid Correspondence = new Guid("6b7e0c1a-0000-4000-8000-000000000001"), Benefits = new Guid("6b7e0c1a-0000-4000-8000-000000000002");
+    private readonly WordApplication word = new WordApplication();
     private readonly PublicApiServer server;
+    private readonly AddInLoader loader;
     private readonly Connect connect;
     private readonly ISeltetecConnectionProfile profile;
 
@@ -75,11 +89,18 @@ public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
             api.SetValue("OAuthScopes", "openid,template-editor");
         }
 
-        connect = ProfileTests.StartAddIn();
+        loader = new AddInLoader(word);
+        loader.Start(typeof(Connect).Assembly.Location);
+        connect = (Connect)loader.AddIn;
         profile = Field<ISeltetecConnectionProfileService>("profileService").GetProfile(ProfileName);
     }
 
-    public void Dispose() { Registry.CurrentUser.DeleteSubKeyTree(RegistrySubKey, false); }
+    public void Dispose()
+    {
+        loader?.Shutdown();
+        Environment.SetEnvironmentVariable("XDG_OPEN_LOG_DIR", null);
+        Registry.CurrentUser.DeleteSubKeyTree(RegistrySubKey, false);
+    }
 
     /// <summary>
     /// Runs the steps on the thread pool: the add-in's start gave this thread a Windows Forms
@@ -90,6 +111,22 @@ public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
     private T Field<T>(string name) => (T)typeof(Connect).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(connect);
 
     private TemplateEditor Editor => Field<TemplateEditor>("templateEditor");
+
+    private TemplateEditorAdapterBase Api => Editor.GetAdapter();
+
+    /// <summary>
+    /// A .docx made in the Word stand-in, "Dear «field»,", in base64 as a template holds it.
+    /// </summary>
+    private string Letter(string field)
+    {
+        object missing = Type.Missing, path = Path.Combine(server.StoreFolder, Guid.NewGuid() + ".docx"), end = 5, type = WdFieldType.wdFieldMergeField, name = field;
+        var document = word.Documents.Add(ref missing, ref missing, ref missing, ref missing);
+        document.Range(ref missing, ref missing).Text = "Dear ,";
+        document.Fields.Add(document.Range(ref end, ref end), ref type, ref name, ref missing);
+        document.SaveAs2(ref path);
+        document.Close(WdSaveOptions.wdDoNotSaveChanges);
+        return Convert.ToBase64String(File.ReadAllBytes((string)path));
+    }
 
     private Dictionary<string, JsonElement> StoredToken => JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(profile.SecretStore.ReadSecret("_token") ?? "null");
 
@@ -102,8 +139,8 @@ public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
     [Fact]
     public void FirstConnectionSignsInThroughTheBrowserAndARestartUsesTheStoredToken() => Run(async () =>
     {
-        string browserLog = Path.Combine(server.StoreFolder, "xdg-open.log");
-        Environment.SetEnvironmentVariable("XDG_OPEN_LOG_DIR", server.StoreFolder);
+        string browserLog = Path.Combine(Directory.CreateDirectory(Path.Combine(server.StoreFolder, Guid.NewGuid().ToString("N"))).FullName, "xdg-open.log");
+        Environment.SetEnvironmentVariable("XDG_OPEN_LOG_DIR", Path.GetDirectoryName(browserLog));
         Assert.True(await connect.SetActiveProfileAsync(profile));
 
         Assert.Equal(ProfileName + " (connected)", connect.GetCurrentProfileLabel(null));
@@ -111,8 +148,10 @@ public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
         var author = new ProfileTests.RibbonControl { Id = "newTemplateButton", Tag = "p:Author" };
         Assert.True(connect.UserHasAccess(author));
 
-        var restarted = ProfileTests.StartAddIn();
-        Assert.True(SpinWait.SpinUntil(() => restarted.UserHasAccess(author), TimeSpan.FromSeconds(30)));
+        var restarted = new AddInLoader(new WordApplication());
+        restarted.Start(typeof(Connect).Assembly.Location);
+        Assert.True(SpinWait.SpinUntil(() => ((Connect)restarted.AddIn).UserHasAccess(author), TimeSpan.FromSeconds(30)));
+        restarted.Shutdown();
         Assert.Single(File.ReadAllLines(browserLog));
     });
 
@@ -137,5 +176,79 @@ public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
 
         Assert.True(await connect.SetActiveProfileAsync(profile));
         Assert.NotEqual("revoked", StoredToken["RefreshToken"].GetString());
+    });
+
+    [Fact]
+    public void NewTemplateIsSavedWithItsSettingsOpensInWordAndSavesAgain()
+    {
+        var template = new TemplateRecord(word) { Name = "Api Letter " + Guid.NewGuid().ToString("N"), Description = "Member letter", DataContract = "MemberBenefitLetter", TemplateData = Letter("Name") };
+        TemplateRecord saved = null;
+        Run(async () =>
+        {
+            Assert.True(await connect.SetActiveProfileAsync(profile));
+            var edm = Editor.CreateEdmIndexes();
+            edm.EdmDocumentTypeCd = 1001;
+            await Editor.SaveTemplateAsync(template, new TemplateBusinessAttributes(), new TemplateLegacyOptions { ReturnDays = 30 }, new TemplateCategory[0], new[] { new TemplateCategory(Benefits, "Benefits", Correspondence) }, edm, true);
+
+            Assert.False(await Api.IsTemplateNameAvailableAsync(template.Name, null));
+            saved = await Editor.GetTemplateRecordAsync(template.TemplateID, true);
+            Assert.Equal("Member letter", saved.Description);
+            Assert.Contains(Benefits, (await Api.GetTemplateCategoryLoader().GetTemplateCategoriesAsync(template.TemplateID)).Keys);
+            Assert.Equal(1001, (await Api.GetEdmIndexesAsync(template.TemplateID)).EdmDocumentTypeCd);
+            var attributes = new TemplateBusinessAttributes();
+            await Api.LoadTemplateBusinessAttributesAsync(template.TemplateID, attributes);
+            Assert.Equal(30, attributes.ReturnDays);
+        });
+        Assert.Equal("Dear «Name»,", ((WordDocument)Editor.OpenTemplate(saved)).Text.TrimEnd('\r'));
+
+        saved.TemplateData = Letter("FundName");
+        Run(async () =>
+        {
+            await Editor.SaveTemplateAsync(saved);
+            Assert.Equal(saved.TemplateData, (await Editor.GetTemplateRecordAsync(template.TemplateID)).TemplateData);
+        });
+    }
+
+    [Fact]
+    public void CategoryIsCreatedRenamedAndDeleted() => Run(async () =>
+    {
+        Assert.True(await connect.SetActiveProfileAsync(profile));
+        Guid key = await Api.CreateTemplateCategoryAsync(Correspondence, "Notices", "Notices");
+        await Api.UpdateTemplateCategoryAsync(key, "Member Notices", "Notices", Correspondence);
+
+        Assert.Equal("Member Notices", (await Api.GetTemplateCategoryLoader().GetAllCategoriesAsync())[key].Name);
+        Assert.True(await Api.CanDeleteTemplateCategoryAsync(key));
+        await Api.DeleteTemplateCategoryAsync(key);
+        Assert.False((await Api.GetTemplateCategoryLoader().GetAllCategoriesAsync()).ContainsKey(key));
+    });
+
+    [Fact]
+    public void SampleDataOfTheContractIsMergedIntoThePreview() => Run(async () =>
+    {
+        Assert.True(await connect.SetActiveProfileAsync(profile));
+        var template = new TemplateRecord(word) { Name = "Api Preview " + Guid.NewGuid().ToString("N"), DataContract = "MemberBenefitLetter", TemplateData = Letter("Name") };
+        await Editor.SaveTemplateAsync(template);
+        var parameters = await Api.GetBapParameterDefinitionAsync("MemberBenefitLetter", new SystemContextParameterList());
+        parameters.Single(parameter => parameter.Name == "FundKey").Value = 1;
+        parameters.Single(parameter => parameter.Name == "AccountPartyKey").Value = 100;
+
+        Assert.Equal(2, (await Api.ExecuteBapAsync("MemberBenefitLetter", parameters)).Tables["Benefit"].Rows.Count);
+        string preview = Path.Combine(server.StoreFolder, Guid.NewGuid() + ".docx");
+        File.WriteAllBytes(preview, await Api.RenderTemplateAsync(template, parameters));
+        Assert.Equal("Dear John Smith,", ((WordDocument)word.Documents.Open(preview)).Text.TrimEnd('\r'));
+    });
+
+    [Fact]
+    public void SentCorrespondenceIsKeptWithItsDocument() => Run(async () =>
+    {
+        Assert.True(await connect.SetActiveProfileAsync(profile));
+        var request = new FacadeRequest("DistributeCorrespondence");
+        request.Parameters.AddWithValue("DistributionMethod", "Print");
+        request.Parameters.AddWithValue("DocumentParameters$Data", Letter("Name"));
+        var message = new FacadeMessage();
+        message.Requests.Add(request);
+        await Api.SendRawFacadeMessageAsync(message);
+
+        Assert.Single(Directory.GetFiles(Path.Combine(server.StoreFolder, "Distributions"), "Document.docx", SearchOption.AllDirectories));
     });
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Linq;
 using System.Threading.Tasks;
 using Talmevio.Seltetec.Client.Security;
@@ -21,8 +22,16 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Security
 
         private readonly TemplateEditor templateEditor;
         private readonly ILogger logger;
-        private readonly SecurityManager securityManager = new SecurityManager(SecurityRoot);
-        private bool initializeStarted;
+        /// <summary>
+        /// Null until the first load ends. Each load fills a new manager that then replaces the old
+        /// one whole, so no check ever sees a manager half loaded.
+        /// </summary>
+        private SecurityManager securityManager;
+        /// <summary>
+        /// Category paths per template, fetched once per permission load. A later check of the same
+        /// template then completes at once, as the ribbon getters need when they ask again.
+        /// </summary>
+        private readonly ConcurrentDictionary<Guid, Task<string[]>> templateCategoryPaths = new ConcurrentDictionary<Guid, Task<string[]>>();
 
         public SecurityService(TemplateEditor templateEditor, ILoggingService loggingService)
         {
@@ -36,10 +45,12 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Security
         /// </summary>
         public async Task<bool> InitializeAsync()
         {
-            initializeStarted = true;
-            bool success = await securityManager.InitializeAsync(templateEditor.GetAdapter().PermissionRetriever);
+            var manager = new SecurityManager(SecurityRoot);
+            bool success = await manager.InitializeAsync(templateEditor.GetAdapter().PermissionRetriever);
             if (!success)
-                logger?.Error("Failed to retrieve permissions", securityManager.InitializationException);
+                logger?.Error("Failed to retrieve permissions", manager.InitializationException);
+            templateCategoryPaths.Clear();
+            securityManager = manager;
             return success;
         }
 
@@ -56,8 +67,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Security
         /// </summary>
         public Task<bool> AuthorizedAsync(string resourcePath, TemplateEditorPermission permission)
         {
-            // Run off the caller's thread, because the manager waits while a load is in progress.
-            return Task.Run(() => Authorized(resourcePath, permission));
+            return Task.FromResult(Authorized(resourcePath, permission));
         }
 
         /// <summary>
@@ -69,14 +79,30 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Security
         {
             if (templateId == Guid.Empty)
                 return Authorized(permission);
-            if (!await AuthorizedAsync(CategoriesRoot, permission))
+            if (!Authorized(CategoriesRoot, permission))
                 return false;
 
+            try
+            {
+                var paths = await templateCategoryPaths.GetOrAdd(templateId, GetCategoryPathsAsync);
+                return paths.All(path => Authorized(path, permission));
+            }
+            catch
+            {
+                // A failed fetch is not kept, so the next check asks again.
+                templateCategoryPaths.TryRemove(templateId, out _);
+                throw;
+            }
+        }
+
+        private async Task<string[]> GetCategoryPathsAsync(Guid templateId)
+        {
             var categories = await templateEditor.GetAdapter().GetTemplateCategoryLoader().GetTemplateCategoriesAsync(templateId);
             return categories.Values
                 .Select(category => category.Path.Split('\\'))
                 .Where(segments => string.Compare(segments[0], IndividualCorrespondence, StringComparison.InvariantCultureIgnoreCase) == 0)
-                .All(segments => Authorized(string.Join("\\", new[] { CategoriesRoot }.Concat(segments.Skip(1))), permission));
+                .Select(segments => string.Join("\\", new[] { CategoriesRoot }.Concat(segments.Skip(1))))
+                .ToArray();
         }
 
         public Task<bool> AuthorizedAsync(ITemplateRecord template, TemplateEditorPermission permission)
@@ -97,14 +123,14 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Security
         }
 
         /// <summary>
-        /// None asks for no right. Nothing is granted before the first load has started, since the
-        /// manager would otherwise wait for a load that never comes.
+        /// None asks for no right. Nothing is granted before the first load has ended.
         /// </summary>
         private bool Authorized(string resourcePath, TemplateEditorPermission permission)
         {
             if (permission == TemplateEditorPermission.None)
                 return true;
-            return initializeStarted && securityManager.Authorized(resourcePath, permission.ToString(), false);
+            var manager = securityManager;
+            return manager != null && manager.Authorized(resourcePath, permission.ToString(), false);
         }
     }
 }
