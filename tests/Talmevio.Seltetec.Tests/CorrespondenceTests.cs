@@ -73,6 +73,7 @@ public class CorrespondenceTests : IDisposable
         var watch = Stopwatch.StartNew();
         EventHandler idle = (s, e) =>
         {
+            File.AppendAllText("/tmp/cs12/trace.txt", $"idle {Thread.CurrentThread.ManagedThreadId} {watch.Elapsed} {string.Join(",", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + f.Enabled))}\n");
             foreach (var form in Application.OpenForms.Cast<Form>().ToList())
                 if (!Seen.Contains(form.GetType() + ":" + form.Text + ":" + string.Join("|", form.Controls.Cast<Control>().Select(c => c.Text)))) Seen.Add(form.GetType() + ":" + form.Text + ":" + string.Join("|", form.Controls.Cast<Control>().Select(c => c.Text)));
             foreach (var form in Application.OpenForms.Cast<Form>().ToList())
@@ -81,7 +82,9 @@ public class CorrespondenceTests : IDisposable
         Application.Idle += idle;
         try
         {
+            File.AppendAllText("/tmp/cs12/trace.txt", $"run {Thread.CurrentThread.ManagedThreadId}\n");
             run?.Invoke();
+            File.AppendAllText("/tmp/cs12/trace.txt", $"ran\n");
             for (; !condition() && watch.Elapsed < TimeSpan.FromSeconds(60); Thread.Sleep(20))
             {
                 Application.DoEvents();

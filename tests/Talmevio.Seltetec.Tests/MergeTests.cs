@@ -14,6 +14,7 @@ using System.Xml.Linq;
 using Microsoft.Office.Interop.Word;
 using Application = System.Windows.Forms.Application;
 using Talmevio.Seltetec.Client.Profiles;
+using Talmevio.Seltetec.Client.Profiles.Security;
 using Talmevio.Seltetec.Common;
 using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor;
 using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Forms;
@@ -21,6 +22,7 @@ using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.PE;
 using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Promotion;
 using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Utility;
 using WordHost.Model;
+using WordHost.Shell;
 using Xunit;
 
 /// <summary>
@@ -31,6 +33,7 @@ using Xunit;
 public class MergeTests : IDisposable
 {
     private FacadeTests facade;
+    private AddInLoader loader;
     private Connect connect;
 
     private class Host : SeltetecHostInformation
@@ -111,7 +114,11 @@ public class MergeTests : IDisposable
         }
     }
 
-    public void Dispose() => facade?.Dispose();
+    public void Dispose()
+    {
+        loader?.Shutdown();
+        facade?.Dispose();
+    }
 
     private static WordApplication Word => (WordApplication)Connect.applicationObject;
 
@@ -146,11 +153,24 @@ public class MergeTests : IDisposable
         blank.Close(WdSaveOptions.wdDoNotSaveChanges);
 
         facade = new FacadeTests();
+        FacadeTests.ResetFacadeUtility();
         SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-        connect = facade.ConnectAs("alice", "alice-pw");
+        loader = new AddInLoader(new WordApplication());
+        loader.Start(typeof(Connect).Assembly.Location);
+        connect = (Connect)loader.AddIn;
+        var profiles = Get<SeltetecConnectionProfileService>(connect, "profileService");
+        profiles.CreateProfile(new SeltetecConnectionProfile(null, Get<IProfileEncryptionProvider>(connect, "encryptionProvider"))
+        {
+            Name = "Merge Test", FacadeUrl = facade.FacadeUrl, WindowsAuth = false, Username = "alice", Password = "alice-pw"
+        });
+        Task<bool> connected = null;
+        Until(() => connected?.IsCompleted == true, form => { }, () => connected = connect.SetActiveProfileAsync(profiles.GetProfile("Merge Test")));
+        Assert.True(connected.Result);
         var template = new TemplateRecord(Word) { Name = "Merge Test " + Guid.NewGuid().ToString("N"), Description = "Merge test letter", TemplateData = Convert.ToBase64String(File.ReadAllBytes((string)path)), DataContract = dataContract };
         Task.Run(() => Editor.GetAdapter().SaveTemplateAsync(template)).Wait();
-        Editor.OpenTemplate(template).Saved = true;
+        Microsoft.Office.Interop.Word.Document document = null;
+        Until(() => document != null, form => { }, () => document = Editor.OpenTemplate(template));
+        document.Saved = true;
         return template;
     }
 
@@ -189,7 +209,8 @@ public class MergeTests : IDisposable
     private void Choose(string menu, Func<XElement, bool> button)
     {
         XElement chosen = XElement.Parse(menu).Descendants().First(button);
-        typeof(Connect).GetMethod((string)chosen.Attribute("onAction")).Invoke(connect, new object[] { new ProfileTests.RibbonControl { Id = (string)chosen.Attribute("id"), Tag = (string)chosen.Attribute("tag") } });
+        bool cancelDefault = false;
+        loader.InvokeControl((string)chosen.Attribute("onAction"), loader.Control(chosen), false, ref cancelDefault);
     }
 
     /// <summary>
@@ -213,21 +234,25 @@ public class MergeTests : IDisposable
         var template = OpenTemplate("BenefitPaymentLetter");
         template.MergeDatabase = new DataSet { Tables = { new DataTable("Benefit") { Columns = { "MonthlyAmount" } } } };
         var menu = new ProfileTests.RibbonControl { Id = "pgFieldsContextMenu" };
-
-        Choose(connect.GetLoadDataMenu(menu), button => (string)button.Attribute("tag") == "Benefit");
-        Word.ActiveDocument.Fields[2].Select();
-        Word.Selection.SetRange(Word.Selection.Start, Word.Selection.Start);
-        Choose(connect.GetPgContextMenuItems(menu), button => (string)button.Attribute("label") == "MonthlyAmount");
-        Word.ActiveDocument.Fields[2].Select();
-        Word.Selection.SetRange(Word.Selection.Start + 1, Word.Selection.Start + 1);
-        connect.FormatMergeFieldClick(new ProfileTests.RibbonControl { Id = "formatCurrencyButton", Tag = "Format.Currency" });
-        Word.ActiveDocument.Fields[3].Select();
-        Word.Selection.SetRange(Word.Selection.End, Word.Selection.End);
-        Until(() => Word.ActiveDocument.Fields.Count == 4, form => { Find(form, "inputTextBox").Text = "FirstName"; Click(form, "okButton"); },
-            () => Choose(connect.GetPgContextMenuItems(menu), button => (string)button.Attribute("label") == "Field"));
+        void CursorAt(int field, int offset)
+        {
+            Word.ActiveDocument.Fields[field].Select();
+            int position = offset < 0 ? Word.Selection.End : Word.Selection.Start + offset;
+            Word.Selection.SetRange(position, position);
+        }
 
         string before = template.TemplateData;
-        Until(() => template.TemplateData != before, form => { }, () => connect.OnSaveTemplate(new ProfileTests.RibbonControl { Id = "saveTemplateButton" }));
+        Until(() => template.TemplateData != before, form => { Find(form, "inputTextBox").Text = "FirstName"; Click(form, "okButton"); }, () =>
+        {
+            Choose(connect.GetLoadDataMenu(menu), button => (string)button.Attribute("tag") == "Benefit");
+            CursorAt(2, 0);
+            Choose(connect.GetPgContextMenuItems(menu), button => (string)button.Attribute("label") == "MonthlyAmount");
+            CursorAt(2, 1);
+            Choose(loader.CustomUI.ToString(), button => (string)button.Attribute("id") == "formatCurrencyButton");
+            CursorAt(3, -1);
+            Choose(connect.GetPgContextMenuItems(menu), button => (string)button.Attribute("label") == "Field");
+            connect.OnSaveTemplate(new ProfileTests.RibbonControl { Id = "saveTemplateButton" });
+        });
         XDocument body;
         using (var package = Package.Open(new MemoryStream(Convert.FromBase64String(template.TemplateData)), FileMode.Open, FileAccess.Read))
             body = XDocument.Load(package.GetPart(new Uri("/word/document.xml", UriKind.Relative)).GetStream());

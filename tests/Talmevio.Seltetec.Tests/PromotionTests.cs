@@ -35,8 +35,8 @@ public class PromotionTests : IDisposable
     private readonly string dataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
     private readonly List<Process> servers = new List<Process>();
     private readonly WordApplication word = new WordApplication();
-    private readonly AddInLoader loader;
-    private readonly Connect connect;
+    private AddInLoader loader;
+    private Connect connect;
     private readonly System.Windows.Forms.Timer answerer = new System.Windows.Forms.Timer { Interval = 100 };
     private Action<Form> answer = form => { };
     private readonly Dictionary<Form, int> ticksShown = new Dictionary<Form, int>();
@@ -46,7 +46,7 @@ public class PromotionTests : IDisposable
     public PromotionTests()
     {
         Registry.CurrentUser.DeleteSubKeyTree(RegistrySubKey, false);
-        SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+        AppDomain.CurrentDomain.FirstChanceException += (o, e) => File.AppendAllText("/tmp/ptdebug.log", DateTime.Now + " FCE " + e.Exception.GetType() + ": " + e.Exception.Message + "\n" + (e.Exception.StackTrace ?? new StackTrace().ToString()) + "\n"); //DEBUG
         // Pending Promotions and backups live under the user's local application data.
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(folder, "data"));
         // The source holds the letter with its documents row, two categories (one the target lacks)
@@ -59,7 +59,15 @@ public class PromotionTests : IDisposable
             Row("EDMIndexTemplateLink", "EDMIndexTemplateLinkKey", 7, "TemplateID", Letter, "EDMDocumentTypeCd", 1001, "EDMDocumentInfoKey", 1),
             Template(Notice, "Compared Notice", "Your benefit is ready."));
         Start("Target", Template(Notice, "Compared Notice", "Your benefit is delayed."));
+    }
 
+    /// <summary>
+    /// Starts the add-in in the Word stand-in on the test's own thread, which then serves as Word's
+    /// user interface thread, and waits for it to connect to the source.
+    /// </summary>
+    private void StartWord()
+    {
+        SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
         FacadeTests.ResetFacadeUtility();
         loader = new AddInLoader(word);
         loader.Start(typeof(Connect).Assembly.Location);
@@ -67,13 +75,13 @@ public class PromotionTests : IDisposable
         // Mono raises no Idle in a modal loop started while events are pumped; its timers do run there.
         answerer.Tick += OnTick;
         answerer.Start();
-        Pump(() => connect.GetCurrentProfileLabel(null) == "Source (connected)", "the source environment connects");
+        Pump(() => connect.GetCurrentProfileLabel(null) == "Source (connected)", "the source environment connects: " + connect.GetCurrentProfileLabel(null));
     }
 
     public void Dispose()
     {
         answerer.Dispose();
-        loader.Shutdown();
+        loader?.Shutdown();
         servers.ForEach(server => { server.Kill(); server.WaitForExit(); });
         FacadeTests.ResetFacadeUtility();
         Registry.CurrentUser.DeleteSubKeyTree(RegistrySubKey, false);
@@ -157,6 +165,7 @@ public class PromotionTests : IDisposable
         var stopwatch = Stopwatch.StartNew();
         while (!done())
         {
+            if (stopwatch.Elapsed > TimeSpan.FromSeconds(60)) File.AppendAllText("/tmp/ptdebug.log", DateTime.Now + $" FAIL {what} label={connect.GetCurrentProfileLabel(null)} notices={notices} pane={Pane != null} forms={string.Join(",", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + ":" + f.Visible))}\n"); //DEBUG
             Assert.True(stopwatch.Elapsed < TimeSpan.FromSeconds(60), what + string.Concat(unanswered.Select(text => "; closed " + text)));
             Application.DoEvents();
             Thread.Sleep(10);
@@ -197,6 +206,7 @@ public class PromotionTests : IDisposable
 
     private Word.Document Open(Guid templateId)
     {
+        StartWord();
         var editor = (TemplateEditor)typeof(Connect).GetField("templateEditor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(connect);
         Task<TemplateRecord> record = editor.GetTemplateRecordAsync(templateId);
         Pump(() => record.IsCompleted, "the template loads");

@@ -8,12 +8,14 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Text.Json;
 using System.Threading;
+using System.Windows.Forms;
 using Microsoft.Office.Interop.Word;
 using Microsoft.Win32;
 using Talmevio.Seltetec.Client.Profiles;
 using Talmevio.Seltetec.Facade.Interface;
 using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor;
 using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Adapters;
+using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Forms;
 using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Utility;
 using WordHost.Model;
 using WordHost.Shell;
@@ -34,11 +36,10 @@ public class PublicApiServer : IDisposable
         Port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
         StoreFolder = Path.Combine(Path.GetTempPath(), "PublicApiTests-" + Guid.NewGuid().ToString("N"));
-        string root = AppDomain.CurrentDomain.BaseDirectory;
-        while (!File.Exists(Path.Combine(root, "Seltetec.slnx")))
-            root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
-        string exe = Path.Combine(root, "stubs", "PublicApiServer", "bin", "Debug", "PublicApiServer.exe");
-        process = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" --port {Port} --store \"{StoreFolder}\"") { UseShellExecute = false, RedirectStandardOutput = true });
+        Directory.CreateDirectory(StoreFolder);
+        TemplateFacadeTests.WriteSeedData(Path.Combine(StoreFolder, "Seed.xml"));
+        string exe = Path.Combine(FacadeTests.Root, "stubs", "PublicApiServer", "bin", "Debug", "PublicApiServer.exe");
+        process = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" --port {Port} --store \"{StoreFolder}\" --data \"{StoreFolder}/Seed.xml\"") { UseShellExecute = false, RedirectStandardOutput = true });
         Assert.StartsWith("Public API stand-in listening", process.StandardOutput.ReadLine());
         Task.Run(() => process.StandardOutput.ReadToEnd());
     }
@@ -136,6 +137,26 @@ public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
         profile.SecretStore.WriteSecret("_token", JsonSerializer.Serialize(token));
     }
 
+    /// <summary>
+    /// Chooses the profile in the ribbon's profile menu, as a user does, and waits until its
+    /// permissions are loaded.
+    /// </summary>
+    internal static void Log(Form form) => File.AppendAllText("/tmp/pa-debug.log", DateTime.Now.ToString("HH:mm:ss.fff ") + form.GetType().Name + ": " + form.Text + " | " + string.Join(" | ", form.Controls.Cast<Control>().Select(c => c.Text)) + " | " + string.Join(",", form.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Where(f => f.FieldType == typeof(string)).Select(f => f.GetValue(form))) + "\n");
+
+    private static T Wait<T>(System.Threading.Tasks.Task<T> task)
+    {
+        ProfileTests.AnswerDialogs(form => { }, () => { }, () => task.IsCompleted);
+        return task.GetAwaiter().GetResult();
+    }
+
+    private void ChooseProfile()
+    {
+        var author = new ProfileTests.RibbonControl { Id = "newTemplateButton", Tag = "p:Author" };
+        ProfileTests.AnswerDialogs(form => { }, () => connect.SetActiveProfileClick(new ProfileTests.RibbonControl { Id = "selectProfile0", Tag = ProfileName }),
+            () => connect.UserHasAccess(author));
+        Assert.Equal(ProfileName + " (connected)", connect.GetCurrentProfileLabel(null));
+    }
+
     [Fact]
     public void FirstConnectionSignsInThroughTheBrowserAndARestartUsesTheStoredToken() => Run(async () =>
     {
@@ -177,6 +198,95 @@ public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
         Assert.True(await connect.SetActiveProfileAsync(profile));
         Assert.NotEqual("revoked", StoredToken["RefreshToken"].GetString());
     });
+
+    [Fact]
+    public void TemplateMadeThroughTheRibbonIsSavedEditedAndOpenedAgain()
+    {
+        ChooseProfile();
+        string name = "Api Letter " + Guid.NewGuid().ToString("N");
+        ProfileTests.AnswerDialogs(form =>
+        {
+            Log(form);
+            if (form is EditTemplateForm && form.Controls.Find("nameTextBox", true)[0].Text == "")
+            {
+                ProfileTests.Type(form, "nameTextBox", name);
+                ProfileTests.Click(form, "saveButton");
+            }
+        }, () => connect.OnNewTemplate(new ProfileTests.RibbonControl { Id = "newTemplateButton", Tag = "p:Author" }), () => Editor.OpenTemplates.ContainsKey(name));
+        File.AppendAllText("/tmp/pa-debug.log", "created\n");
+        string blank = Editor.OpenTemplates[name].TemplateData;
+        word.Selection.TypeText("Dear member,");
+        ProfileTests.AnswerDialogs(Log, () => connect.OnSaveTemplate(new ProfileTests.RibbonControl { Id = "saveTemplateButton" }), () => Editor.OpenTemplates[name].TemplateData != blank);
+        ProfileTests.AnswerDialogs(form =>
+        {
+            Log(form);
+            if (form is EditTemplateForm && form.Controls.Find("descriptionTextBox", true)[0].Text == "")
+            {
+                ProfileTests.Type(form, "descriptionTextBox", "Member letter");
+                ProfileTests.Click(form, "saveButton");
+            }
+        }, () => connect.OnEditTemplate(new ProfileTests.RibbonControl { Id = "editTemplateButton" }),
+            () => Editor.OpenTemplates[name].Description == "Member letter");
+        File.AppendAllText("/tmp/pa-debug.log", "edited " + word.ActiveDocument.Saved + "\n");
+        word.ActiveDocument.Close(WdSaveOptions.wdDoNotSaveChanges);
+        File.AppendAllText("/tmp/pa-debug.log", "closed\n");
+
+        ProfileTests.AnswerDialogs(form =>
+        {
+            Log(form);
+            if (!(form is TemplateChooserForm))
+                return;
+            if (form.Controls.Find("openButton", true)[0].Enabled)
+                ProfileTests.Click(form, "openButton");
+            else if (form.Controls.Find("searchTextBox", true)[0].Text == "")
+            {
+                ProfileTests.Type(form, "searchTextBox", name);
+                ProfileTests.Click(form, "searchButton");
+            }
+        }, () => connect.OnOpenTemplate(new ProfileTests.RibbonControl { Id = "openTemplateButton" }), () => Editor.OpenTemplates.ContainsKey(name));
+        Assert.Equal("Dear member,", ((WordDocument)word.ActiveDocument).Text.TrimEnd('\r'));
+        Assert.Equal("Member letter", Editor.OpenTemplates[name].Description);
+    }
+
+    [Fact]
+    public void CategoryAddedAndNamedInTheCategoriesDialogIsLinkedToTheNewTemplate()
+    {
+        ChooseProfile();
+        string name = "Api Notice " + Guid.NewGuid().ToString("N");
+        bool named = false;
+        ProfileTests.AnswerDialogs(form =>
+        {
+            Log(form);
+            if (form is ViewTemplateCategories)
+            {
+                var tree = (TreeView)form.Controls.Find("categoryTreeView", true)[0];
+                TreeNode added = TemplateFacadeTests.Node(tree.Nodes, "[New Category]");
+                if (!named && added == null && (tree.SelectedNode = TemplateFacadeTests.Node(tree.Nodes, "Benefits")) != null)
+                    form.BeginInvoke((Action)((ToolStrip)form.Controls.Find("toolStrip", true)[0]).Items["addToolStripButton"].PerformClick);
+                else if (!named)
+                {
+                    tree.Controls.OfType<TextBox>().Single().Text = "Notices";
+                    added.EndEdit(false);
+                    named = true;
+                }
+                else if (TemplateFacadeTests.Node(tree.Nodes, "Notices") != null)
+                {
+                    TemplateFacadeTests.Node(tree.Nodes, "Notices").Checked = true;
+                    ProfileTests.Click(form, "okButton");
+                }
+            }
+            else if (form is EditTemplateForm && form.Controls.Find("nameTextBox", true)[0].Text == "")
+            {
+                ProfileTests.Type(form, "nameTextBox", name);
+                ProfileTests.Click(form, "selectCategoriesButton");
+            }
+            else if (form is EditTemplateForm && named)
+                ProfileTests.Click(form, "saveButton");
+        }, () => connect.OnNewTemplate(new ProfileTests.RibbonControl { Id = "newTemplateButton" }), () => Editor.OpenTemplates.ContainsKey(name));
+
+        var categories = Wait(Api.GetTemplateCategoryLoader().GetTemplateCategoriesAsync(Editor.OpenTemplates[name].TemplateID));
+        Assert.Equal(@"Individual Correspondence\Benefits\Notices", Assert.Single(categories.Values).Path);
+    }
 
     [Fact]
     public void NewTemplateIsSavedWithItsSettingsOpensInWordAndSavesAgain()

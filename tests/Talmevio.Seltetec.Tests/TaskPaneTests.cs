@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -78,6 +79,24 @@ public class TaskPaneTests : IDisposable
 
         CloseDocument();
         Assert.Empty(loader.TaskPanes.Panes);
+        Assert.False(connect.OnGetTemplateDesignerButtonPressed(toggle));
+    }
+
+    [Fact]
+    public void DesignerPaneListsTheSampleDataFieldsAndInsertsOneOnDoubleClick()
+    {
+        template.DataContract = "MemberBenefitLetter";
+        template.MergeDatabase = new DataSet { Tables = { new DataTable("AccountParty") { Columns = { "FirstName" } } } };
+        var toggle = Toggle("templateDesignerButton");
+        connect.OnTemplateDesignerButtonToggled(toggle, true);
+        var tree = (TreeView)Pane<TemplateDesignerTaskPane>().Controls.Find("fieldsTreeView", true)[0];
+        tree.Nodes["AvailableFields"].Expand();
+        var field = tree.Nodes["AvailableFields"].Nodes["Table_AccountParty"].Nodes["FirstName"];
+        typeof(TreeView).GetMethod("OnNodeMouseDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tree, new object[] { new TreeNodeMouseClickEventArgs(field, MouseButtons.Left, 2, 0, 0) });
+        Assert.Contains(document.Fields.Cast<Field>(), f => f.Code.Text.Trim() == "MERGEFIELD FirstName");
+
+        connect.OnTemplateDesignerButtonToggled(toggle, false);
+        Assert.Null(Pane<TemplateDesignerTaskPane>());
         Assert.False(connect.OnGetTemplateDesignerButtonPressed(toggle));
     }
 

@@ -106,10 +106,7 @@ public class TemplateFacadeTests : IDisposable
     {
         Registry.CurrentUser.DeleteSubKeyTree(RegistrySubKey, false);
         SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-        // The root category is stored with an empty parent key, as the add-in creates categories.
-        XDocument data = XDocument.Load(Path.Combine(FacadeTests.Root, "stubs", "FacadeServer", "FacadeData.xml"));
-        data.Root.Elements("TemplateCategory").First(row => (string)row.Element("TemplateCategoryName") == "Individual Correspondence").Add(new XElement("ParentTemplateCategoryKey", Guid.Empty));
-        data.Save(store + ".xml");
+        WriteSeedData(store + ".xml");
         server = FacadeTests.StartServer(store, $"--data \"{store}.xml\"", out int port);
         var setup = new Connect();
         var profiles = (SeltetecConnectionProfileService)typeof(Connect).GetField("profileService", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(setup);
@@ -125,7 +122,20 @@ public class TemplateFacadeTests : IDisposable
         loader.Start(typeof(Connect).Assembly.Location);
         connect = (Connect)loader.AddIn;
         editor = (TemplateEditor)typeof(Connect).GetField("templateEditor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(connect);
-        ProfileTests.AnswerDialogs(form => { }, () => { }, () => connect.GetCurrentProfileLabel(null) == "Local (connected)");
+        // Connected, with alice's permissions loaded.
+        var newTemplate = new ProfileTests.RibbonControl { Id = "newTemplateButton", Tag = "p:Author" };
+        ProfileTests.AnswerDialogs(form => { }, () => { }, () => connect.GetCurrentProfileLabel(null) == "Local (connected)" && connect.UserHasAccess(newTemplate));
+    }
+
+    /// <summary>
+    /// Writes the stand-in's seed data with the root category stored with an empty parent key, as
+    /// the add-in creates categories.
+    /// </summary>
+    internal static void WriteSeedData(string file)
+    {
+        XDocument data = XDocument.Load(Path.Combine(FacadeTests.Root, "stubs", "FacadeServer", "FacadeData.xml"));
+        data.Root.Elements("TemplateCategory").First(row => (string)row.Element("TemplateCategoryName") == "Individual Correspondence").Add(new XElement("ParentTemplateCategoryKey", Guid.Empty));
+        data.Save(file);
     }
 
     public void Dispose()
@@ -171,7 +181,7 @@ public class TemplateFacadeTests : IDisposable
         return true;
     }
 
-    private static TreeNode Node(TreeNodeCollection nodes, string text) =>
+    internal static TreeNode Node(TreeNodeCollection nodes, string text) =>
         nodes.Cast<TreeNode>().Select(node => node.Text == text ? node : Node(node.Nodes, text)).FirstOrDefault(node => node != null);
 
     [Fact]
