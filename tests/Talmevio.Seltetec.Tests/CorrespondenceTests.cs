@@ -42,8 +42,7 @@ public class CorrespondenceTests : IDisposable
 
     public CorrespondenceTests()
     {
-        // Word's UI thread: the add-in's continuations and dialogs run on this thread's messages.
-        SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+        Microsoft.Win32.Registry.CurrentUser.CreateSubKey(Connect.RegistryRoot.Substring(Connect.RegistryRoot.IndexOf('\\') + 1)).SetValue("LogLevel", "All");
         samples = CorrespondenceSamples.Write(folder, facade.FacadeUrl, "http://pg.test.example.org/");
     }
 
@@ -55,7 +54,14 @@ public class CorrespondenceTests : IDisposable
 
     private Connect Start(string userName, string facadeUrl = null)
     {
+        File.AppendAllText("/tmp/cs12/trace.txt", $"start {userName} {DateTime.Now}\n");
+        SynchronizationContext.SetSynchronizationContext(null);
         var connect = facade.ConnectAs(userName, userName + "-pw", word, facadeUrl);
+        if (facadeUrl == null)
+            Assert.True(SpinWait.SpinUntil(() => connect.UserHasAccess(new ProfileTests.RibbonControl { Id = "reviewed", Tag = "p:ReviewDocument" }), TimeSpan.FromSeconds(30)));
+        File.AppendAllText("/tmp/cs12/trace.txt", $"started {DateTime.Now}\n");
+        // From here on this thread is Word's UI thread: the add-in's continuations and dialogs run on its messages.
+        SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
         typeof(Connect).GetField("templateRibbon", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(connect, new Ribbon { Checked = permissionChecked });
         return connect;
     }

@@ -175,31 +175,38 @@ public class MergeTests : IDisposable
     }
 
     /// <summary>
-    /// Runs the action, then this thread's messages, answering each open form on every turn (modal
-    /// ones included) until the condition holds; a message box is closed and its text kept.
+    /// Runs the action, then this thread's messages until the condition holds, answering each open
+    /// form on a timer's ticks, which come in modal loops too (Mono raises no Idle in a dialog opened
+    /// during DoEvents); a message box is closed and its text kept. After a minute every form is
+    /// closed, so a dialog left open fails the test instead of hanging it.
     /// </summary>
     private static void Until(Func<bool> condition, Action<Form> answer, Action run)
     {
         var messages = new List<string>();
-        EventHandler idle = (s, e) =>
+        var watch = Stopwatch.StartNew();
+        using (var timer = new System.Windows.Forms.Timer { Interval = 50 })
         {
-            foreach (var form in Application.OpenForms.Cast<Form>().ToList())
+            timer.Tick += (s, e) =>
             {
-                if (form.GetType().Name != "MessageBoxForm") answer(form);
-                else if (form.Visible) { messages.Add(Get<string>(form, "msgbox_text")); form.Close(); }
-            }
-        };
-        Application.Idle += idle;
-        try
-        {
+                foreach (var form in Application.OpenForms.Cast<Form>().Where(form => form.Visible).ToList())
+                {
+                    if (watch.Elapsed > TimeSpan.FromSeconds(60)) form.Close();
+                    else if (form.GetType().Name != "MessageBoxForm")
+                    {
+                        try { answer(form); }
+                        catch (Exception ex) { messages.Add(ex.ToString()); }
+                    }
+                    else { messages.Add(Get<string>(form, "msgbox_text")); form.Close(); }
+                }
+            };
+            timer.Start();
             run();
-            for (var watch = Stopwatch.StartNew(); !condition() && watch.Elapsed < TimeSpan.FromSeconds(60); Thread.Sleep(20))
+            while (!condition() && watch.Elapsed < TimeSpan.FromSeconds(60))
             {
                 Application.DoEvents();
-                idle(null, EventArgs.Empty);
+                Thread.Sleep(20);
             }
         }
-        finally { Application.Idle -= idle; }
         Assert.True(condition(), string.Join("\n", messages));
     }
 
@@ -276,15 +283,15 @@ public class MergeTests : IDisposable
                 case PersonSearchForm person: Search(person, "lastNameTextBox", "Smith"); break;
                 case EmployerSearchForm employer: Search(employer, "nameTextBox", "Acme"); break;
                 case VendorSearchForm vendor: Search(vendor, "businessNameTextBox", "First National"); break;
-                case ParameterPromptForm prompt when Application.OpenForms.Count == 1:
+                case ParameterPromptForm prompt when Application.OpenForms.Cast<Form>().Count(open => open.Visible) == 1:
                     // Each dialog's choice rebuilds the prompt: its last control is new once it is done.
                     Control last = prompt.Controls.Find("ParagraphKeyFieldControl", true).SingleOrDefault();
                     if (last == null || last == built) break;
                     built = last;
-                    var unset = prompt.Controls.Find("parametersPanel", true)[0].Controls.OfType<LinkLabel>().FirstOrDefault(label => label.Text == "[Not Selected]");
+                    var unset = new[] { "FundKey", "AccountPartyKey", "EmployerKey", "VendorPartyKey" }.Select(name => Find(prompt, name + "FieldControl")).FirstOrDefault(label => label.Text == "[Not Selected]");
                     if (unset != null)
                     {
-                        typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(unset, new object[] { EventArgs.Empty });
+                        prompt.BeginInvoke((Action)(() => typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(unset, new object[] { EventArgs.Empty })));
                         break;
                     }
                     ((ComboBox)Find(prompt, "LetterTypeFieldControl")).SelectedValue = "5002";

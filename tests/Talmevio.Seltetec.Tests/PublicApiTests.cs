@@ -289,6 +289,30 @@ public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
     }
 
     [Fact]
+    public void PreviewMergesTheSampleDataOfTheValuesGivenIntoAPdf()
+    {
+        ChooseProfile();
+        var template = new TemplateRecord(word) { Name = "Api Preview " + Guid.NewGuid().ToString("N"), DataContract = "MemberBenefitLetter", TemplateData = Letter("Name") };
+        Wait(Editor.SaveTemplateAsync(template).ContinueWith(saved => true));
+        Editor.OpenTemplate(template).Saved = true;
+        var options = OptionsUtility.GetOptions().Where(option => !option.Key.StartsWith("Parameter_")).ToDictionary(option => option.Key, option => option.Value);
+        options["Parameter_FundKey"] = 1;
+        options["Parameter_AccountPartyKey"] = 100;
+        OptionsUtility.SaveOptions(options);
+        string browserLog = Path.Combine(Directory.CreateDirectory(Path.Combine(server.StoreFolder, Guid.NewGuid().ToString("N"))).FullName, "xdg-open.log");
+        Environment.SetEnvironmentVariable("XDG_OPEN_LOG_DIR", Path.GetDirectoryName(browserLog));
+
+        ProfileTests.AnswerDialogs(form =>
+        {
+            Log(form);
+            if (form is ParameterPromptForm)
+                ProfileTests.Click(form, "okButton");
+        }, () => connect.OnPreviewLetter(new ProfileTests.RibbonControl { Id = "previewLetterButton" }), () => File.Exists(browserLog));
+        string pdf = File.ReadAllText(File.ReadAllLines(browserLog).Single());
+        Assert.Contains("(Dear John Smith,) Tj", pdf);
+    }
+
+    [Fact]
     public void NewTemplateIsSavedWithItsSettingsOpensInWordAndSavesAgain()
     {
         var template = new TemplateRecord(word) { Name = "Api Letter " + Guid.NewGuid().ToString("N"), Description = "Member letter", DataContract = "MemberBenefitLetter", TemplateData = Letter("Name") };

@@ -253,7 +253,9 @@ public class TemplateFacadeTests : IDisposable
             else if (form is ViewTemplateCategories && benefits == null)
             {
                 var tree = (TreeView)form.Controls.Find("categoryTreeView", true)[0];
-                tree.SelectedNode = benefits = Node(tree.Nodes, "Benefits");
+                if ((benefits = Node(tree.Nodes, "Benefits")) == null)
+                    return;
+                tree.SelectedNode = benefits;
                 form.BeginInvoke((System.Action)((ToolStrip)form.Controls.Find("toolStrip", true)[0]).Items["deleteToolStripButton"].PerformClick);
             }
             else if (form is EditTemplateForm)

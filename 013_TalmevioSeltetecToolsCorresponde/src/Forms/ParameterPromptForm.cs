@@ -679,10 +679,8 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Forms
             if (masterList != null)
             {
                 // The control name is the parameter name with spaces removed plus FIELD_CONTROL,
-                // so the text before FIELD_CONTROL is the key; the length of parametersPanel.Name
-                // is subtracted from that index as well, so the result depends on how long the
-                // panel's name is.
-                string paramName = masterList.Name.Substring(0, masterList.Name.IndexOf(FIELD_CONTROL) - this.parametersPanel.Name.Length);
+                // so the text before FIELD_CONTROL is the key.
+                string paramName = masterList.Name.Substring(0, masterList.Name.IndexOf(FIELD_CONTROL));
                 DynamicUIParameter masterParam = clonedParameterDefinitions[paramName];
                 if (masterParam != null)
                 {
@@ -693,7 +691,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Forms
                             ComboBox slaveParam = (this.parametersPanel.Controls.Find(parameter.Name.Replace(" ", "") + FIELD_CONTROL, true)[0]) as ComboBox;
                             if (slaveParam != null)
                             {
-                                DataView dataView = (slaveParam.DataSource as DataView);
+                                DataView dataView = (slaveParam.DataSource as DataTable).DefaultView;
                                 if (dataView.Table.Columns.Contains(parameter.FilterField) && masterList.Text.Length > 0)
                                 {
                                     if (dataView.Table.Columns[parameter.FilterField].DataType == typeof(string) || dataView.Table.Columns[parameter.FilterField].DataType == typeof(Guid))
