@@ -108,7 +108,7 @@ namespace FacadeServer
                     continue;
                 }
 
-                List<XElement> block = new[] { first }.Concat(first.ElementsAfterSelf().TakeWhile(paragraph => paragraph != last)).Concat(last == first ? new XElement[0] : new[] { last }).ToList();
+                List<XElement> block = last == first ? new List<XElement> { first } : new[] { first }.Concat(first.ElementsAfterSelf().TakeWhile(paragraph => paragraph != last)).Concat(new[] { last }).ToList();
                 foreach (XElement field in block.SelectMany(paragraph => paragraph.Descendants(W + "fldSimple"))
                     .Where(field => string.Equals(FieldName(field, out _), "TableStart:" + tableName, StringComparison.OrdinalIgnoreCase) || string.Equals(FieldName(field, out _), "TableEnd:" + tableName, StringComparison.OrdinalIgnoreCase)).ToList())
                 {

@@ -79,12 +79,16 @@ public class CorrespondenceTests : IDisposable
         var watch = Stopwatch.StartNew();
         EventHandler idle = (s, e) =>
         {
-            File.AppendAllText("/tmp/cs12/trace.txt", $"idle {Thread.CurrentThread.ManagedThreadId} {watch.Elapsed} {string.Join(",", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + f.Enabled))}\n");
+            File.AppendAllText("/tmp/cs12/trace.txt", $"idle {Thread.CurrentThread.ManagedThreadId} {watch.Elapsed} {string.Join(",", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + f.Enabled + "[" + string.Join("/", f.Controls.Cast<Control>().Select(c => c.GetType().Name + ":" + c.Text)) + "]"))}\n");
             foreach (var form in Application.OpenForms.Cast<Form>().ToList())
                 if (!Seen.Contains(form.GetType() + ":" + form.Text + ":" + string.Join("|", form.Controls.Cast<Control>().Select(c => c.Text)))) Seen.Add(form.GetType() + ":" + form.Text + ":" + string.Join("|", form.Controls.Cast<Control>().Select(c => c.Text)));
             foreach (var form in Application.OpenForms.Cast<Form>().ToList())
                 if (watch.Elapsed < TimeSpan.FromSeconds(60)) answer?.Invoke(form); else form.Close();
         };
+        // A timer answers the dialogs of this thread, modal ones included; the idle event those of others.
+        var timer = new System.Windows.Forms.Timer { Interval = 50 };
+        timer.Tick += idle;
+        timer.Start();
         Application.Idle += idle;
         try
         {
@@ -92,12 +96,13 @@ public class CorrespondenceTests : IDisposable
             run?.Invoke();
             File.AppendAllText("/tmp/cs12/trace.txt", $"ran\n");
             for (; !condition() && watch.Elapsed < TimeSpan.FromSeconds(60); Thread.Sleep(20))
-            {
                 Application.DoEvents();
-                idle(null, EventArgs.Empty);
-            }
         }
-        finally { Application.Idle -= idle; }
+        finally
+        {
+            Application.Idle -= idle;
+            timer.Dispose();
+        }
         Assert.True(condition(), string.Join("\n", Seen));
     }
     static System.Collections.Generic.List<string> Seen = new System.Collections.Generic.List<string>();
@@ -117,7 +122,7 @@ public class CorrespondenceTests : IDisposable
     /// <summary>
     /// Answers the send form the way a user does: Save and Review on the version 2 form, OK on the others.
     /// </summary>
-    private static void Send(Form form)
+    internal static void Send(Form form)
     {
         if (!form.Enabled) return;
         if (form is SendCorrespondenceFormV2)

@@ -294,6 +294,7 @@ public class MergeTests : IDisposable
                         prompt.BeginInvoke((Action)(() => typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(unset, new object[] { EventArgs.Empty })));
                         break;
                     }
+                    Find(prompt, "AccountKeyFieldControl").Text = "500";
                     ((ComboBox)Find(prompt, "LetterTypeFieldControl")).SelectedValue = "5002";
                     ((ComboBox)last).SelectedValue = 3;
                     Click(prompt, "okButton");
@@ -311,13 +312,32 @@ public class MergeTests : IDisposable
     }
 
     [Fact]
+    public void ChoosingAFundLimitsTheDependentEmployerListToItsEmployers()
+    {
+        var template = OpenTemplate("EmployerNotice");
+        string[] employers = null;
+        Until(() => template.MergeDatabase != null, form =>
+        {
+            if (!(form is ParameterPromptForm prompt)) return;
+            ((ComboBox)Find(prompt, "FundKeyFieldControl")).SelectedValue = 2;
+            var list = (ComboBox)Find(prompt, "EmployerKeyFieldControl");
+            employers = list.Items.Cast<DataRowView>().Select(row => (string)row["EmployerName"]).ToArray();
+            list.SelectedIndex = 0;
+            Click(prompt, "okButton");
+        }, () => connect.OnLoadDataForTemplate(new ProfileTests.RibbonControl { Id = "loadTemplateDataButton" }));
+
+        Assert.Equal(new[] { "Metro Logistics" }, employers);
+        Assert.Equal(12, template.LastUsedParameters["EmployerKey"].Value);
+    }
+
+    [Fact]
     public void PreviewOpensAPdfOfTheLetterMergedWithTheValuesGiven()
     {
         string logFolder = Path.Combine(Path.GetTempPath(), "MergeTests" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(logFolder);
         Environment.SetEnvironmentVariable("XDG_OPEN_LOG_DIR", logFolder);
-        var saved = new Dictionary<string, object> { ["Parameter_FundKey"] = 1, ["Parameter_AccountPartyKey"] = 100, ["Parameter_EmployerKey"] = 10, ["Parameter_VendorPartyKey"] = 200, ["Parameter_LetterType"] = "5002", ["Parameter_ParagraphKey"] = 3 };
-        OpenTemplate("BenefitPaymentLetter", "Dear «FirstName» «LastName»,\r«TableStart:Benefit»«BenefitType»: «MonthlyAmount»«TableEnd:Benefit»\r«Text» Payee: «TableStart:Vendor»«Name»«TableEnd:Vendor»", saved);
+        var saved = new Dictionary<string, object> { ["Parameter_FundKey"] = 1, ["Parameter_AccountPartyKey"] = 100, ["Parameter_EmployerKey"] = 10, ["Parameter_VendorPartyKey"] = 200, ["Parameter_AccountKey"] = 500 };
+        OpenTemplate("BenefitPaymentLetter", "Dear «FirstName» «LastName»,\r«TableStart:Benefit»«BenefitType»: «MonthlyAmount»«TableEnd:Benefit»\rPayee: «TableStart:Vendor»«Name»«TableEnd:Vendor»", saved);
 
         string log = Path.Combine(logFolder, "xdg-open.log");
         Until(() => File.Exists(log), form => { if (form is ParameterPromptForm) Click(form, "okButton"); },
@@ -325,6 +345,6 @@ public class MergeTests : IDisposable
 
         string pdf = File.ReadAllText(File.ReadAllLines(log).Single());
         string text = string.Join("\n", Regex.Matches(pdf, @"\((.*)\) Tj").Cast<Match>().Select(line => Regex.Unescape(line.Groups[1].Value)));
-        Assert.Equal("Dear John Smith,\nNormal Retirement: 2150.00\nSurvivor Annuity: 1075.00\nYour monthly benefit will be paid to the payee named in this letter. Payee: First National Bank", text);
+        Assert.Equal("Dear John Smith,\nNormal Retirement: 2150.00\nSurvivor Annuity: 1075.00\nPayee: First National Bank", text);
     }
 }

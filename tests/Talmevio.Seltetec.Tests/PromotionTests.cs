@@ -216,6 +216,7 @@ public class PromotionTests : IDisposable
     private PromotionManagerTaskPane Download(Guid templateId)
     {
         var document = Open(templateId);
+        { var pm = Field<Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Promotion.PromotionManager>(connect, "promotionManager"); var t = pm.DownloadAsync(document); var sw = Stopwatch.StartNew(); while (!t.IsCompleted && sw.ElapsedMilliseconds < 30000) { Application.DoEvents(); Thread.Sleep(10); } File.AppendAllText("/tmp/ptdebug.log", $"DBG thread={Thread.CurrentThread.ManagedThreadId} apt={Thread.CurrentThread.GetApartmentState()} ctx={SynchronizationContext.Current} status={t.Status} ex={t.Exception}\n"); } //DEBUG
         connect.OnDownloadForPromotion(new ProfileTests.RibbonControl { Id = "downloadForPromotionButton", Context = document.ActiveWindow });
         Pump(() => notices == 1 && Find<ListBox>(Pane, "templateList").Items.Count == 1, "the template reaches Pending Promotions");
         Find<ListBox>(Pane, "templateList").SetSelected(0, true);

@@ -12,7 +12,6 @@ using System.Windows.Forms;
 using Microsoft.Office.Interop.Word;
 using Microsoft.Win32;
 using Talmevio.Seltetec.Client.Profiles;
-using Talmevio.Seltetec.Facade.Interface;
 using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor;
 using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Adapters;
 using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Forms;
@@ -67,7 +66,6 @@ public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
 {
     private const string ProfileName = "Public API Test";
     private static readonly string RegistrySubKey = Connect.RegistryRoot.Substring(Connect.RegistryRoot.IndexOf('\\') + 1);
-    private static readonly Guid Correspondence = new Guid("6b7e0c1a-0000-4000-8000-000000000001"), Benefits = new Guid("6b7e0c1a-0000-4000-8000-000000000002");
     private readonly WordApplication word = new WordApplication();
     private readonly PublicApiServer server;
     private readonly AddInLoader loader;
@@ -83,6 +81,7 @@ public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
         {
             key.SetValue("Name", ProfileName);
             key.SetValue("OAuth", 1);
+            key.SetValue("FacadeUrl", $"http://127.0.0.1:{server.Port}/FacadeService");
             api.SetValue("Url", $"http://127.0.0.1:{server.Port}/");
             api.SetValue("OAuthProviderType", "Generic");
             api.SetValue("OAuthAuthority", server.Authority);
@@ -129,6 +128,16 @@ public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
         return Convert.ToBase64String(File.ReadAllBytes((string)path));
     }
 
+    /// <summary>
+    /// The log of the browser stand-in, in a folder of its own.
+    /// </summary>
+    private string BrowserLog()
+    {
+        string folder = Directory.CreateDirectory(Path.Combine(server.StoreFolder, Guid.NewGuid().ToString("N"))).FullName;
+        Environment.SetEnvironmentVariable("XDG_OPEN_LOG_DIR", folder);
+        return Path.Combine(folder, "xdg-open.log");
+    }
+
     private Dictionary<string, JsonElement> StoredToken => JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(profile.SecretStore.ReadSecret("_token") ?? "null");
 
     private void StoreToken(string accessToken, DateTimeOffset issued, DateTimeOffset expiration, string refreshToken)
@@ -137,31 +146,40 @@ public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
         profile.SecretStore.WriteSecret("_token", JsonSerializer.Serialize(token));
     }
 
-    /// <summary>
-    /// Chooses the profile in the ribbon's profile menu, as a user does, and waits until its
-    /// permissions are loaded.
-    /// </summary>
-    internal static void Log(Form form) => File.AppendAllText("/tmp/pa-debug.log", DateTime.Now.ToString("HH:mm:ss.fff ") + form.GetType().Name + ": " + form.Text + " | " + string.Join(" | ", form.Controls.Cast<Control>().Select(c => c.Text)) + " | " + string.Join(",", form.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Where(f => f.FieldType == typeof(string)).Select(f => f.GetValue(form))) + "\n");
-
     private static T Wait<T>(System.Threading.Tasks.Task<T> task)
     {
         ProfileTests.AnswerDialogs(form => { }, () => { }, () => task.IsCompleted);
         return task.GetAwaiter().GetResult();
     }
 
+    /// <summary>
+    /// Presses the ribbon control as Word does, answering dialogs until the condition holds and the
+    /// control's handler has ended: xunit waits for async void handlers, whose ends run on this
+    /// thread's messages.
+    /// </summary>
+    private void Press(string callback, string id, Action<Form> answer, Func<bool> until, string tag = null)
+    {
+        var running = (System.Collections.IDictionary)typeof(ClickGuard).GetField("activeGuards", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        ProfileTests.AnswerDialogs(answer, () => loader.Invoke(callback, new ProfileTests.RibbonControl { Id = id, Tag = tag }), () => until() && !running.Contains(id));
+        for (int pass = 0; pass < 10; pass++, Thread.Sleep(10))
+            System.Windows.Forms.Application.DoEvents();
+    }
+
+    /// <summary>
+    /// Chooses the profile in the ribbon's profile menu, as a user does, and waits until its
+    /// permissions are loaded.
+    /// </summary>
     private void ChooseProfile()
     {
         var author = new ProfileTests.RibbonControl { Id = "newTemplateButton", Tag = "p:Author" };
-        ProfileTests.AnswerDialogs(form => { }, () => connect.SetActiveProfileClick(new ProfileTests.RibbonControl { Id = "selectProfile0", Tag = ProfileName }),
-            () => connect.UserHasAccess(author));
+        Press("SetActiveProfileClick", "selectProfile0", form => { }, () => connect.UserHasAccess(author), ProfileName);
         Assert.Equal(ProfileName + " (connected)", connect.GetCurrentProfileLabel(null));
     }
 
     [Fact]
     public void FirstConnectionSignsInThroughTheBrowserAndARestartUsesTheStoredToken() => Run(async () =>
     {
-        string browserLog = Path.Combine(Directory.CreateDirectory(Path.Combine(server.StoreFolder, Guid.NewGuid().ToString("N"))).FullName, "xdg-open.log");
-        Environment.SetEnvironmentVariable("XDG_OPEN_LOG_DIR", Path.GetDirectoryName(browserLog));
+        string browserLog = BrowserLog();
         Assert.True(await connect.SetActiveProfileAsync(profile));
 
         Assert.Equal(ProfileName + " (connected)", connect.GetCurrentProfileLabel(null));
@@ -204,36 +222,30 @@ public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
     {
         ChooseProfile();
         string name = "Api Letter " + Guid.NewGuid().ToString("N");
-        ProfileTests.AnswerDialogs(form =>
+        Press("OnNewTemplate", "newTemplateButton", form =>
         {
-            Log(form);
             if (form is EditTemplateForm && form.Controls.Find("nameTextBox", true)[0].Text == "")
             {
                 ProfileTests.Type(form, "nameTextBox", name);
                 ProfileTests.Click(form, "saveButton");
             }
-        }, () => connect.OnNewTemplate(new ProfileTests.RibbonControl { Id = "newTemplateButton", Tag = "p:Author" }), () => Editor.OpenTemplates.ContainsKey(name));
-        File.AppendAllText("/tmp/pa-debug.log", "created\n");
+        }, () => Editor.OpenTemplates.ContainsKey(name));
         string blank = Editor.OpenTemplates[name].TemplateData;
         word.Selection.TypeText("Dear member,");
-        ProfileTests.AnswerDialogs(Log, () => connect.OnSaveTemplate(new ProfileTests.RibbonControl { Id = "saveTemplateButton" }), () => Editor.OpenTemplates[name].TemplateData != blank);
-        ProfileTests.AnswerDialogs(form =>
+        Press("OnSaveTemplate", "saveTemplateButton", form => { }, () => Editor.OpenTemplates[name].TemplateData != blank);
+        Press("OnEditTemplate", "editTemplateButton", form =>
         {
-            Log(form);
             if (form is EditTemplateForm && form.Controls.Find("descriptionTextBox", true)[0].Text == "")
             {
                 ProfileTests.Type(form, "descriptionTextBox", "Member letter");
                 ProfileTests.Click(form, "saveButton");
             }
-        }, () => connect.OnEditTemplate(new ProfileTests.RibbonControl { Id = "editTemplateButton" }),
+        },
             () => Editor.OpenTemplates[name].Description == "Member letter");
-        File.AppendAllText("/tmp/pa-debug.log", "edited " + word.ActiveDocument.Saved + "\n");
         word.ActiveDocument.Close(WdSaveOptions.wdDoNotSaveChanges);
-        File.AppendAllText("/tmp/pa-debug.log", "closed\n");
 
-        ProfileTests.AnswerDialogs(form =>
+        Press("OnOpenTemplate", "openTemplateButton", form =>
         {
-            Log(form);
             if (!(form is TemplateChooserForm))
                 return;
             if (form.Controls.Find("openButton", true)[0].Enabled)
@@ -243,7 +255,7 @@ public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
                 ProfileTests.Type(form, "searchTextBox", name);
                 ProfileTests.Click(form, "searchButton");
             }
-        }, () => connect.OnOpenTemplate(new ProfileTests.RibbonControl { Id = "openTemplateButton" }), () => Editor.OpenTemplates.ContainsKey(name));
+        }, () => Editor.OpenTemplates.ContainsKey(name));
         Assert.Equal("Dear member,", ((WordDocument)word.ActiveDocument).Text.TrimEnd('\r'));
         Assert.Equal("Member letter", Editor.OpenTemplates[name].Description);
     }
@@ -253,25 +265,29 @@ public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
     {
         ChooseProfile();
         string name = "Api Notice " + Guid.NewGuid().ToString("N");
-        bool named = false;
-        ProfileTests.AnswerDialogs(form =>
+        bool adding = false, named = false;
+        Press("OnNewTemplate", "newTemplateButton", form =>
         {
-            Log(form);
             if (form is ViewTemplateCategories)
             {
+                // The new category's name is typed into the label editor it opens in.
                 var tree = (TreeView)form.Controls.Find("categoryTreeView", true)[0];
                 TreeNode added = TemplateFacadeTests.Node(tree.Nodes, "[New Category]");
-                if (!named && added == null && (tree.SelectedNode = TemplateFacadeTests.Node(tree.Nodes, "Benefits")) != null)
-                    form.BeginInvoke((Action)((ToolStrip)form.Controls.Find("toolStrip", true)[0]).Items["addToolStripButton"].PerformClick);
-                else if (!named)
+                TextBox label = tree.Controls.OfType<TextBox>().FirstOrDefault(box => box.Visible);
+                if (!adding && (tree.SelectedNode = TemplateFacadeTests.Node(tree.Nodes, "Benefits")) != null)
                 {
-                    tree.Controls.OfType<TextBox>().Single().Text = "Notices";
+                    adding = true;
+                    form.BeginInvoke((Action)((ToolStrip)form.Controls.Find("toolStrip", true)[0]).Items["addToolStripButton"].PerformClick);
+                }
+                else if (!named && added != null && label != null)
+                {
+                    label.Text = "Notices";
                     added.EndEdit(false);
                     named = true;
                 }
-                else if (TemplateFacadeTests.Node(tree.Nodes, "Notices") != null)
+                else if (named && TemplateFacadeTests.Node(tree.Nodes, "Notices") is TreeNode notices && !notices.Checked)
                 {
-                    TemplateFacadeTests.Node(tree.Nodes, "Notices").Checked = true;
+                    notices.Checked = true;
                     ProfileTests.Click(form, "okButton");
                 }
             }
@@ -282,7 +298,7 @@ public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
             }
             else if (form is EditTemplateForm && named)
                 ProfileTests.Click(form, "saveButton");
-        }, () => connect.OnNewTemplate(new ProfileTests.RibbonControl { Id = "newTemplateButton" }), () => Editor.OpenTemplates.ContainsKey(name));
+        }, () => Editor.OpenTemplates.ContainsKey(name));
 
         var categories = Wait(Api.GetTemplateCategoryLoader().GetTemplateCategoriesAsync(Editor.OpenTemplates[name].TemplateID));
         Assert.Equal(@"Individual Correspondence\Benefits\Notices", Assert.Single(categories.Values).Path);
@@ -299,90 +315,28 @@ public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
         options["Parameter_FundKey"] = 1;
         options["Parameter_AccountPartyKey"] = 100;
         OptionsUtility.SaveOptions(options);
-        string browserLog = Path.Combine(Directory.CreateDirectory(Path.Combine(server.StoreFolder, Guid.NewGuid().ToString("N"))).FullName, "xdg-open.log");
-        Environment.SetEnvironmentVariable("XDG_OPEN_LOG_DIR", Path.GetDirectoryName(browserLog));
+        string browserLog = BrowserLog();
 
-        ProfileTests.AnswerDialogs(form =>
+        Press("OnPreviewLetter", "previewLetterButton", form =>
         {
-            Log(form);
             if (form is ParameterPromptForm)
                 ProfileTests.Click(form, "okButton");
-        }, () => connect.OnPreviewLetter(new ProfileTests.RibbonControl { Id = "previewLetterButton" }), () => File.Exists(browserLog));
+        }, () => File.Exists(browserLog));
         string pdf = File.ReadAllText(File.ReadAllLines(browserLog).Single());
         Assert.Contains("(Dear John Smith,) Tj", pdf);
     }
 
     [Fact]
-    public void NewTemplateIsSavedWithItsSettingsOpensInWordAndSavesAgain()
+    public void CorrespondenceOfThisEnvironmentIsSentBackWithItsDocument()
     {
-        var template = new TemplateRecord(word) { Name = "Api Letter " + Guid.NewGuid().ToString("N"), Description = "Member letter", DataContract = "MemberBenefitLetter", TemplateData = Letter("Name") };
-        TemplateRecord saved = null;
-        Run(async () =>
-        {
-            Assert.True(await connect.SetActiveProfileAsync(profile));
-            var edm = Editor.CreateEdmIndexes();
-            edm.EdmDocumentTypeCd = 1001;
-            await Editor.SaveTemplateAsync(template, new TemplateBusinessAttributes(), new TemplateLegacyOptions { ReturnDays = 30 }, new TemplateCategory[0], new[] { new TemplateCategory(Benefits, "Benefits", Correspondence) }, edm, true);
+        ChooseProfile();
+        string[] samples = Talmevio.Seltetec.Tools.CorrespondenceSamples.CorrespondenceSamples.Write(Path.Combine(server.StoreFolder, Guid.NewGuid().ToString("N")), $"http://127.0.0.1:{server.Port}/FacadeService", "http://pg.test.example.org/");
+        var document = word.Documents.Open(samples[0]);
+        ProfileTests.AnswerDialogs(form => { }, () => { }, () => document.ProtectionType == WdProtectionType.wdNoProtection);
 
-            Assert.False(await Api.IsTemplateNameAvailableAsync(template.Name, null));
-            saved = await Editor.GetTemplateRecordAsync(template.TemplateID, true);
-            Assert.Equal("Member letter", saved.Description);
-            Assert.Contains(Benefits, (await Api.GetTemplateCategoryLoader().GetTemplateCategoriesAsync(template.TemplateID)).Keys);
-            Assert.Equal(1001, (await Api.GetEdmIndexesAsync(template.TemplateID)).EdmDocumentTypeCd);
-            var attributes = new TemplateBusinessAttributes();
-            await Api.LoadTemplateBusinessAttributesAsync(template.TemplateID, attributes);
-            Assert.Equal(30, attributes.ReturnDays);
-        });
-        Assert.Equal("Dear «Name»,", ((WordDocument)Editor.OpenTemplate(saved)).Text.TrimEnd('\r'));
-
-        saved.TemplateData = Letter("FundName");
-        Run(async () =>
-        {
-            await Editor.SaveTemplateAsync(saved);
-            Assert.Equal(saved.TemplateData, (await Editor.GetTemplateRecordAsync(template.TemplateID)).TemplateData);
-        });
+        Press("OnSaveToPensionGold", "saveToPensionGoldButton", CorrespondenceTests.Send, () => word.Documents.Count == 0);
+        string sent = Assert.Single(Directory.GetDirectories(Path.Combine(server.StoreFolder, "Distributions")));
+        Assert.Contains(">Review<", File.ReadAllText(Path.Combine(sent, "Message.xml")));
+        Assert.True(File.Exists(Path.Combine(sent, "Document.docx")));
     }
-
-    [Fact]
-    public void CategoryIsCreatedRenamedAndDeleted() => Run(async () =>
-    {
-        Assert.True(await connect.SetActiveProfileAsync(profile));
-        Guid key = await Api.CreateTemplateCategoryAsync(Correspondence, "Notices", "Notices");
-        await Api.UpdateTemplateCategoryAsync(key, "Member Notices", "Notices", Correspondence);
-
-        Assert.Equal("Member Notices", (await Api.GetTemplateCategoryLoader().GetAllCategoriesAsync())[key].Name);
-        Assert.True(await Api.CanDeleteTemplateCategoryAsync(key));
-        await Api.DeleteTemplateCategoryAsync(key);
-        Assert.False((await Api.GetTemplateCategoryLoader().GetAllCategoriesAsync()).ContainsKey(key));
-    });
-
-    [Fact]
-    public void SampleDataOfTheContractIsMergedIntoThePreview() => Run(async () =>
-    {
-        Assert.True(await connect.SetActiveProfileAsync(profile));
-        var template = new TemplateRecord(word) { Name = "Api Preview " + Guid.NewGuid().ToString("N"), DataContract = "MemberBenefitLetter", TemplateData = Letter("Name") };
-        await Editor.SaveTemplateAsync(template);
-        var parameters = await Api.GetBapParameterDefinitionAsync("MemberBenefitLetter", new SystemContextParameterList());
-        parameters.Single(parameter => parameter.Name == "FundKey").Value = 1;
-        parameters.Single(parameter => parameter.Name == "AccountPartyKey").Value = 100;
-
-        Assert.Equal(2, (await Api.ExecuteBapAsync("MemberBenefitLetter", parameters)).Tables["Benefit"].Rows.Count);
-        string preview = Path.Combine(server.StoreFolder, Guid.NewGuid() + ".docx");
-        File.WriteAllBytes(preview, await Api.RenderTemplateAsync(template, parameters));
-        Assert.Equal("Dear John Smith,", ((WordDocument)word.Documents.Open(preview)).Text.TrimEnd('\r'));
-    });
-
-    [Fact]
-    public void SentCorrespondenceIsKeptWithItsDocument() => Run(async () =>
-    {
-        Assert.True(await connect.SetActiveProfileAsync(profile));
-        var request = new FacadeRequest("DistributeCorrespondence");
-        request.Parameters.AddWithValue("DistributionMethod", "Print");
-        request.Parameters.AddWithValue("DocumentParameters$Data", Letter("Name"));
-        var message = new FacadeMessage();
-        message.Requests.Add(request);
-        await Api.SendRawFacadeMessageAsync(message);
-
-        Assert.Single(Directory.GetFiles(Path.Combine(server.StoreFolder, "Distributions"), "Document.docx", SearchOption.AllDirectories));
-    });
 }

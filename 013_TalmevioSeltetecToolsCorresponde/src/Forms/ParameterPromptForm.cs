@@ -706,11 +706,9 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Forms
                                         dataView.RowFilter = string.Format("{0}={1}", parameter.FilterField, masterList.SelectedValue);
                                     }
 
-                                    // The current text is kept and reapplied as SelectedValue
-                                    // after the reset of the item list.
+                                    // The bound list follows the filter; the current text is
+                                    // reapplied as SelectedValue.
                                     string currentValue = slaveParam.Text;
-                                    slaveParam.Items.Clear();
-                                    slaveParam.Items.Add("");
                                     slaveParam.SelectedValue = currentValue;
                                 }
                             }
