@@ -28,6 +28,7 @@ namespace FacadeServer
             "Vendor|VendorPartyKey:Int32,VendorAssocKey:Int32,VendorKind,Name,FirstName,LastName,FundKey:Int32,VendorTypeCd:Int32,VendorCategoryCd:Int32",
             "BapContract|ContractName,ContractType:Int32,Category,Sources",
             "ContractInputs|ContractName,Name,Optional:Boolean",
+            "Benefit|AccountPartyKey:Int32,BenefitType,MonthlyAmount:Decimal,EffectiveDate:DateTime",
             "LetterParagraph|ParagraphKey:Int32,LetterType:Int32,Title,Text",
             "DynamicParameters|ContractName,Id,DependentId,Name,DisplayName,DataType,Category,SubCategory,DisplayField,KeyField,FilterField,Position:Int32",
             "Template|TemplateID:Guid,Name,Description,TemplateData,DataContract,SystemFlag:Boolean,RetainHours:Int32,UserID:Int32,CreateDate:DateTime,AssemblyClassID",

@@ -42,7 +42,6 @@ public class CorrespondenceTests : IDisposable
 
     public CorrespondenceTests()
     {
-        Microsoft.Win32.Registry.CurrentUser.CreateSubKey(Connect.RegistryRoot.Substring(Connect.RegistryRoot.IndexOf('\\') + 1)).SetValue("LogLevel", "All");
         samples = CorrespondenceSamples.Write(folder, facade.FacadeUrl, "http://pg.test.example.org/");
     }
 
@@ -54,12 +53,10 @@ public class CorrespondenceTests : IDisposable
 
     private Connect Start(string userName, string facadeUrl = null)
     {
-        File.AppendAllText("/tmp/cs12/trace.txt", $"start {userName} {DateTime.Now}\n");
         SynchronizationContext.SetSynchronizationContext(null);
         var connect = facade.ConnectAs(userName, userName + "-pw", word, facadeUrl);
         if (facadeUrl == null)
             Assert.True(SpinWait.SpinUntil(() => connect.UserHasAccess(new ProfileTests.RibbonControl { Id = "reviewed", Tag = "p:ReviewDocument" }), TimeSpan.FromSeconds(30)));
-        File.AppendAllText("/tmp/cs12/trace.txt", $"started {DateTime.Now}\n");
         // From here on this thread is Word's UI thread: the add-in's continuations and dialogs run on its messages.
         SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
         typeof(Connect).GetField("templateRibbon", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(connect, new Ribbon { Checked = permissionChecked });
@@ -79,9 +76,6 @@ public class CorrespondenceTests : IDisposable
         var watch = Stopwatch.StartNew();
         EventHandler idle = (s, e) =>
         {
-            File.AppendAllText("/tmp/cs12/trace.txt", $"idle {Thread.CurrentThread.ManagedThreadId} {watch.Elapsed} {string.Join(",", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + f.Enabled + "[" + string.Join("/", f.Controls.Cast<Control>().Select(c => c.GetType().Name + ":" + c.Text)) + "]"))}\n");
-            foreach (var form in Application.OpenForms.Cast<Form>().ToList())
-                if (!Seen.Contains(form.GetType() + ":" + form.Text + ":" + string.Join("|", form.Controls.Cast<Control>().Select(c => c.Text)))) Seen.Add(form.GetType() + ":" + form.Text + ":" + string.Join("|", form.Controls.Cast<Control>().Select(c => c.Text)));
             foreach (var form in Application.OpenForms.Cast<Form>().ToList())
                 if (watch.Elapsed < TimeSpan.FromSeconds(60)) answer?.Invoke(form); else form.Close();
         };
@@ -92,9 +86,7 @@ public class CorrespondenceTests : IDisposable
         Application.Idle += idle;
         try
         {
-            File.AppendAllText("/tmp/cs12/trace.txt", $"run {Thread.CurrentThread.ManagedThreadId}\n");
             run?.Invoke();
-            File.AppendAllText("/tmp/cs12/trace.txt", $"ran\n");
             for (; !condition() && watch.Elapsed < TimeSpan.FromSeconds(60); Thread.Sleep(20))
                 Application.DoEvents();
         }
@@ -103,9 +95,8 @@ public class CorrespondenceTests : IDisposable
             Application.Idle -= idle;
             timer.Dispose();
         }
-        Assert.True(condition(), string.Join("\n", Seen));
+        Assert.True(condition());
     }
-    static System.Collections.Generic.List<string> Seen = new System.Collections.Generic.List<string>();
 
     private static void Click(Form form, string button) => ((Button)form.Controls.Find(button, true)[0]).PerformClick();
 
@@ -213,15 +204,25 @@ public class CorrespondenceTests : IDisposable
     {
         Start("alice");
         var document = OpenEditable(samples[2]);
-        string asked = null;
-        Until(() => word.Documents.Count == 0, form =>
+        bool asked = false;
+        // The question is put in Word's main window, which the Word stand-in publishes for FindWindow.
+        using (var wordWindow = new Form())
         {
-            var yes = form.Controls.OfType<Button>().FirstOrDefault(button => button.Text.Replace("&", "") == "Yes");
-            if (yes != null && asked == null) { asked = form.Controls.OfType<Label>().FirstOrDefault()?.Text ?? form.Text; yes.PerformClick(); }
-            Send(form);
-        }, () => document.Close());
+            wordWindow.Show();
+            Environment.SetEnvironmentVariable(WordHost.Shell.WordForm.MainWindowVariable, wordWindow.Handle.ToInt64().ToString());
+            try
+            {
+                Until(() => word.Documents.Count == 0, form =>
+                {
+                    var yes = form.Controls.OfType<Button>().FirstOrDefault(button => button.Text.Replace("&", "") == "Yes");
+                    if (yes != null && !asked && form.Controls.OfType<Button>().Count() == 3) { asked = true; yes.PerformClick(); }
+                    Send(form);
+                }, () => document.Close());
+            }
+            finally { Environment.SetEnvironmentVariable(WordHost.Shell.WordForm.MainWindowVariable, null); }
+        }
 
-        Assert.NotNull(asked);
+        Assert.True(asked);
         Assert.Contains("Dear Sample Member,", Delivered()[1]);
     }
 

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Microsoft.Office.Core;
 using Microsoft.Win32;
+using Talmevio.Seltetec.Document.OfficeInteroperability;
 using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor;
 using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Forms;
 using WordHost.Model;
@@ -80,16 +81,17 @@ public class ProfileTests : IDisposable
 
     internal static void Type(Form form, string field, string text) => form.Controls.Find(field, true)[0].Text = text;
 
-    [Fact]
-    public void ProfileAddedInTheProfilesFormIsListedAndBecomesActive()
+    /// <summary>
+    /// Adds a profile through Edit Profiles..., as a user does.
+    /// </summary>
+    private static void AddProfile(Connect connect, string name = "Local Test")
     {
-        var connect = StartAddIn(new WordApplication());
         bool added = false;
         AnswerDialogs(form =>
         {
             if (form is ConnectionProfileForm)
             {
-                Type(form, "nameTextBox", "Local Test");
+                Type(form, "nameTextBox", name);
                 Type(form, "facadeUrlTextBox", "http://127.0.0.1:9/Facade");
                 Click(form, "okButton");
             }
@@ -99,6 +101,13 @@ public class ProfileTests : IDisposable
                 added = true;
             }
         }, () => connect.EditProfilesClick(new RibbonControl { Id = "editProfilesButton" }));
+    }
+
+    [Fact]
+    public void ProfileAddedInTheProfilesFormIsListedAndBecomesActive()
+    {
+        var connect = StartAddIn(new WordApplication());
+        AddProfile(connect);
 
         var menu = connect.GetAvailableProfiles(new RibbonControl { Id = "profileMenu" });
         Assert.Contains("tag=\"Local Test\"", menu);
@@ -106,5 +115,29 @@ public class ProfileTests : IDisposable
 
         connect.SetActiveProfileClick(new RibbonControl { Id = "selectProfile0", Tag = "Local Test" });
         Assert.Contains("ServerConnection", connect.GetAvailableProfiles(new RibbonControl { Id = "profileMenu" }));
+    }
+
+    [Fact]
+    public void SwitchWithATemplateOfTheOldEnvironmentOpenAsksFirstAndCancelKeepsTheProfile()
+    {
+        var word = new WordApplication();
+        var connect = StartAddIn(word);
+        AddProfile(connect);
+        AddProfile(connect, "Other");
+        // ClickGuard holds a click per control Id while its connect runs, across tests: Ids of its own.
+        connect.SetActiveProfileClick(new RibbonControl { Id = "selectProfile2", Tag = "Local Test" });
+        object missing = System.Type.Missing;
+        OfficeDocumentUtility.Instance.SetCustomProperty(word.Documents.Add(ref missing, ref missing, ref missing, ref missing), "SELTETECTemplate", string.Empty);
+
+        bool asked = false;
+        AnswerDialogs(form =>
+        {
+            asked |= form is CloseTemplatesForm;
+            Click(form, "cancelButton");
+        }, () => connect.SetActiveProfileClick(new RibbonControl { Id = "selectProfile3", Tag = "Other" }));
+
+        Assert.True(asked);
+        Assert.StartsWith("Local Test", connect.GetCurrentProfileLabel(null));
+        Assert.Equal(1, word.Documents.Count);
     }
 }

@@ -36,7 +36,7 @@ public class PublicApiServer : IDisposable
         listener.Stop();
         StoreFolder = Path.Combine(Path.GetTempPath(), "PublicApiTests-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(StoreFolder);
-        TemplateFacadeTests.WriteSeedData(Path.Combine(StoreFolder, "Seed.xml"));
+        File.Copy(Path.Combine(FacadeTests.Root, "stubs", "FacadeServer", "FacadeData.xml"), Path.Combine(StoreFolder, "Seed.xml"), true);
         string exe = Path.Combine(FacadeTests.Root, "stubs", "PublicApiServer", "bin", "Debug", "PublicApiServer.exe");
         process = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" --port {Port} --store \"{StoreFolder}\" --data \"{StoreFolder}/Seed.xml\"") { UseShellExecute = false, RedirectStandardOutput = true });
         Assert.StartsWith("Public API stand-in listening", process.StandardOutput.ReadLine());
@@ -265,12 +265,13 @@ public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
     {
         ChooseProfile();
         string name = "Api Notice " + Guid.NewGuid().ToString("N");
-        bool adding = false, named = false;
+        bool adding = false, chosen = false;
         Press("OnNewTemplate", "newTemplateButton", form =>
         {
             if (form is ViewTemplateCategories)
             {
-                // The new category's name is typed into the label editor it opens in.
+                // The new category's name is typed into the label editor it opens in (opened again
+                // should an edit end unnamed).
                 var tree = (TreeView)form.Controls.Find("categoryTreeView", true)[0];
                 TreeNode added = TemplateFacadeTests.Node(tree.Nodes, "[New Category]");
                 TextBox label = tree.Controls.OfType<TextBox>().FirstOrDefault(box => box.Visible);
@@ -279,15 +280,16 @@ public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
                     adding = true;
                     form.BeginInvoke((Action)((ToolStrip)form.Controls.Find("toolStrip", true)[0]).Items["addToolStripButton"].PerformClick);
                 }
-                else if (!named && added != null && label != null)
+                else if (added != null && label != null)
                 {
                     label.Text = "Notices";
                     added.EndEdit(false);
-                    named = true;
                 }
-                else if (named && TemplateFacadeTests.Node(tree.Nodes, "Notices") is TreeNode notices && !notices.Checked)
+                else if (added != null)
+                    added.BeginEdit();
+                else if (TemplateFacadeTests.Node(tree.Nodes, "Notices") is TreeNode notices && !chosen)
                 {
-                    notices.Checked = true;
+                    notices.Checked = chosen = true;
                     ProfileTests.Click(form, "okButton");
                 }
             }
@@ -296,7 +298,7 @@ public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
                 ProfileTests.Type(form, "nameTextBox", name);
                 ProfileTests.Click(form, "selectCategoriesButton");
             }
-            else if (form is EditTemplateForm && named)
+            else if (form is EditTemplateForm && chosen)
                 ProfileTests.Click(form, "saveButton");
         }, () => Editor.OpenTemplates.ContainsKey(name));
 

@@ -7,7 +7,6 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using System.Xml.Linq;
 using Microsoft.Office.Interop.Word;
 using Microsoft.Win32;
 using Talmevio.Seltetec.Client.Profiles;
@@ -106,8 +105,7 @@ public class TemplateFacadeTests : IDisposable
     {
         Registry.CurrentUser.DeleteSubKeyTree(RegistrySubKey, false);
         SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-        WriteSeedData(store + ".xml");
-        server = FacadeTests.StartServer(store, $"--data \"{store}.xml\"", out int port);
+        server = FacadeTests.StartServer(store, "", out int port);
         var setup = new Connect();
         var profiles = (SeltetecConnectionProfileService)typeof(Connect).GetField("profileService", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(setup);
         var encryption = (IProfileEncryptionProvider)typeof(Connect).GetField("encryptionProvider", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(setup);
@@ -127,17 +125,6 @@ public class TemplateFacadeTests : IDisposable
         ProfileTests.AnswerDialogs(form => { }, () => { }, () => connect.GetCurrentProfileLabel(null) == "Local (connected)" && connect.UserHasAccess(newTemplate));
     }
 
-    /// <summary>
-    /// Writes the stand-in's seed data with the root category stored with an empty parent key, as
-    /// the add-in creates categories.
-    /// </summary>
-    internal static void WriteSeedData(string file)
-    {
-        XDocument data = XDocument.Load(Path.Combine(FacadeTests.Root, "stubs", "FacadeServer", "FacadeData.xml"));
-        data.Root.Elements("TemplateCategory").First(row => (string)row.Element("TemplateCategoryName") == "Individual Correspondence").Add(new XElement("ParentTemplateCategoryKey", Guid.Empty));
-        data.Save(file);
-    }
-
     public void Dispose()
     {
         loader.Shutdown();
@@ -145,7 +132,6 @@ public class TemplateFacadeTests : IDisposable
         server.WaitForExit();
         FacadeTests.ResetFacadeUtility();
         Registry.CurrentUser.DeleteSubKeyTree(RegistrySubKey, false);
-        File.Delete(store + ".xml");
         if (Directory.Exists(store))
             Directory.Delete(store, true);
     }

@@ -32,6 +32,10 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Security
         /// template then completes at once, as the ribbon getters need when they ask again.
         /// </summary>
         private readonly ConcurrentDictionary<Guid, Task<string[]>> templateCategoryPaths = new ConcurrentDictionary<Guid, Task<string[]>>();
+        /// <summary>
+        /// Ends when the first load ends.
+        /// </summary>
+        private readonly TaskCompletionSource<bool> firstLoad = new TaskCompletionSource<bool>();
 
         public SecurityService(TemplateEditor templateEditor, ILoggingService loggingService)
         {
@@ -51,6 +55,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Security
                 logger?.Error("Failed to retrieve permissions", manager.InitializationException);
             templateCategoryPaths.Clear();
             securityManager = manager;
+            firstLoad.TrySetResult(success);
             return success;
         }
 
@@ -77,6 +82,10 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Security
         /// </summary>
         public async Task<bool> AuthorizedAsync(Guid templateId, TemplateEditorPermission permission)
         {
+            // As the manager's own checks do, a check made while connected waits (up to 10 seconds)
+            // for the first load, which the connection starts as it opens.
+            if (securityManager == null && templateEditor.GetAdapter().IsConnected)
+                await Task.WhenAny(firstLoad.Task, Task.Delay(TimeSpan.FromSeconds(10))).ConfigureAwait(false);
             if (templateId == Guid.Empty)
                 return Authorized(permission);
             if (!Authorized(CategoriesRoot, permission))
@@ -85,6 +94,9 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Security
             try
             {
                 var paths = await templateCategoryPaths.GetOrAdd(templateId, GetCategoryPathsAsync);
+                // No paths may be a new template checked before its category links are saved: not kept.
+                if (paths.Length == 0)
+                    templateCategoryPaths.TryRemove(templateId, out _);
                 return paths.All(path => Authorized(path, permission));
             }
             catch

@@ -258,6 +258,7 @@ namespace WordHost.Model
 
             protectionPassword = Password as string ?? string.Empty;
             protectionType = Type;
+            application.OnChanged();
         }
 
         public void Unprotect(ref object Password)
@@ -274,6 +275,7 @@ namespace WordHost.Model
 
             protectionType = WdProtectionType.wdNoProtection;
             protectionPassword = null;
+            application.OnChanged();
         }
 
         /// <summary>
