@@ -26,8 +26,9 @@ using WordHost.Shell;
 using Xunit;
 
 /// <summary>
-/// The sample-data prompt's rules. Prompts of text boxes need no back end; lists, search dialogs
-/// and the merge itself need the Facade replacement.
+/// The merge jobs (fields and regions, sample data, letter preview) through Connect in the Word
+/// stand-in against the Facade replacement, and the sample-data prompt's rules; prompts of text
+/// boxes need no back end.
 /// </summary>
 [Collection("Word add-in")]
 public class MergeTests : IDisposable
@@ -128,8 +129,6 @@ public class MergeTests : IDisposable
 
     private static Control Find(Control form, string name) => form.Controls.Find(name, true)[0];
 
-    private static void Click(Control form, string button) => ((Button)Find(form, button)).PerformClick();
-
     /// <summary>
     /// Starts the add-in against the Facade replacement, with the prompt's saved values replaced by
     /// those given, and opens a new template of the data contract saved there; its text shows each
@@ -174,40 +173,10 @@ public class MergeTests : IDisposable
         return template;
     }
 
-    /// <summary>
-    /// Runs the action, then this thread's messages until the condition holds, answering each open
-    /// form on a timer's ticks, which come in modal loops too (Mono raises no Idle in a dialog opened
-    /// during DoEvents); a message box is closed and its text kept. After a minute every form is
-    /// closed, so a dialog left open fails the test instead of hanging it.
-    /// </summary>
     private static void Until(Func<bool> condition, Action<Form> answer, Action run)
     {
-        var messages = new List<string>();
-        var watch = Stopwatch.StartNew();
-        using (var timer = new System.Windows.Forms.Timer { Interval = 50 })
-        {
-            timer.Tick += (s, e) =>
-            {
-                foreach (var form in Application.OpenForms.Cast<Form>().Where(form => form.Visible).ToList())
-                {
-                    if (watch.Elapsed > TimeSpan.FromSeconds(60)) form.Close();
-                    else if (form.GetType().Name != "MessageBoxForm")
-                    {
-                        try { answer(form); }
-                        catch (Exception ex) { messages.Add(ex.ToString()); }
-                    }
-                    else { messages.Add(Get<string>(form, "msgbox_text")); form.Close(); }
-                }
-            };
-            timer.Start();
-            run();
-            while (!condition() && watch.Elapsed < TimeSpan.FromSeconds(60))
-            {
-                Application.DoEvents();
-                Thread.Sleep(20);
-            }
-        }
-        Assert.True(condition(), string.Join("\n", messages));
+        ProfileTests.AnswerDialogs(answer, run, condition);
+        Assert.True(condition());
     }
 
     /// <summary>
@@ -227,12 +196,12 @@ public class MergeTests : IDisposable
     {
         if (((DataGridView)Find(dialog, "searchResultsDataGridView")).Rows.Count > 0)
         {
-            Click(dialog, "okButton");
+            ProfileTests.Click(dialog, "okButton");
             return;
         }
 
         Get<TextBox>(dialog, field).Text = text;
-        Click(dialog, "searchButton");
+        ProfileTests.Click(dialog, "searchButton");
     }
 
     [Fact]
@@ -249,7 +218,12 @@ public class MergeTests : IDisposable
         }
 
         string before = template.TemplateData;
-        Until(() => template.TemplateData != before, form => { Find(form, "inputTextBox").Text = "FirstName"; Click(form, "okButton"); }, () =>
+        Until(() => template.TemplateData != before, form =>
+        {
+            if (!(form is TextInputBoxForm)) return;
+            Find(form, "inputTextBox").Text = "FirstName";
+            ProfileTests.Click(form, "okButton");
+        }, () =>
         {
             Choose(connect.GetLoadDataMenu(menu), button => (string)button.Attribute("tag") == "Benefit");
             CursorAt(2, 0);
@@ -278,12 +252,12 @@ public class MergeTests : IDisposable
             {
                 case FundSearchForm fund:
                     Get<ComboBox>(fund, "fundNameComboBox").SelectedIndex = 0;
-                    Click(fund, "okButton");
+                    ProfileTests.Click(fund, "okButton");
                     break;
                 case PersonSearchForm person: Search(person, "lastNameTextBox", "Smith"); break;
                 case EmployerSearchForm employer: Search(employer, "nameTextBox", "Acme"); break;
                 case VendorSearchForm vendor: Search(vendor, "businessNameTextBox", "First National"); break;
-                case ParameterPromptForm prompt when Application.OpenForms.Cast<Form>().Count(open => open.Visible) == 1:
+                case ParameterPromptForm prompt:
                     // Each dialog's choice rebuilds the prompt: its last control is new once it is done.
                     Control last = prompt.Controls.Find("ParagraphKeyFieldControl", true).SingleOrDefault();
                     if (last == null || last == built) break;
@@ -297,7 +271,7 @@ public class MergeTests : IDisposable
                     Find(prompt, "AccountKeyFieldControl").Text = "500";
                     ((ComboBox)Find(prompt, "LetterTypeFieldControl")).SelectedValue = "5002";
                     ((ComboBox)last).SelectedValue = 3;
-                    Click(prompt, "okButton");
+                    ProfileTests.Click(prompt, "okButton");
                     break;
             }
         }, () => connect.OnLoadDataForTemplate(new ProfileTests.RibbonControl { Id = "loadTemplateDataButton" }));
@@ -323,7 +297,7 @@ public class MergeTests : IDisposable
             var list = (ComboBox)Find(prompt, "EmployerKeyFieldControl");
             employers = list.Items.Cast<DataRowView>().Select(row => (string)row["EmployerName"]).ToArray();
             list.SelectedIndex = 0;
-            Click(prompt, "okButton");
+            ProfileTests.Click(prompt, "okButton");
         }, () => connect.OnLoadDataForTemplate(new ProfileTests.RibbonControl { Id = "loadTemplateDataButton" }));
 
         Assert.Equal(new[] { "Metro Logistics" }, employers);
@@ -340,7 +314,7 @@ public class MergeTests : IDisposable
         OpenTemplate("BenefitPaymentLetter", "Dear «FirstName» «LastName»,\r«TableStart:Benefit»«BenefitType»: «MonthlyAmount»«TableEnd:Benefit»\rPayee: «TableStart:Vendor»«Name»«TableEnd:Vendor»", saved);
 
         string log = Path.Combine(logFolder, "xdg-open.log");
-        Until(() => File.Exists(log), form => { if (form is ParameterPromptForm) Click(form, "okButton"); },
+        Until(() => File.Exists(log), form => { if (form is ParameterPromptForm) ProfileTests.Click(form, "okButton"); },
             () => connect.OnPreviewLetter(new ProfileTests.RibbonControl { Id = "previewLetterButton" }));
 
         string pdf = File.ReadAllText(File.ReadAllLines(log).Single());

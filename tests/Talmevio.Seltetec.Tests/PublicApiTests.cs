@@ -275,6 +275,9 @@ public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
                 var tree = (TreeView)form.Controls.Find("categoryTreeView", true)[0];
                 TreeNode added = TemplateFacadeTests.Node(tree.Nodes, "[New Category]");
                 TextBox label = tree.Controls.OfType<TextBox>().FirstOrDefault(box => box.Visible);
+                File.AppendAllText("/tmp/pa-debug.log", $"{DateTime.Now:HH:mm:ss.fff} adding={adding} added={added?.Text} label={label?.Text} focused={tree.Focused} sel={tree.SelectedNode?.Text} nodes={string.Join(",", tree.Nodes.Cast<TreeNode>().Select(n => n.Text + "(" + string.Join(",", n.Nodes.Cast<TreeNode>().Select(c => c.Text)) + ")"))}\n");
+                if (!adding) tree.AfterLabelEdit += (o, e) => File.AppendAllText("/tmp/pa-debug.log", $"after label edit {e.Label} {e.CancelEdit} {e.Node.Text}\n");
+                if (!adding) tree.BeforeLabelEdit += (o, e) => File.AppendAllText("/tmp/pa-debug.log", $"before label edit {e.Label} {e.CancelEdit} {e.Node.Text} {Environment.StackTrace}\n");
                 if (!adding && (tree.SelectedNode = TemplateFacadeTests.Node(tree.Nodes, "Benefits")) != null)
                 {
                     adding = true;

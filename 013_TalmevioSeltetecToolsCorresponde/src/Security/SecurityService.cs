@@ -94,9 +94,6 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Security
             try
             {
                 var paths = await templateCategoryPaths.GetOrAdd(templateId, GetCategoryPathsAsync);
-                // No paths may be a new template checked before its category links are saved: not kept.
-                if (paths.Length == 0)
-                    templateCategoryPaths.TryRemove(templateId, out _);
                 return paths.All(path => Authorized(path, permission));
             }
             catch
