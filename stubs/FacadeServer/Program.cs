@@ -28,6 +28,9 @@ namespace FacadeServer
             string dataFile = PathSetting(args, "data", "DataFile");
             string keyFile = PathSetting(args, "key", "AuthenticationKeyFile");
 
+            // Mono's HTTP listener accepts connections on pool threads: keep enough of them ready that
+            // requests waiting on the store never hold back the accept of a new connection.
+            System.Threading.ThreadPool.SetMinThreads(32, 32);
             FacadeStore store = new FacadeStore(storeFolder, dataFile);
             ServiceHost host = new ServiceHost(new FacadeService(store, new PasswordValidator(store, keyFile)), new Uri($"http://127.0.0.1:{port}/FacadeService"));
             BasicHttpBinding binding = new BasicHttpBinding

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
@@ -25,7 +26,7 @@ using Word = Microsoft.Office.Interop.Word;
 /// answered the way a user would.
 /// </summary>
 [Collection("Word add-in")]
-public class PromotionTests : IDisposable
+public partial class PromotionTests : IDisposable
 {
     private static readonly string RegistrySubKey = Connect.RegistryRoot.Substring(Connect.RegistryRoot.IndexOf('\\') + 1);
     private static readonly Guid Letter = new Guid("0c9a6f52-0000-4000-8000-000000000001");
@@ -37,6 +38,7 @@ public class PromotionTests : IDisposable
     private readonly WordApplication word = new WordApplication();
     private AddInLoader loader;
     private Connect connect;
+    private readonly WordThreadContext wordThread = new WordThreadContext();
     private readonly System.Windows.Forms.Timer answerer = new System.Windows.Forms.Timer { Interval = 100 };
     private Action<Form> answer = form => { };
     private readonly Dictionary<Form, int> ticksShown = new Dictionary<Form, int>();
@@ -46,7 +48,6 @@ public class PromotionTests : IDisposable
     public PromotionTests()
     {
         Registry.CurrentUser.DeleteSubKeyTree(RegistrySubKey, false);
-        AppDomain.CurrentDomain.FirstChanceException += (o, e) => File.AppendAllText("/tmp/ptdebug.log", DateTime.Now + " FCE " + e.Exception.GetType() + ": " + e.Exception.Message + "\n" + (e.Exception.StackTrace ?? new StackTrace().ToString()) + "\n"); //DEBUG
         // Pending Promotions and backups live under the user's local application data.
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(folder, "data"));
         // The source holds the letter with its documents row, two categories (one the target lacks)
@@ -67,7 +68,7 @@ public class PromotionTests : IDisposable
     /// </summary>
     private void StartWord()
     {
-        SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+        SynchronizationContext.SetSynchronizationContext(wordThread);
         FacadeTests.ResetFacadeUtility();
         loader = new AddInLoader(word);
         loader.Start(typeof(Connect).Assembly.Location);
@@ -158,6 +159,7 @@ public class PromotionTests : IDisposable
             }
         }
         answerer.Start();
+        wordThread.RunPosts();
     }
 
     private void Pump(Func<bool> done, string what)
@@ -165,9 +167,9 @@ public class PromotionTests : IDisposable
         var stopwatch = Stopwatch.StartNew();
         while (!done())
         {
-            if (stopwatch.Elapsed > TimeSpan.FromSeconds(60)) File.AppendAllText("/tmp/ptdebug.log", DateTime.Now + $" FAIL {what} label={connect.GetCurrentProfileLabel(null)} notices={notices} pane={Pane != null} forms={string.Join(",", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + ":" + f.Visible))}\n"); //DEBUG
             Assert.True(stopwatch.Elapsed < TimeSpan.FromSeconds(60), what + string.Concat(unanswered.Select(text => "; closed " + text)));
             Application.DoEvents();
+            wordThread.RunPosts();
             Thread.Sleep(10);
         }
     }
@@ -216,11 +218,44 @@ public class PromotionTests : IDisposable
     private PromotionManagerTaskPane Download(Guid templateId)
     {
         var document = Open(templateId);
-        { var pm = Field<Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Promotion.PromotionManager>(connect, "promotionManager"); var t = pm.DownloadAsync(document); var sw = Stopwatch.StartNew(); while (!t.IsCompleted && sw.ElapsedMilliseconds < 30000) { Application.DoEvents(); Thread.Sleep(10); } File.AppendAllText("/tmp/ptdebug.log", $"DBG thread={Thread.CurrentThread.ManagedThreadId} apt={Thread.CurrentThread.GetApartmentState()} ctx={SynchronizationContext.Current} status={t.Status} ex={t.Exception}\n"); } //DEBUG
         connect.OnDownloadForPromotion(new ProfileTests.RibbonControl { Id = "downloadForPromotionButton", Context = document.ActiveWindow });
         Pump(() => notices == 1 && Find<ListBox>(Pane, "templateList").Items.Count == 1, "the template reaches Pending Promotions");
+        // Word shows the pane: its window exists.
+        Pane.CreateControl();
         Find<ListBox>(Pane, "templateList").SetSelected(0, true);
         return Pane;
+    }
+
+    /// <summary>
+    /// Promotes the template selected in the pane to the profile's environment through the upload
+    /// menu, answering the upload form, and returns the statuses the form showed.
+    /// </summary>
+    private List<string> Promote(PromotionManagerTaskPane pane, string profileName)
+    {
+        var statuses = new List<string>();
+        bool closed = false;
+        answer = form =>
+        {
+            if (!(form is TemplateUploadForm))
+                return;
+            if (Find<Button>(form, "promoteButton").Enabled)
+            {
+                statuses.Add(Rows(form).Single());
+                Find<Button>(form, "promoteButton").PerformClick();
+            }
+            else if (Find<Button>(form, "cancelButton").Text == "&Close")
+            {
+                statuses.Add(Rows(form).Single());
+                closed = true;
+                Find<Button>(form, "cancelButton").PerformClick();
+            }
+        };
+        var button = (ToolStripDropDownButton)Find<ToolStrip>(pane, "mainToolStrip").Items["toolStripUploadButton"];
+        button.ShowDropDown();
+        button.DropDownItems.Cast<ToolStripItem>().Single(item => item.Text == "To " + profileName).PerformClick();
+        button.HideDropDown();
+        Pump(() => closed && connect.GetCurrentProfileLabel(null) == "Source (connected)", "the promotion ends back on the source");
+        return statuses;
     }
 
     [Fact]
@@ -262,33 +297,7 @@ public class PromotionTests : IDisposable
     public void PromotedTemplateArrivesWithItsSettingsAndASecondPromotionUpdatesIt()
     {
         var pane = Download(Letter);
-        var statuses = new List<string>();
-        bool closed = false;
-        answer = form =>
-        {
-            if (!(form is TemplateUploadForm))
-                return;
-            if (Find<Button>(form, "promoteButton").Enabled)
-            {
-                statuses.Add(Rows(form).Single());
-                Find<Button>(form, "promoteButton").PerformClick();
-            }
-            else if (Find<Button>(form, "cancelButton").Text == "&Close")
-            {
-                statuses.Add(Rows(form).Single());
-                closed = true;
-                Find<Button>(form, "cancelButton").PerformClick();
-            }
-        };
-        for (int promotion = 0; promotion < 2; promotion++)
-        {
-            var button = (ToolStripDropDownButton)Find<ToolStrip>(pane, "mainToolStrip").Items["toolStripUploadButton"];
-            button.ShowDropDown();
-            button.DropDownItems.Cast<ToolStripItem>().Single(item => item.Text == "To Target").PerformClick();
-            button.HideDropDown();
-            Pump(() => closed && connect.GetCurrentProfileLabel(null) == "Source (connected)", "the promotion ends back on the source");
-            closed = false;
-        }
+        var statuses = Promote(pane, "Target").Concat(Promote(pane, "Target"));
 
         Assert.Equal(new[] { "The template will be added to the environment.", "Complete!", "The template will be overwritten.", "Complete!" }, statuses.Select(s => s.Split(new[] { ": " }, StringSplitOptions.None).Last()));
         Assert.Equal(Rows("Source", "Template", Letter).Single()["TemplateData"], Rows("Target", "Template", Letter).Single()["TemplateData"]);
@@ -307,5 +316,37 @@ public class PromotionTests : IDisposable
         Pump(() => notices == 1 && connect.GetCurrentProfileLabel(null) == "Source (connected)", "a Compare Result window opens");
 
         Assert.Equal("Dear member,\r+ Your benefit is ready.\r- Your benefit is delayed.", ((WordDocument)result().Document).Text.TrimEnd('\r'));
+    }
+
+    /// <summary>
+    /// Word's user interface thread: posts run in its message loop (Pump, and the answerer's ticks in modal
+    /// loops), and a blocking wait on it runs them too, as an STA thread pumps while it waits. Mono 6.8's HTTP
+    /// stack resumes a synchronous Facade call through the caller's context, so without this a call made on
+    /// this thread would at times wait for itself until it timed out.
+    /// </summary>
+    private class WordThreadContext : SynchronizationContext
+    {
+        private readonly ConcurrentQueue<KeyValuePair<SendOrPostCallback, object>> posts = new ConcurrentQueue<KeyValuePair<SendOrPostCallback, object>>();
+
+        public WordThreadContext() { SetWaitNotificationRequired(); }
+
+        public override SynchronizationContext CreateCopy() => this;
+
+        public override void Post(SendOrPostCallback callback, object state) => posts.Enqueue(new KeyValuePair<SendOrPostCallback, object>(callback, state));
+
+        public void RunPosts()
+        {
+            while (posts.TryDequeue(out var post))
+                post.Key(post.Value);
+        }
+
+        public override int Wait(IntPtr[] waitHandles, bool waitAll, int millisecondsTimeout)
+        {
+            var stopwatch = Stopwatch.StartNew();
+            int result;
+            while ((result = WaitHelper(waitHandles, waitAll, 10)) == 0x102 && (millisecondsTimeout < 0 || stopwatch.ElapsedMilliseconds < millisecondsTimeout))
+                RunPosts();
+            return result;
+        }
     }
 }

@@ -28,17 +28,23 @@ public class PublicApiServer : IDisposable
 {
     private readonly Process process;
 
-    public PublicApiServer()
+    public PublicApiServer() : this(Path.Combine(Path.GetTempPath(), "PublicApiTests-" + Guid.NewGuid().ToString("N")))
+    {
+    }
+
+    /// <summary>
+    /// Starts the stand-in on a free port with its store in the folder given, seeded with the Facade
+    /// stand-in's data.
+    /// </summary>
+    internal PublicApiServer(string storeFolder)
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         Port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
-        StoreFolder = Path.Combine(Path.GetTempPath(), "PublicApiTests-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(StoreFolder);
-        File.Copy(Path.Combine(FacadeTests.Root, "stubs", "FacadeServer", "FacadeData.xml"), Path.Combine(StoreFolder, "Seed.xml"), true);
+        StoreFolder = storeFolder;
         string exe = Path.Combine(FacadeTests.Root, "stubs", "PublicApiServer", "bin", "Debug", "PublicApiServer.exe");
-        process = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" --port {Port} --store \"{StoreFolder}\" --data \"{StoreFolder}/Seed.xml\"") { UseShellExecute = false, RedirectStandardOutput = true });
+        process = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" --port {Port} --store \"{StoreFolder}\"") { UseShellExecute = false, RedirectStandardOutput = true });
         Assert.StartsWith("Public API stand-in listening", process.StandardOutput.ReadLine());
         Task.Run(() => process.StandardOutput.ReadToEnd());
     }
@@ -48,6 +54,25 @@ public class PublicApiServer : IDisposable
     public string StoreFolder { get; }
 
     public string Authority => $"http://127.0.0.1:{Port}/signin";
+
+    /// <summary>
+    /// Adds a Generic OAuth profile for this stand-in to the add-in's profiles in the registry.
+    /// </summary>
+    internal void AddProfile(string name)
+    {
+        using (var key = Registry.CurrentUser.CreateSubKey(Connect.RegistryRoot.Substring(Connect.RegistryRoot.IndexOf('\\') + 1) + @"\Profiles\" + name.Replace(" ", "")))
+        using (var api = key.CreateSubKey("PublicApi"))
+        {
+            key.SetValue("Name", name);
+            key.SetValue("OAuth", 1);
+            key.SetValue("FacadeUrl", $"http://127.0.0.1:{Port}/FacadeService");
+            api.SetValue("Url", $"http://127.0.0.1:{Port}/");
+            api.SetValue("OAuthProviderType", "Generic");
+            api.SetValue("OAuthAuthority", Authority);
+            api.SetValue("OAuthClientId", "template-editor");
+            api.SetValue("OAuthScopes", "openid,template-editor");
+        }
+    }
 
     public void Dispose()
     {
@@ -76,18 +101,7 @@ public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
     {
         this.server = server;
         Dispose();
-        using (var key = Registry.CurrentUser.CreateSubKey(RegistrySubKey + @"\Profiles\PublicApiTest"))
-        using (var api = key.CreateSubKey("PublicApi"))
-        {
-            key.SetValue("Name", ProfileName);
-            key.SetValue("OAuth", 1);
-            key.SetValue("FacadeUrl", $"http://127.0.0.1:{server.Port}/FacadeService");
-            api.SetValue("Url", $"http://127.0.0.1:{server.Port}/");
-            api.SetValue("OAuthProviderType", "Generic");
-            api.SetValue("OAuthAuthority", server.Authority);
-            api.SetValue("OAuthClientId", "template-editor");
-            api.SetValue("OAuthScopes", "openid,template-editor");
-        }
+        server.AddProfile(ProfileName);
 
         loader = new AddInLoader(word);
         loader.Start(typeof(Connect).Assembly.Location);
@@ -204,7 +218,7 @@ public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
         Assert.Contains(await Editor.GetUsersAsync(), user => user.DisplayName == "Alice Author");
         string refreshed = StoredToken["AccessToken"].GetString();
         Assert.NotEqual(first, refreshed);
-        string raw = (string)Registry.CurrentUser.OpenSubKey(RegistrySubKey + @"\Profiles\PublicApiTest\PublicApi").GetValue("_token");
+        string raw = (string)Registry.CurrentUser.OpenSubKey(RegistrySubKey + @"\Profiles\" + ProfileName.Replace(" ", "") + @"\PublicApi").GetValue("_token");
         Assert.DoesNotContain(refreshed.Substring(refreshed.Length - 20), raw);
     });
 
@@ -270,26 +284,22 @@ public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
         {
             if (form is ViewTemplateCategories)
             {
-                // The new category's name is typed into the label editor it opens in (opened again
-                // should an edit end unnamed).
+                // The new category's name is typed into the label editor it opens in. Add is clicked
+                // in the timer's tick, as from Word's message loop: a posted call runs under Mono with
+                // no Windows Forms context, so the handler would go on off this thread.
                 var tree = (TreeView)form.Controls.Find("categoryTreeView", true)[0];
                 TreeNode added = TemplateFacadeTests.Node(tree.Nodes, "[New Category]");
                 TextBox label = tree.Controls.OfType<TextBox>().FirstOrDefault(box => box.Visible);
-                File.AppendAllText("/tmp/pa-debug.log", $"{DateTime.Now:HH:mm:ss.fff} adding={adding} added={added?.Text} label={label?.Text} focused={tree.Focused} sel={tree.SelectedNode?.Text} nodes={string.Join(",", tree.Nodes.Cast<TreeNode>().Select(n => n.Text + "(" + string.Join(",", n.Nodes.Cast<TreeNode>().Select(c => c.Text)) + ")"))}\n");
-                if (!adding) tree.AfterLabelEdit += (o, e) => File.AppendAllText("/tmp/pa-debug.log", $"after label edit {e.Label} {e.CancelEdit} {e.Node.Text}\n");
-                if (!adding) tree.BeforeLabelEdit += (o, e) => File.AppendAllText("/tmp/pa-debug.log", $"before label edit {e.Label} {e.CancelEdit} {e.Node.Text} {Environment.StackTrace}\n");
                 if (!adding && (tree.SelectedNode = TemplateFacadeTests.Node(tree.Nodes, "Benefits")) != null)
                 {
                     adding = true;
-                    form.BeginInvoke((Action)((ToolStrip)form.Controls.Find("toolStrip", true)[0]).Items["addToolStripButton"].PerformClick);
+                    ((ToolStrip)form.Controls.Find("toolStrip", true)[0]).Items["addToolStripButton"].PerformClick();
                 }
                 else if (added != null && label != null)
                 {
                     label.Text = "Notices";
                     added.EndEdit(false);
                 }
-                else if (added != null)
-                    added.BeginEdit();
                 else if (TemplateFacadeTests.Node(tree.Nodes, "Notices") is TreeNode notices && !chosen)
                 {
                     notices.Checked = chosen = true;
@@ -343,5 +353,28 @@ public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
         string sent = Assert.Single(Directory.GetDirectories(Path.Combine(server.StoreFolder, "Distributions")));
         Assert.Contains(">Review<", File.ReadAllText(Path.Combine(sent, "Message.xml")));
         Assert.True(File.Exists(Path.Combine(sent, "Document.docx")));
+    }
+}
+
+/// <summary>
+/// Promotion from the Facade environment of the "Source" profile to the environment of a Generic
+/// OAuth profile, the Public API replacement.
+/// </summary>
+public partial class PromotionTests
+{
+    [Fact]
+    public void TemplateIsPromotedToTheEnvironmentOfAnOAuthProfile()
+    {
+        using (var api = new PublicApiServer(Path.Combine(folder, "Api")))
+        {
+            api.AddProfile("Api");
+            var pane = Download(Letter);
+
+            Assert.Equal(new[] { "The template will be added to the environment.", "Complete!" }, Promote(pane, "Api").Select(s => s.Split(new[] { ": " }, StringSplitOptions.None).Last()));
+            Assert.Equal(Rows("Source", "Template", Letter).Single()["TemplateData"], Rows("Api", "Template", Letter).Single()["TemplateData"]);
+            Assert.Equal(30, Rows("Api", "Documents", Letter).Single()["ReturnDays"]);
+            Assert.Equal(new[] { Benefits, Pensions }, Rows("Api", "TemplateCategoryLink", Letter).Select(row => row["TemplateCategoryKey"].ToString()).OrderBy(key => key));
+            Assert.Equal(1001, Rows("Api", "EDMIndexTemplateLink", Letter).Single()["EDMDocumentTypeCd"]);
+        }
     }
 }

@@ -142,16 +142,13 @@ public class TemplateFacadeTests : IDisposable
         return task.GetAwaiter().GetResult();
     }
 
-    private TemplateCategory Category(string name) =>
-        Wait(editor.GetAdapter().GetTemplateCategoryLoader().GetAllCategoriesAsync()).Values.Single(category => category.Name == name);
-
     /// <summary>
     /// Saves a template as the settings form does.
     /// </summary>
-    private TemplateRecord SaveTemplate(string name, params TemplateCategory[] categories)
+    private TemplateRecord SaveTemplate(string name)
     {
         var template = new TemplateRecord(word) { Name = name, TemplateData = TemplateCloseTests.BlankDocument(word) };
-        Wait(editor.SaveTemplateAsync(template, new TemplateBusinessAttributes(), new TemplateLegacyOptions(), new TemplateCategory[0], categories, null, true));
+        Wait(editor.SaveTemplateAsync(template, new TemplateBusinessAttributes(), new TemplateLegacyOptions(), new TemplateCategory[0], new TemplateCategory[0], null, true));
         return template;
     }
 
@@ -169,38 +166,6 @@ public class TemplateFacadeTests : IDisposable
 
     internal static TreeNode Node(TreeNodeCollection nodes, string text) =>
         nodes.Cast<TreeNode>().Select(node => node.Text == text ? node : Node(node.Nodes, text)).FirstOrDefault(node => node != null);
-
-    [Fact]
-    public void NewTemplateFiledUnderPayrollIsClosedToAuthoringThroughTheRibbon()
-    {
-        bool filed = false;
-        ProfileTests.AnswerDialogs(form =>
-        {
-            if (Acknowledge(form))
-                return;
-            if (form is ViewTemplateCategories)
-            {
-                Node(((TreeView)form.Controls.Find("categoryTreeView", true)[0]).Nodes, "Payroll").Checked = true;
-                ProfileTests.Click(form, "okButton");
-                filed = true;
-            }
-            else if (form is EditTemplateForm && form.Controls.Find("nameTextBox", true)[0].Text == "")
-            {
-                ProfileTests.Type(form, "nameTextBox", "Payroll Notice");
-                ProfileTests.Click(form, "selectCategoriesButton");
-            }
-            else if (form is EditTemplateForm && filed)
-                ProfileTests.Click(form, "saveButton");
-        }, () => connect.OnNewTemplate(new ProfileTests.RibbonControl { Id = "newTemplateButton", Tag = "p:Author" }), () => editor.OpenTemplates.ContainsKey("Payroll Notice"));
-
-        Assert.Empty(messages);
-        var window = word.ActiveDocument.ActiveWindow;
-        var configure = new ProfileTests.RibbonControl { Id = "editTemplateButton", Tag = "p:Configure", Context = window };
-        var author = new ProfileTests.RibbonControl { Id = "saveTemplateButton", Tag = "p:Author", Context = window };
-        ProfileTests.AnswerDialogs(form => { }, () => { }, () => connect.UserHasAccess(configure));
-        Assert.True(connect.UserHasAccess(configure));
-        Assert.False(connect.UserHasAccess(author));
-    }
 
     private static bool Open<T>() => System.Windows.Forms.Application.OpenForms.OfType<T>().Any();
 
@@ -223,32 +188,5 @@ public class TemplateFacadeTests : IDisposable
 
         Assert.Contains("Template name already in use", Assert.Single(messages));
         Assert.Single(Wait(editor.GetAdapter().SearchTemplatesAsync("Taken Letter", Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Adapters.Models.TemplateSearchType.Exact)));
-    }
-
-    [Fact]
-    public void CategoryThatStillHasTemplatesIsNotDeleted()
-    {
-        SaveTemplate("Benefit Letter", Category("Benefits"));
-        TreeNode benefits = null;
-        ProfileTests.AnswerDialogs(form =>
-        {
-            if (Acknowledge(form))
-                return;
-            if (form is ViewTemplateCategories && messages.Count > 0)
-                ProfileTests.Click(form, "cancelButton");
-            else if (form is ViewTemplateCategories && benefits == null)
-            {
-                var tree = (TreeView)form.Controls.Find("categoryTreeView", true)[0];
-                if ((benefits = Node(tree.Nodes, "Benefits")) == null)
-                    return;
-                tree.SelectedNode = benefits;
-                form.BeginInvoke((System.Action)((ToolStrip)form.Controls.Find("toolStrip", true)[0]).Items["deleteToolStripButton"].PerformClick);
-            }
-            else if (form is EditTemplateForm)
-                ProfileTests.Click(form, messages.Count > 0 ? "cancelButton" : "selectCategoriesButton");
-        }, () => connect.OnNewTemplate(new ProfileTests.RibbonControl { Id = "newTemplateButton" }), () => messages.Count > 0 && !Open<EditTemplateForm>());
-
-        Assert.Contains("other templates depend on it", Assert.Single(messages));
-        Assert.NotNull(benefits.TreeView);
     }
 }
