@@ -26,7 +26,6 @@ public class TaskPaneTests : IDisposable
 
     public TaskPaneTests()
     {
-        System.IO.File.AppendAllText("/tmp/h7/trace.log", "ctor\n");
         object missing = Type.Missing;
         object path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".docx");
         var blank = new WordApplication().Documents.Add(ref missing, ref missing, ref missing, ref missing);
@@ -41,7 +40,7 @@ public class TaskPaneTests : IDisposable
         document = editor.OpenTemplate(template);
     }
 
-    public void Dispose() { System.IO.File.AppendAllText("/tmp/h7/trace.log", "dispose start\n"); loader.Shutdown(); System.IO.File.AppendAllText("/tmp/h7/trace.log", "dispose end\n"); }
+    public void Dispose() { loader.Shutdown(); }
 
     private ProfileTests.RibbonControl Toggle(string id) => new ProfileTests.RibbonControl { Id = id, Context = document.ActiveWindow };
 
@@ -56,7 +55,6 @@ public class TaskPaneTests : IDisposable
     [Fact]
     public void InformationPaneShowsTheOpenTemplateAndGoesWithTheDocument()
     {
-        System.IO.File.AppendAllText("/tmp/h7/trace.log", "info start\n");
         var toggle = Toggle("templateInformationButton");
         connect.OnTemplateInformationButtonToggled(toggle, false);
         Assert.False(connect.OnGetTemplateInformationButtonPressed(toggle));
@@ -69,7 +67,6 @@ public class TaskPaneTests : IDisposable
 
         CloseDocument();
         Assert.Empty(loader.TaskPanes.Panes);
-        System.IO.File.AppendAllText("/tmp/h7/trace.log", "info end\n");
     }
 
     [Fact]
@@ -88,33 +85,21 @@ public class TaskPaneTests : IDisposable
     [Fact]
     public void DesignerPaneListsTheSampleDataFieldsAndInsertsOneOnDoubleClick()
     {
-        System.IO.File.AppendAllText("/tmp/h7/trace.log", "lists start\n");
         template.DataContract = "MemberBenefitLetter";
-        System.IO.File.AppendAllText("/tmp/h7/trace.log", "step 1\n");
         template.MergeDatabase = new DataSet { Tables = { new DataTable("AccountParty") { Columns = { "FirstName" } } } };
-        System.IO.File.AppendAllText("/tmp/h7/trace.log", "step 2\n");
         var toggle = Toggle("templateDesignerButton");
-        System.IO.File.AppendAllText("/tmp/h7/trace.log", "step 3\n");
         connect.OnTemplateDesignerButtonToggled(toggle, true);
-        System.IO.File.AppendAllText("/tmp/h7/trace.log", "step 4\n");
         var tree = (TreeView)Pane<TemplateDesignerTaskPane>().Controls.Find("fieldsTreeView", true)[0];
-        System.IO.File.AppendAllText("/tmp/h7/trace.log", "step 5\n");
+        // Expanding runs an async void handler; with no message loop here its end must not be posted to one.
+        System.Threading.SynchronizationContext.SetSynchronizationContext(null);
         tree.Nodes["AvailableFields"].Expand();
-        System.IO.File.AppendAllText("/tmp/h7/trace.log", "step 6\n");
         var field = tree.Nodes["AvailableFields"].Nodes["Table_AccountParty"].Nodes["FirstName"];
-        System.IO.File.AppendAllText("/tmp/h7/trace.log", "step 8\n");
         typeof(TreeView).GetMethod("OnNodeMouseDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tree, new object[] { new TreeNodeMouseClickEventArgs(field, MouseButtons.Left, 2, 0, 0) });
-        System.IO.File.AppendAllText("/tmp/h7/trace.log", "step 9\n");
         Assert.Contains(document.Fields.Cast<Field>(), f => f.Code.Text.Trim() == "MERGEFIELD FirstName");
-        System.IO.File.AppendAllText("/tmp/h7/trace.log", "step 10\n");
 
         connect.OnTemplateDesignerButtonToggled(toggle, false);
-        System.IO.File.AppendAllText("/tmp/h7/trace.log", "step 12\n");
         Assert.Null(Pane<TemplateDesignerTaskPane>());
-        System.IO.File.AppendAllText("/tmp/h7/trace.log", "step 13\n");
         Assert.False(connect.OnGetTemplateDesignerButtonPressed(toggle));
-        System.IO.File.AppendAllText("/tmp/h7/trace.log", "step 14\n");
-        System.IO.File.AppendAllText("/tmp/h7/trace.log", "lists end\n");
     }
 
     [Fact]
