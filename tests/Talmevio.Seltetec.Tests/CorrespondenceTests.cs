@@ -16,6 +16,7 @@ using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor;
 using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Forms;
 using Talmevio.Seltetec.Tools.CorrespondenceSamples;
 using WordHost.Model;
+using WordHost.Shell;
 using Xunit;
 
 /// <summary>
@@ -58,7 +59,7 @@ public class CorrespondenceTests : IDisposable
         if (facadeUrl == null)
             Assert.True(SpinWait.SpinUntil(() => connect.UserHasAccess(new ProfileTests.RibbonControl { Id = "reviewed", Tag = "p:ReviewDocument" }), TimeSpan.FromSeconds(30)));
         // From here on this thread is Word's UI thread: the add-in's continuations and dialogs run on its messages.
-        SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+        WordThreadContext.Install();
         typeof(Connect).GetField("templateRibbon", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(connect, new Ribbon { Checked = permissionChecked });
         return connect;
     }

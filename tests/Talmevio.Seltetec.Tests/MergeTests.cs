@@ -153,7 +153,6 @@ public class MergeTests : IDisposable
 
         facade = new FacadeTests();
         FacadeTests.ResetFacadeUtility();
-        SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
         loader = new AddInLoader(new WordApplication());
         loader.Start(typeof(Connect).Assembly.Location);
         connect = (Connect)loader.AddIn;

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
@@ -38,7 +37,6 @@ public partial class PromotionTests : IDisposable
     private readonly WordApplication word = new WordApplication();
     private AddInLoader loader;
     private Connect connect;
-    private readonly WordThreadContext wordThread = new WordThreadContext();
     private readonly System.Windows.Forms.Timer answerer = new System.Windows.Forms.Timer { Interval = 100 };
     private Action<Form> answer = form => { };
     private readonly Dictionary<Form, int> ticksShown = new Dictionary<Form, int>();
@@ -68,7 +66,6 @@ public partial class PromotionTests : IDisposable
     /// </summary>
     private void StartWord()
     {
-        SynchronizationContext.SetSynchronizationContext(wordThread);
         FacadeTests.ResetFacadeUtility();
         loader = new AddInLoader(word);
         loader.Start(typeof(Connect).Assembly.Location);
@@ -76,7 +73,7 @@ public partial class PromotionTests : IDisposable
         // Mono raises no Idle in a modal loop started while events are pumped; its timers do run there.
         answerer.Tick += OnTick;
         answerer.Start();
-        Pump(() => connect.GetCurrentProfileLabel(null) == "Source (connected)", "the source environment connects: " + connect.GetCurrentProfileLabel(null));
+        Pump(() => connect.UserHasAccess(new ProfileTests.RibbonControl { Id = "downloadForPromotionButton", Tag = "p:PromoteDownload" }), "the source environment connects");
     }
 
     public void Dispose()
@@ -129,12 +126,13 @@ public partial class PromotionTests : IDisposable
     }
 
     /// <summary>
-    /// The rows of a store table of the environment that concern the template.
+    /// The rows of a store table of the environment (its seed while nothing has changed) that concern the template.
     /// </summary>
     private DataRow[] Rows(string profileName, string table, Guid templateId)
     {
         var store = new DataSet();
-        store.ReadXml(Path.Combine(folder, profileName, "Store.xml"), XmlReadMode.ReadSchema);
+        string saved = Path.Combine(folder, profileName, "Store.xml");
+        store.ReadXml(File.Exists(saved) ? saved : Path.Combine(folder, profileName + ".xml"));
         return store.Tables[table].Select($"TemplateID = '{templateId}'");
     }
 
@@ -159,7 +157,6 @@ public partial class PromotionTests : IDisposable
             }
         }
         answerer.Start();
-        wordThread.RunPosts();
     }
 
     private void Pump(Func<bool> done, string what)
@@ -169,7 +166,6 @@ public partial class PromotionTests : IDisposable
         {
             Assert.True(stopwatch.Elapsed < TimeSpan.FromSeconds(60), what + string.Concat(unanswered.Select(text => "; closed " + text)));
             Application.DoEvents();
-            wordThread.RunPosts();
             Thread.Sleep(10);
         }
     }
@@ -286,7 +282,14 @@ public partial class PromotionTests : IDisposable
 
         Find<ListBox>(pane, "templateList").SetSelected(0, true);
         var shown = new List<string>();
-        answer = form => { shown.AddRange(Rows(form)); form.Close(); };
+        answer = form =>
+        {
+            if (form is OfflineTemplateHistoryForm || form is OfflineTemplateSummaryForm)
+            {
+                shown.AddRange(Rows(form));
+                form.Close();
+            }
+        };
         MenuItem(pane, "historyToolStripMenuItem").PerformClick();
         MenuItem(pane, "viewTemplateSettingsToolStripMenuItem").PerformClick();
         Assert.Contains(shown, row => row.Contains("Added offline template 'Promotion Letter' from '" + archive));
@@ -316,37 +319,5 @@ public partial class PromotionTests : IDisposable
         Pump(() => notices == 1 && connect.GetCurrentProfileLabel(null) == "Source (connected)", "a Compare Result window opens");
 
         Assert.Equal("Dear member,\r+ Your benefit is ready.\r- Your benefit is delayed.", ((WordDocument)result().Document).Text.TrimEnd('\r'));
-    }
-
-    /// <summary>
-    /// Word's user interface thread: posts run in its message loop (Pump, and the answerer's ticks in modal
-    /// loops), and a blocking wait on it runs them too, as an STA thread pumps while it waits. Mono 6.8's HTTP
-    /// stack resumes a synchronous Facade call through the caller's context, so without this a call made on
-    /// this thread would at times wait for itself until it timed out.
-    /// </summary>
-    private class WordThreadContext : SynchronizationContext
-    {
-        private readonly ConcurrentQueue<KeyValuePair<SendOrPostCallback, object>> posts = new ConcurrentQueue<KeyValuePair<SendOrPostCallback, object>>();
-
-        public WordThreadContext() { SetWaitNotificationRequired(); }
-
-        public override SynchronizationContext CreateCopy() => this;
-
-        public override void Post(SendOrPostCallback callback, object state) => posts.Enqueue(new KeyValuePair<SendOrPostCallback, object>(callback, state));
-
-        public void RunPosts()
-        {
-            while (posts.TryDequeue(out var post))
-                post.Key(post.Value);
-        }
-
-        public override int Wait(IntPtr[] waitHandles, bool waitAll, int millisecondsTimeout)
-        {
-            var stopwatch = Stopwatch.StartNew();
-            int result;
-            while ((result = WaitHelper(waitHandles, waitAll, 10)) == 0x102 && (millisecondsTimeout < 0 || stopwatch.ElapsedMilliseconds < millisecondsTimeout))
-                RunPosts();
-            return result;
-        }
     }
 }

@@ -101,6 +101,9 @@ public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
     {
         this.server = server;
         Dispose();
+        // A handler an earlier test left unfinished (its thread pumps no more messages) would keep
+        // ClickGuard ignoring its control.
+        RunningHandlers.Clear();
         server.AddProfile(ProfileName);
 
         loader = new AddInLoader(word);
@@ -115,12 +118,6 @@ public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
         Environment.SetEnvironmentVariable("XDG_OPEN_LOG_DIR", null);
         Registry.CurrentUser.DeleteSubKeyTree(RegistrySubKey, false);
     }
-
-    /// <summary>
-    /// Runs the steps on the thread pool: the add-in's start gave this thread a Windows Forms
-    /// context whose messages nothing pumps here.
-    /// </summary>
-    private static void Run(Func<Task> steps) => Task.Run(steps).GetAwaiter().GetResult();
 
     private T Field<T>(string name) => (T)typeof(Connect).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(connect);
 
@@ -162,21 +159,34 @@ public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
 
     private static T Wait<T>(System.Threading.Tasks.Task<T> task)
     {
-        ProfileTests.AnswerDialogs(form => { }, () => { }, () => task.IsCompleted);
+        Pump(() => task.IsCompleted);
         return task.GetAwaiter().GetResult();
     }
+
+    /// <summary>
+    /// The controls whose handlers ClickGuard holds as running.
+    /// </summary>
+    private static System.Collections.IDictionary RunningHandlers =>
+        (System.Collections.IDictionary)typeof(ClickGuard).GetField("activeGuards", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 
     /// <summary>
     /// Presses the ribbon control as Word does, answering dialogs until the condition holds and the
     /// control's handler has ended: xunit waits for async void handlers, whose ends run on this
     /// thread's messages.
     /// </summary>
-    private void Press(string callback, string id, Action<Form> answer, Func<bool> until, string tag = null)
+    private void Press(string callback, string id, Action<Form> answer, Func<bool> until, string tag = null) =>
+        Pump(() => until() && !RunningHandlers.Contains(id), answer, () => loader.Invoke(callback, new ProfileTests.RibbonControl { Id = id, Tag = tag }));
+
+    /// <summary>
+    /// Runs the step, answering dialogs, and pumps this thread's messages until the condition holds
+    /// and a little longer, for the ends of the handlers that made it hold.
+    /// </summary>
+    private static void Pump(Func<bool> until, Action<Form> answer = null, Action run = null)
     {
-        var running = (System.Collections.IDictionary)typeof(ClickGuard).GetField("activeGuards", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-        ProfileTests.AnswerDialogs(answer, () => loader.Invoke(callback, new ProfileTests.RibbonControl { Id = id, Tag = tag }), () => until() && !running.Contains(id));
+        ProfileTests.AnswerDialogs(answer ?? (form => { }), run ?? (() => { }), until);
         for (int pass = 0; pass < 10; pass++, Thread.Sleep(10))
             System.Windows.Forms.Application.DoEvents();
+        Assert.True(until());
     }
 
     /// <summary>
@@ -191,45 +201,42 @@ public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
     }
 
     [Fact]
-    public void FirstConnectionSignsInThroughTheBrowserAndARestartUsesTheStoredToken() => Run(async () =>
+    public void FirstConnectionSignsInThroughTheBrowserAndARestartUsesTheStoredToken()
     {
         string browserLog = BrowserLog();
-        Assert.True(await connect.SetActiveProfileAsync(profile));
-
-        Assert.Equal(ProfileName + " (connected)", connect.GetCurrentProfileLabel(null));
+        ChooseProfile();
         Assert.StartsWith(server.Authority + "/authorize?", File.ReadAllText(browserLog));
-        var author = new ProfileTests.RibbonControl { Id = "newTemplateButton", Tag = "p:Author" };
-        Assert.True(connect.UserHasAccess(author));
 
         var restarted = new AddInLoader(new WordApplication());
         restarted.Start(typeof(Connect).Assembly.Location);
-        Assert.True(SpinWait.SpinUntil(() => ((Connect)restarted.AddIn).UserHasAccess(author), TimeSpan.FromSeconds(30)));
+        var author = new ProfileTests.RibbonControl { Id = "newTemplateButton", Tag = "p:Author" };
+        Pump(() => ((Connect)restarted.AddIn).UserHasAccess(author));
         restarted.Shutdown();
         Assert.Single(File.ReadAllLines(browserLog));
-    });
+    }
 
     [Fact]
-    public void TokenPastHalfItsLifeIsRefreshedAndStoredEncrypted() => Run(async () =>
+    public void TokenPastHalfItsLifeIsRefreshedAndStoredEncrypted()
     {
-        await connect.SetActiveProfileAsync(profile);
+        ChooseProfile();
         string first = StoredToken["AccessToken"].GetString();
         StoreToken(first, DateTimeOffset.Now.AddMinutes(-50), DateTimeOffset.Now.AddMinutes(10), StoredToken["RefreshToken"].GetString());
 
-        Assert.Contains(await Editor.GetUsersAsync(), user => user.DisplayName == "Alice Author");
+        Assert.Contains(Wait(Editor.GetUsersAsync()), user => user.DisplayName == "Alice Author");
         string refreshed = StoredToken["AccessToken"].GetString();
         Assert.NotEqual(first, refreshed);
         string raw = (string)Registry.CurrentUser.OpenSubKey(RegistrySubKey + @"\Profiles\" + ProfileName.Replace(" ", "") + @"\PublicApi").GetValue("_token");
         Assert.DoesNotContain(refreshed.Substring(refreshed.Length - 20), raw);
-    });
+    }
 
     [Fact]
-    public void ExpiredTokenWhoseRefreshFailsIsReplacedByANewSignIn() => Run(async () =>
+    public void ExpiredTokenWhoseRefreshFailsIsReplacedByANewSignIn()
     {
         StoreToken("expired", DateTimeOffset.Now.AddHours(-2), DateTimeOffset.Now.AddHours(-1), "revoked");
 
-        Assert.True(await connect.SetActiveProfileAsync(profile));
+        ChooseProfile();
         Assert.NotEqual("revoked", StoredToken["RefreshToken"].GetString());
-    });
+    }
 
     [Fact]
     public void TemplateMadeThroughTheRibbonIsSavedEditedAndOpenedAgain()
@@ -347,7 +354,7 @@ public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
         ChooseProfile();
         string[] samples = Talmevio.Seltetec.Tools.CorrespondenceSamples.CorrespondenceSamples.Write(Path.Combine(server.StoreFolder, Guid.NewGuid().ToString("N")), $"http://127.0.0.1:{server.Port}/FacadeService", "http://pg.test.example.org/");
         var document = word.Documents.Open(samples[0]);
-        ProfileTests.AnswerDialogs(form => { }, () => { }, () => document.ProtectionType == WdProtectionType.wdNoProtection);
+        Pump(() => document.ProtectionType == WdProtectionType.wdNoProtection);
 
         Press("OnSaveToPensionGold", "saveToPensionGoldButton", CorrespondenceTests.Send, () => word.Documents.Count == 0);
         string sent = Assert.Single(Directory.GetDirectories(Path.Combine(server.StoreFolder, "Distributions")));

@@ -104,7 +104,7 @@ public class TemplateFacadeTests : IDisposable
     public TemplateFacadeTests()
     {
         Registry.CurrentUser.DeleteSubKeyTree(RegistrySubKey, false);
-        SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+        WordThreadContext.Install();
         server = FacadeTests.StartServer(store, "", out int port);
         var setup = new Connect();
         var profiles = (SeltetecConnectionProfileService)typeof(Connect).GetField("profileService", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(setup);

@@ -11,25 +11,34 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.ExtensionMethods
 {
     /// <summary>
     /// ShowWaitAfter with a message: if the task is still running after the delay, a small wait
-    /// window shows the message until the task ends. The window opens through the invoker, or on a
-    /// thread of its own when there is none.
+    /// window shows the message until the task ends. The window opens through the invoker, else on
+    /// the caller's thread through its synchronization context, or on a thread of its own when there
+    /// is neither.
     /// </summary>
     public static class CustomTaskExtensionMethods
     {
         public static Task<T> ShowWaitAfter<T>(this Task<T> task, int milliseconds, string message, ISynchronizeInvoke invoker = null, CancellationTokenSource cancellationTokenSource = null)
         {
-            return task.ShowWaitAfter(milliseconds, context => ShowWaitForm(context.Task, message, invoker), cancellationTokenSource, null);
+            var caller = SynchronizationContext.Current;
+            return task.ShowWaitAfter(milliseconds, context => ShowWaitForm(context.Task, message, invoker, caller), cancellationTokenSource, null);
         }
 
         public static Task ShowWaitAfter(this Task task, int milliseconds, string message, ISynchronizeInvoke invoker = null, CancellationTokenSource cancellationTokenSource = null)
         {
-            return task.ShowWaitAfter(milliseconds, context => ShowWaitForm(context.Task, message, invoker), cancellationTokenSource, null);
+            var caller = SynchronizationContext.Current;
+            return task.ShowWaitAfter(milliseconds, context => ShowWaitForm(context.Task, message, invoker, caller), cancellationTokenSource, null);
         }
 
-        private static void ShowWaitForm(Task task, string message, ISynchronizeInvoke invoker)
+        private static void ShowWaitForm(Task task, string message, ISynchronizeInvoke invoker, SynchronizationContext caller)
         {
             Action show = () =>
             {
+                // The invoker may run this only after the task has ended, when there is nothing to wait for.
+                if (task.IsCompleted)
+                {
+                    return;
+                }
+
                 using (var form = new WaitForm(message))
                 {
                     // The close is queued once the window exists, so a task that ends first still
@@ -42,6 +51,11 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.ExtensionMethods
             if (invoker != null)
             {
                 invoker.BeginInvoke(show, null);
+            }
+            else if (caller != null && caller.GetType() != typeof(SynchronizationContext))
+            {
+                // A context of its own type posts to its thread; the base type posts to the pool.
+                caller.Post(state => show(), null);
             }
             else
             {

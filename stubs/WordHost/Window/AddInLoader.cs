@@ -16,7 +16,8 @@ namespace WordHost.Shell
     /// <summary>
     /// Start does what Word does when it starts with a COM add-in: creates the class registered
     /// under the ProgId, then OnConnection, GetCustomUI, CTPFactoryAvailable, the ribbon's onLoad
-    /// callback and OnStartupComplete. Shutdown calls OnBeginShutdown and OnDisconnection.
+    /// callback and OnStartupComplete, on the calling thread, which becomes Word's user interface
+    /// thread. Shutdown calls OnBeginShutdown and OnDisconnection.
     /// Callbacks are called by name, as Office calls them through IDispatch.
     /// </summary>
     public class AddInLoader
@@ -65,6 +66,7 @@ namespace WordHost.Shell
 
         public void Start(string assemblyPath)
         {
+            WordThreadContext.Install();
             addInFolder = Path.GetDirectoryName(Path.GetFullPath(assemblyPath));
             AppDomain.CurrentDomain.AssemblyResolve += ResolveFromAddInFolder;
             Assembly assembly = Assembly.LoadFrom(assemblyPath);
