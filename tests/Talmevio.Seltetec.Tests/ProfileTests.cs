@@ -50,6 +50,8 @@ public class ProfileTests : IDisposable
     /// </summary>
     internal static void AnswerDialogs(Action<Form> answer, Action run, Func<bool> until = null)
     {
+        // The add-in runs with the context of Word's thread, not the one xunit gives the test.
+        WordThreadContext.Install();
         var deadline = DateTime.Now.AddSeconds(30);
         using (var timer = new Timer { Interval = 100 })
         {

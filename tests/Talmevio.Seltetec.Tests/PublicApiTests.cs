@@ -174,7 +174,9 @@ public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
     /// control's handler has ended: xunit waits for async void handlers, whose ends run on this
     /// thread's messages.
     /// </summary>
-    private void Press(string callback, string id, Action<Form> answer, Func<bool> until, string tag = null) =>
+    private void Press(string callback, string id, Action<Form> answer, Func<bool> until, string tag = null) => Press(loader, callback, id, answer, until, tag);
+
+    internal static void Press(AddInLoader loader, string callback, string id, Action<Form> answer, Func<bool> until, string tag = null) =>
         Pump(() => until() && !RunningHandlers.Contains(id), answer, () => loader.Invoke(callback, new ProfileTests.RibbonControl { Id = id, Tag = tag }));
 
     /// <summary>

@@ -12,6 +12,7 @@ using Microsoft.Win32;
 using Talmevio.Seltetec.Client.Profiles;
 using Talmevio.Seltetec.Client.Profiles.Security;
 using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor;
+using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Forms;
 using WordHost.Model;
 using WordHost.Shell;
 using Xunit;
@@ -136,8 +137,13 @@ public class TemplateFacadeTests : IDisposable
             Directory.Delete(store, true);
     }
 
-    private T Wait<T>(Task<T> task)
+    /// <summary>
+    /// Starts the call on Word's thread, with its context rather than xunit's, and pumps until it ends.
+    /// </summary>
+    private T Wait<T>(Func<Task<T>> call)
     {
+        WordThreadContext.Install();
+        var task = call();
         ProfileTests.AnswerDialogs(form => { }, () => { }, () => task.IsCompleted);
         return task.GetAwaiter().GetResult();
     }
@@ -148,7 +154,7 @@ public class TemplateFacadeTests : IDisposable
     private TemplateRecord SaveTemplate(string name)
     {
         var template = new TemplateRecord(word) { Name = name, TemplateData = TemplateCloseTests.BlankDocument(word) };
-        Wait(editor.SaveTemplateAsync(template, new TemplateBusinessAttributes(), new TemplateLegacyOptions(), new TemplateCategory[0], new TemplateCategory[0], null, true));
+        Wait(() => editor.SaveTemplateAsync(template, new TemplateBusinessAttributes(), new TemplateLegacyOptions(), new TemplateCategory[0], new TemplateCategory[0], null, true));
         return template;
     }
 
@@ -169,6 +175,37 @@ public class TemplateFacadeTests : IDisposable
 
     private static bool Open<T>() => System.Windows.Forms.Application.OpenForms.OfType<T>().Any();
 
+    private void Press(string callback, string id, Action<Form> answer, Func<bool> until) => PublicApiTests.Press(loader, callback, id, answer, until);
+
+    private IEnumerable<TemplateCategory> Categories(Guid? templateId = null) => templateId == null
+        ? Wait(() => editor.GetAdapter().GetTemplateCategoryLoader().GetAllCategoriesAsync()).Values
+        : Wait(() => editor.GetAdapter().GetTemplateCategoryLoader().GetTemplateCategoriesAsync(templateId.Value)).Values;
+
+    /// <summary>
+    /// Answers the new-template form: the name is typed, and the categories dialog, when a category
+    /// is to be chosen, is opened and answered before Save.
+    /// </summary>
+    private static Action<Form> NewTemplateAnswer(string name, string category = null)
+    {
+        bool chosen = category == null;
+        return form =>
+        {
+            if (form is ViewTemplateCategories && !chosen && Node(((TreeView)form.Controls.Find("categoryTreeView", true)[0]).Nodes, category) is TreeNode node)
+            {
+                node.Checked = chosen = true;
+                ProfileTests.Click(form, "okButton");
+            }
+            else if (form is EditTemplateForm && form.Controls.Find("nameTextBox", true)[0].Text == "")
+            {
+                ProfileTests.Type(form, "nameTextBox", name);
+                if (!chosen)
+                    ProfileTests.Click(form, "selectCategoriesButton");
+            }
+            else if (form is EditTemplateForm && chosen)
+                ProfileTests.Click(form, "saveButton");
+        };
+    }
+
     [Fact]
     public void NameAlreadyTakenIsRefused()
     {
@@ -187,6 +224,129 @@ public class TemplateFacadeTests : IDisposable
         }, () => connect.OnNewTemplate(new ProfileTests.RibbonControl { Id = "newTemplateButton" }), () => messages.Count > 0 && !Open<EditTemplateForm>());
 
         Assert.Contains("Template name already in use", Assert.Single(messages));
-        Assert.Single(Wait(editor.GetAdapter().SearchTemplatesAsync("Taken Letter", Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Adapters.Models.TemplateSearchType.Exact)));
+        Assert.Single(Wait(() => editor.GetAdapter().SearchTemplatesAsync("Taken Letter", Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Adapters.Models.TemplateSearchType.Exact)));
+    }
+
+    [Fact]
+    public void TemplateWithACategoryIsSavedFoundByAPartOfItsNameAndReopenedWithItsTextSettingsAndCategory()
+    {
+        string name = "Benefit Letter " + Guid.NewGuid().ToString("N");
+        Press("OnNewTemplate", "newTemplateButton", NewTemplateAnswer(name, "Benefits"), () => editor.OpenTemplates.ContainsKey(name));
+        string blank = editor.OpenTemplates[name].TemplateData;
+        word.Selection.TypeText("Dear member,");
+        Press("OnSaveTemplate", "saveTemplateButton", form => { }, () => editor.OpenTemplates[name].TemplateData != blank);
+        Press("OnEditTemplate", "editTemplateButton", form =>
+        {
+            if (form is EditTemplateForm && form.Controls.Find("descriptionTextBox", true)[0].Text == "")
+            {
+                ProfileTests.Type(form, "descriptionTextBox", "Member letter");
+                ProfileTests.Click(form, "saveButton");
+            }
+        }, () => editor.OpenTemplates[name].Description == "Member letter");
+        Guid templateId = editor.OpenTemplates[name].TemplateID;
+        word.ActiveDocument.Close(WdSaveOptions.wdDoNotSaveChanges);
+
+        Press("OnOpenTemplate", "openTemplateButton", form =>
+        {
+            if (!(form is TemplateChooserForm))
+                return;
+            if (form.Controls.Find("openButton", true)[0].Enabled)
+                ProfileTests.Click(form, "openButton");
+            else if (form.Controls.Find("searchTextBox", true)[0].Text == "")
+            {
+                ProfileTests.Type(form, "searchTextBox", name.Substring(8, 20));
+                ProfileTests.Click(form, "searchButton");
+            }
+        }, () => editor.OpenTemplates.ContainsKey(name));
+        Assert.Equal("Dear member,", ((WordDocument)word.ActiveDocument).Text.TrimEnd('\r'));
+        Assert.Equal("Member letter", editor.OpenTemplates[name].Description);
+        Assert.Equal(@"Individual Correspondence\Benefits", Assert.Single(Categories(templateId)).Path);
+    }
+
+    [Fact]
+    public void SaveAsGivesASecondTemplateWithTheDocumentsText()
+    {
+        string name = "Payment Letter " + Guid.NewGuid().ToString("N");
+        Press("OnNewTemplate", "newTemplateButton", NewTemplateAnswer(name), () => editor.OpenTemplates.ContainsKey(name));
+        word.Selection.TypeText("Your payment is ready.");
+        Press("OnSaveAsTemplate", "saveAsTemplateButton", NewTemplateAnswer(name + " Copy"), () => editor.OpenTemplates.ContainsKey(name + " Copy"));
+
+        Assert.Equal(2, Wait(() => editor.GetAdapter().SearchTemplatesAsync(name, Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Adapters.Models.TemplateSearchType.StartsWith)).Count());
+        Assert.Equal("Your payment is ready.", ((WordDocument)word.ActiveDocument).Text.TrimEnd('\r'));
+    }
+
+    [Fact]
+    public void LegacyTemplateIsCreatedInTheWord97Format()
+    {
+        string name = "Legacy Letter " + Guid.NewGuid().ToString("N");
+        Press("OnNewLegacyTemplate", "newLegacyTemplateButton", NewTemplateAnswer(name), () => editor.OpenTemplates.ContainsKey(name));
+
+        Assert.Equal((int)WdSaveFormat.wdFormatDocument, word.ActiveDocument.SaveFormat);
+        Assert.Single(Wait(() => editor.GetAdapter().SearchTemplatesAsync(name, Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Adapters.Models.TemplateSearchType.Exact)));
+    }
+
+    [Fact]
+    public void CategoryIsAddedRenamedAndDeletedButNotWhileATemplateHasIt()
+    {
+        var template = new TemplateRecord(word) { Name = "Benefit Notice", TemplateData = TemplateCloseTests.BlankDocument(word) };
+        var benefits = Categories().Where(category => category.Name == "Benefits").ToList();
+        Wait(() => editor.SaveTemplateAsync(template, new TemplateBusinessAttributes(), new TemplateLegacyOptions(), new TemplateCategory[0], benefits, null, true));
+        Task<List<string>> stored = null;
+        int step = 0;
+        bool asked = false;
+        ProfileTests.AnswerDialogs(form =>
+        {
+            if (Acknowledge(form))
+                return;
+            if (form is ViewTemplateCategories)
+            {
+                var tree = (TreeView)form.Controls.Find("categoryTreeView", true)[0];
+                var tools = ((ToolStrip)form.Controls.Find("toolStrip", true)[0]).Items;
+                TreeNode added = Node(tree.Nodes, "[New Category]");
+                TextBox label = tree.Controls.OfType<TextBox>().FirstOrDefault(box => box.Visible);
+                if (step == 0 && (tree.SelectedNode = Node(tree.Nodes, "Payroll")) != null)
+                    tools["addToolStripButton"].PerformClick();
+                else if (step == 1 && added != null && label != null)
+                {
+                    label.Text = "Notices";
+                    added.EndEdit(false);
+                }
+                else if (step == 2 && added == null && (stored == null || stored.IsCompleted && !stored.Result.Contains("Notices")))
+                {
+                    // The new name is read back from the store until it is there.
+                    stored = System.Threading.Tasks.Task.Run(async () => (await editor.GetAdapter().GetTemplateCategoryLoader().GetAllCategoriesAsync()).Values.Select(category => category.Name).ToList());
+                    return;
+                }
+                else if (step == 2 && stored?.IsCompleted == true)
+                {
+                    tree.SelectedNode = Node(tree.Nodes, "Benefits");
+                    tools["deleteToolStripButton"].PerformClick();
+                }
+                else if (step == 3 && messages.Count > 0)
+                {
+                    tree.SelectedNode = Node(tree.Nodes, "Notices");
+                    tools["deleteToolStripButton"].PerformClick();
+                }
+                else if (step == 4 && Node(tree.Nodes, "Notices") == null)
+                    ProfileTests.Click(form, "cancelButton");
+                else
+                    return;
+                step++;
+            }
+            else if (form is EditTemplateForm && !asked)
+            {
+                asked = true;
+                ProfileTests.Click(form, "selectCategoriesButton");
+            }
+            else if (form is EditTemplateForm && step == 5)
+                ProfileTests.Click(form, "cancelButton");
+        }, () => connect.OnNewTemplate(new ProfileTests.RibbonControl { Id = "newTemplateButton" }), () => step == 5 && !Open<EditTemplateForm>());
+
+        Assert.Contains("other templates depend on it", Assert.Single(messages));
+        var names = Categories().Select(category => category.Name).ToList();
+        Assert.Contains("Benefits", names);
+        Assert.Contains("Payroll", names);
+        Assert.DoesNotContain("Notices", names);
+        Assert.DoesNotContain("[New Category]", names);
     }
 }

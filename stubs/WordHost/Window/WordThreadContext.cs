@@ -4,6 +4,8 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Net;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 
@@ -12,8 +14,9 @@ namespace WordHost.Shell
     /// <summary>
     /// The synchronization context of Word's user interface thread, the one that creates it: posts run in
     /// its message loops, and also while it blocks in a wait, as an STA thread pumps while it waits. Mono
-    /// 6.8's HTTP stack resumes a synchronous Facade call through the caller's context, so without this a
-    /// call made on this thread would at times wait for itself until it timed out.
+    /// 6.8's HTTP stack resumes its own async steps through the caller's context, so a synchronous Facade
+    /// call made on this thread would wait for itself until it timed out: those steps, which need no
+    /// thread of the caller's, run on the pool.
     /// </summary>
     public class WordThreadContext : SynchronizationContext
     {
@@ -43,6 +46,12 @@ namespace WordHost.Shell
 
         public override void Post(SendOrPostCallback callback, object state)
         {
+            if (IsHttpStackStep(state))
+            {
+                ThreadPool.QueueUserWorkItem(_ => callback(state));
+                return;
+            }
+
             posts.Enqueue(new KeyValuePair<SendOrPostCallback, object>(callback, state));
             messages.BeginInvoke((Action)RunPosts);
         }
@@ -57,6 +66,16 @@ namespace WordHost.Shell
             {
                 callback(state);
             }
+        }
+
+        /// <summary>
+        /// Whether the post resumes an async method of System.dll, where Mono's HTTP stack is.
+        /// </summary>
+        private static bool IsHttpStackStep(object state)
+        {
+            object runner = (state as Delegate)?.Target;
+            object stateMachine = runner?.GetType().GetField("m_stateMachine", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(runner);
+            return stateMachine?.GetType().Assembly == typeof(HttpWebRequest).Assembly;
         }
 
         private void RunPosts()
