@@ -66,7 +66,6 @@ namespace WordHost.Shell
 
         public void Start(string assemblyPath)
         {
-            WordThreadContext.Install();
             addInFolder = Path.GetDirectoryName(Path.GetFullPath(assemblyPath));
             AppDomain.CurrentDomain.AssemblyResolve += ResolveFromAddInFolder;
             Assembly assembly = Assembly.LoadFrom(assemblyPath);
@@ -77,6 +76,9 @@ namespace WordHost.Shell
             }
 
             AddIn = Activator.CreateInstance(type);
+            // After the add-in's static constructor, which puts a Windows Forms context of its own on this
+            // thread: Word's thread context runs posts on this thread too, and also while the thread waits.
+            WordThreadContext.Install();
             Array custom = new object[0];
             (AddIn as IDTExtensibility2)?.OnConnection(Application, ext_ConnectMode.ext_cm_Startup, this, ref custom);
             if (AddIn is IRibbonExtensibility ribbonExtensibility)
