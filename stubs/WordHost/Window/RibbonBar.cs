@@ -52,7 +52,7 @@ namespace WordHost.Shell
             foreach (XElement tab in tabs.Where(t => t.Attribute("id") != null))
             {
                 var page = new TabPage { Name = (string)tab.Attribute("id") };
-                var groups = new FlowLayoutPanel { Dock = DockStyle.Fill, WrapContents = false, AutoScroll = true };
+                var groups = new FlowLayoutPanel { Dock = DockStyle.Fill, WrapContents = true, AutoScroll = true };
                 foreach (XElement group in tab.Elements(Ui + "group"))
                 {
                     var toolStrip = new ToolStrip { Dock = DockStyle.Fill, GripStyle = ToolStripGripStyle.Hidden, CanOverflow = false };

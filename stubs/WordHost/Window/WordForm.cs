@@ -27,7 +27,7 @@ namespace WordHost.Shell
         private readonly WordApplication application;
         private readonly string addInPath;
         private readonly List<string> fileNames;
-        private readonly TabControl ribbonTabs = new TabControl { Dock = DockStyle.Top, Height = 110 };
+        private readonly TabControl ribbonTabs = new TabControl { Dock = DockStyle.Top, Height = 260 };
         private readonly ToolStrip fileCommands = new ToolStrip { Dock = DockStyle.Fill, GripStyle = ToolStripGripStyle.Hidden };
         private readonly TextBox editor = new TextBox { Dock = DockStyle.Fill, Multiline = true, ScrollBars = ScrollBars.Vertical, AcceptsReturn = true, AcceptsTab = true, HideSelection = false, Font = new Font(FontFamily.GenericSansSerif, 11f) };
         private readonly Panel panePanel = new Panel { Dock = DockStyle.Right, Width = 340, Visible = false };
