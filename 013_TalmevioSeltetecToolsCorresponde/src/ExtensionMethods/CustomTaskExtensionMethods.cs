@@ -40,10 +40,18 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.ExtensionMethods
                 }
 
                 using (var form = new WaitForm(message))
+                using (var poll = new System.Windows.Forms.Timer { Interval = 100 })
                 {
-                    // The close is queued once the window exists, so a task that ends first still
-                    // closes it.
-                    form.Shown += (sender, e) => task.ContinueWith(t => form.BeginInvoke((Action)form.Close), TaskScheduler.Default);
+                    // The window looks for the task's end on every tick, so it closes even when the
+                    // task ends first, or while a dialog opened after it is still up.
+                    poll.Tick += (sender, e) =>
+                    {
+                        if (task.IsCompleted)
+                        {
+                            form.Close();
+                        }
+                    };
+                    poll.Start();
                     form.ShowDialog();
                 }
             };
