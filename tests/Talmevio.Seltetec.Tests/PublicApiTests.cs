@@ -245,40 +245,15 @@ public class PublicApiTests : IDisposable, IClassFixture<PublicApiServer>
     {
         ChooseProfile();
         string name = "Api Letter " + Guid.NewGuid().ToString("N");
-        Press("OnNewTemplate", "newTemplateButton", form =>
-        {
-            if (form is EditTemplateForm && form.Controls.Find("nameTextBox", true)[0].Text == "")
-            {
-                ProfileTests.Type(form, "nameTextBox", name);
-                ProfileTests.Click(form, "saveButton");
-            }
-        }, () => Editor.OpenTemplates.ContainsKey(name));
+        Press("OnNewTemplate", "newTemplateButton", TemplateFacadeTests.NewTemplateAnswer(name), () => Editor.OpenTemplates.ContainsKey(name));
         string blank = Editor.OpenTemplates[name].TemplateData;
         word.Selection.TypeText("Dear member,");
         Press("OnSaveTemplate", "saveTemplateButton", form => { }, () => Editor.OpenTemplates[name].TemplateData != blank);
-        Press("OnEditTemplate", "editTemplateButton", form =>
-        {
-            if (form is EditTemplateForm && form.Controls.Find("descriptionTextBox", true)[0].Text == "")
-            {
-                ProfileTests.Type(form, "descriptionTextBox", "Member letter");
-                ProfileTests.Click(form, "saveButton");
-            }
-        },
+        Press("OnEditTemplate", "editTemplateButton", TemplateFacadeTests.DescriptionAnswer("Member letter"),
             () => Editor.OpenTemplates[name].Description == "Member letter");
         word.ActiveDocument.Close(WdSaveOptions.wdDoNotSaveChanges);
 
-        Press("OnOpenTemplate", "openTemplateButton", form =>
-        {
-            if (!(form is TemplateChooserForm))
-                return;
-            if (form.Controls.Find("openButton", true)[0].Enabled)
-                ProfileTests.Click(form, "openButton");
-            else if (form.Controls.Find("searchTextBox", true)[0].Text == "")
-            {
-                ProfileTests.Type(form, "searchTextBox", name);
-                ProfileTests.Click(form, "searchButton");
-            }
-        }, () => Editor.OpenTemplates.ContainsKey(name));
+        Press("OnOpenTemplate", "openTemplateButton", TemplateFacadeTests.ChooserAnswer(name), () => Editor.OpenTemplates.ContainsKey(name));
         Assert.Equal("Dear member,", ((WordDocument)word.ActiveDocument).Text.TrimEnd('\r'));
         Assert.Equal("Member letter", Editor.OpenTemplates[name].Description);
     }

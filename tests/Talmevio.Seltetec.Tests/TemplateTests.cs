@@ -185,7 +185,7 @@ public class TemplateFacadeTests : IDisposable
     /// Answers the new-template form: the name is typed, and the categories dialog, when a category
     /// is to be chosen, is opened and answered before Save.
     /// </summary>
-    private static Action<Form> NewTemplateAnswer(string name, string category = null)
+    internal static Action<Form> NewTemplateAnswer(string name, string category = null)
     {
         bool chosen = category == null;
         return form =>
@@ -205,6 +205,34 @@ public class TemplateFacadeTests : IDisposable
                 ProfileTests.Click(form, "saveButton");
         };
     }
+
+    /// <summary>
+    /// Answers the template settings form: the description is typed into it while it is empty, then Save.
+    /// </summary>
+    internal static Action<Form> DescriptionAnswer(string description) => form =>
+    {
+        if (form is EditTemplateForm && form.Controls.Find("descriptionTextBox", true)[0].Text == "")
+        {
+            ProfileTests.Type(form, "descriptionTextBox", description);
+            ProfileTests.Click(form, "saveButton");
+        }
+    };
+
+    /// <summary>
+    /// Answers the template chooser: searches for the text, then opens the template found.
+    /// </summary>
+    internal static Action<Form> ChooserAnswer(string search) => form =>
+    {
+        if (!(form is TemplateChooserForm))
+            return;
+        if (form.Controls.Find("openButton", true)[0].Enabled)
+            ProfileTests.Click(form, "openButton");
+        else if (form.Controls.Find("searchTextBox", true)[0].Text == "")
+        {
+            ProfileTests.Type(form, "searchTextBox", search);
+            ProfileTests.Click(form, "searchButton");
+        }
+    };
 
     [Fact]
     public void NameAlreadyTakenIsRefused()
@@ -235,29 +263,11 @@ public class TemplateFacadeTests : IDisposable
         string blank = editor.OpenTemplates[name].TemplateData;
         word.Selection.TypeText("Dear member,");
         Press("OnSaveTemplate", "saveTemplateButton", form => { }, () => editor.OpenTemplates[name].TemplateData != blank);
-        Press("OnEditTemplate", "editTemplateButton", form =>
-        {
-            if (form is EditTemplateForm && form.Controls.Find("descriptionTextBox", true)[0].Text == "")
-            {
-                ProfileTests.Type(form, "descriptionTextBox", "Member letter");
-                ProfileTests.Click(form, "saveButton");
-            }
-        }, () => editor.OpenTemplates[name].Description == "Member letter");
+        Press("OnEditTemplate", "editTemplateButton", DescriptionAnswer("Member letter"), () => editor.OpenTemplates[name].Description == "Member letter");
         Guid templateId = editor.OpenTemplates[name].TemplateID;
         word.ActiveDocument.Close(WdSaveOptions.wdDoNotSaveChanges);
 
-        Press("OnOpenTemplate", "openTemplateButton", form =>
-        {
-            if (!(form is TemplateChooserForm))
-                return;
-            if (form.Controls.Find("openButton", true)[0].Enabled)
-                ProfileTests.Click(form, "openButton");
-            else if (form.Controls.Find("searchTextBox", true)[0].Text == "")
-            {
-                ProfileTests.Type(form, "searchTextBox", name.Substring(8, 20));
-                ProfileTests.Click(form, "searchButton");
-            }
-        }, () => editor.OpenTemplates.ContainsKey(name));
+        Press("OnOpenTemplate", "openTemplateButton", ChooserAnswer(name.Substring(8, 20)), () => editor.OpenTemplates.ContainsKey(name));
         Assert.Equal("Dear member,", ((WordDocument)word.ActiveDocument).Text.TrimEnd('\r'));
         Assert.Equal("Member letter", editor.OpenTemplates[name].Description);
         Assert.Equal(@"Individual Correspondence\Benefits", Assert.Single(Categories(templateId)).Path);
