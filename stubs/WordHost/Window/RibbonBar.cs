@@ -197,7 +197,12 @@ namespace WordHost.Shell
                             splitButton.Click += click;
                         }
 
-                        Bind(action, null, splitButton);
+                        Binding actionBinding = Bind(action, null, splitButton);
+                        if (!keep)
+                        {
+                            bindings.Remove(actionBinding);
+                            Apply(actionBinding);
+                        }
                     }
 
                     item = splitButton;
@@ -309,7 +314,8 @@ namespace WordHost.Shell
                 return;
             }
 
-            item.Text = GetText(element, "label") ?? item.Name;
+            // A split button without a label of its own shows its button's.
+            item.Text = GetText(element, "label") ?? (element.Name.LocalName == "splitButton" && item.Text.Length > 0 ? item.Text : item.Name);
             item.ToolTipText = GetText(element, "supertip") ?? GetText(element, "screentip");
             if (element.Attribute("pressed") != null || element.Attribute("getPressed") != null)
             {

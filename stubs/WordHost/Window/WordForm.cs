@@ -146,7 +146,9 @@ namespace WordHost.Shell
             ribbon = new RibbonBar(Loader) { BeforeCallback = SyncSelection, CallbackFailed = (callback, ex) => Console.Error.WriteLine($"{callback}: {ex}") };
             application.Changed += (s, args) => Post(RefreshDocument);
             Loader.TaskPanes.Changed += (s, args) => Post(RefreshPanes);
-            Loader.Ribbon.Invalidated += (s, id) => Post(() => ribbon.Refresh(id));
+            // One control is read again before InvalidateControl returns, as the add-in's getters expect:
+            // they drop a finished check once they have invalidated its control.
+            Loader.Ribbon.Invalidated += (s, id) => (id == null ? (Action<Action>)Post : Send)(() => ribbon.Refresh(id));
             Loader.Ribbon.TabActivated += (s, id) => Post(() => ribbon.Refresh(null));
             Loader.Ribbon.TabActivated += (s, id) => Post(() => ribbonTabs.SelectedTab = ribbonTabs.TabPages[id] ?? ribbonTabs.SelectedTab);
             try
@@ -442,6 +444,18 @@ namespace WordHost.Shell
 
                 default:
                     return null;
+            }
+        }
+
+        private void Send(Action action)
+        {
+            if (!InvokeRequired)
+            {
+                action();
+            }
+            else if (IsHandleCreated && !IsDisposed)
+            {
+                Invoke(action);
             }
         }
 
