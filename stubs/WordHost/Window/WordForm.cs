@@ -267,7 +267,9 @@ namespace WordHost.Shell
         {
             WordWindow window = application.ActiveWindow as WordWindow;
             string text = window?.WordDocument.Text.Replace('\r', '\n') ?? string.Empty;
-            if (window != shownWindow || EditorText != text)
+            // Word shows each window's own ribbon: the one ribbon here is read again for another window.
+            bool otherWindow = window != shownWindow;
+            if (otherWindow || EditorText != text)
             {
                 updatingEditor = true;
                 editor.Text = text;
@@ -287,6 +289,10 @@ namespace WordHost.Shell
             Text = window == null ? application.Caption : window.Caption + " - " + application.Caption;
             documentStatus.Text = document == null ? "No document" : document.FullName + (document.Saved ? "" : " (modified)") + (editor.ReadOnly ? " (protected)" : "");
             RefreshPanes();
+            if (otherWindow)
+            {
+                ribbon.Refresh(null);
+            }
         }
 
         private string EditorText => editor.Text.Replace("\r\n", "\n").Replace('\r', '\n');
