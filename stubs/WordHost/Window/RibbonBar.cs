@@ -197,12 +197,7 @@ namespace WordHost.Shell
                             splitButton.Click += click;
                         }
 
-                        Binding actionBinding = Bind(action, null, splitButton);
-                        if (!keep)
-                        {
-                            bindings.Remove(actionBinding);
-                            Apply(actionBinding);
-                        }
+                        BindItem(action, splitButton, keep);
                     }
 
                     item = splitButton;
@@ -226,14 +221,22 @@ namespace WordHost.Shell
                 item.TextImageRelation = TextImageRelation.ImageAboveText;
             }
 
+            BindItem(element, item, keep);
+            return new[] { item };
+        }
+
+        /// <summary>
+        /// An item that is not kept (a dynamic menu's content, made again each time the menu opens) is
+        /// read once, and not again on Refresh.
+        /// </summary>
+        private void BindItem(XElement element, ToolStripItem item, bool keep)
+        {
             Binding binding = Bind(element, null, item);
             if (!keep)
             {
                 bindings.Remove(binding);
                 Apply(binding);
             }
-
-            return new[] { item };
         }
 
         private void FillDynamicMenu(XElement element, ToolStripDropDownItem menu)
