@@ -10,7 +10,7 @@ namespace Talmevio.Seltetec.Tools.CorrespondenceSamples
     /// Writes sample correspondence documents as the back end produces them: a letter whose
     /// package carries its environment (FacadeUrl, PensionGoldUrl), its template (TemplateID) and
     /// the distribution message to send back, one document for each send form.
-    /// Usage: CorrespondenceSamples [folder] [facade url] [PensionGold url]; the addresses default to
+    /// Usage: CorrespondenceSamples [folder] [facade url] [web server url]; the addresses default to
     /// the stand-ins ./start runs (stubs/FacadeServer, stubs/PublicApiServer).
     /// </summary>
     public static class CorrespondenceSamples

@@ -314,7 +314,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Forms
             this.MinimizeBox = false;
             this.Name = "ConnectionProfileForm";
             this.ShowInTaskbar = false;
-            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "Connection Profile";
             this.facadeGroupBox.ResumeLayout(false);
             this.facadeGroupBox.PerformLayout();
