@@ -309,8 +309,8 @@ public class MergeTests : IDisposable
         string logFolder = Path.Combine(Path.GetTempPath(), "MergeTests" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(logFolder);
         Environment.SetEnvironmentVariable("XDG_OPEN_LOG_DIR", logFolder);
-        var saved = new Dictionary<string, object> { ["Parameter_FundKey"] = 1, ["Parameter_AccountPartyKey"] = 100, ["Parameter_EmployerKey"] = 10, ["Parameter_VendorPartyKey"] = 200, ["Parameter_AccountKey"] = 500 };
-        OpenTemplate("BenefitPaymentLetter", "Dear «FirstName» «LastName»,\r«TableStart:Benefit»«BenefitType»: «MonthlyAmount»«TableEnd:Benefit»\rPayee: «TableStart:Vendor»«Name»«TableEnd:Vendor»", saved);
+        var saved = new Dictionary<string, object> { ["Parameter_FundKey"] = 1, ["Parameter_AccountPartyKey"] = 100, ["Parameter_EmployerKey"] = 10, ["Parameter_VendorPartyKey"] = 200, ["Parameter_AccountKey"] = 500, ["Parameter_LetterType"] = "5002", ["Parameter_ParagraphKey"] = 3 };
+        OpenTemplate("BenefitPaymentLetter", "Dear «FirstName» «LastName»,\r«TableStart:Benefit»«BenefitType»: «MonthlyAmount»«TableEnd:Benefit»\rPayee: «TableStart:Vendor»«Name»«TableEnd:Vendor»\r«TableStart:LetterParagraph»«Title»«TableEnd:LetterParagraph»", saved);
 
         string log = Path.Combine(logFolder, "xdg-open.log");
         Until(() => File.Exists(log), form => { if (form is ParameterPromptForm) ProfileTests.Click(form, "okButton"); },
@@ -318,6 +318,6 @@ public class MergeTests : IDisposable
 
         string pdf = File.ReadAllText(File.ReadAllLines(log).Single());
         string text = string.Join("\n", Regex.Matches(pdf, @"\((.*)\) Tj").Cast<Match>().Select(line => Regex.Unescape(line.Groups[1].Value)));
-        Assert.Equal("Dear John Smith,\nNormal Retirement: 2150.00\nSurvivor Annuity: 1075.00\nPayee: First National Bank", text);
+        Assert.Equal("Dear John Smith,\nNormal Retirement: 2150.00\nSurvivor Annuity: 1075.00\nPayee: First National Bank\nPayment to payee", text);
     }
 }

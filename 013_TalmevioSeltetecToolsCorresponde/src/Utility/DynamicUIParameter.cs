@@ -41,7 +41,8 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Utility
         /// <summary>
         /// A value is stored as the CLR type of DataType, so text from a control, a saved option
         /// or a test case is converted on the way in; text that does not convert, an empty entry
-        /// for a number or date among them, throws. Null is kept as null.
+        /// for a number or date among them, throws. Null is kept as null, and a CodeTable choice as
+        /// given: the prompt binds code lists to text keys and selects the value itself among them.
         /// </summary>
         public object Value
         {
@@ -49,7 +50,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Utility
             set
             {
                 Type valueType = DataType.ToClrDataType();
-                if (value == null || value is DBNull || valueType == typeof(object) || valueType.IsInstanceOfType(value))
+                if (value == null || value is DBNull || valueType == typeof(object) || valueType.IsInstanceOfType(value) || Category == DynamicUIParameterCategory.CodeTable)
                 {
                     this.value = value;
                     return;
