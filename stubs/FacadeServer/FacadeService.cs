@@ -546,7 +546,7 @@ namespace FacadeServer
 
         /// <summary>
         /// Copies the store rows whose columns equal (or, with contains, hold) every parameter named as
-        /// one of them, a "$..." suffix of the parameter name left out.
+        /// one of them, a "$..." suffix of the parameter name left out; an SSN or TIN is held by its digits.
         /// </summary>
         private DataTable Select(string tableName, FacadeRequest request, string resultName = null, bool contains = false, params string[] ignored)
         {
@@ -558,7 +558,7 @@ namespace FacadeServer
             foreach (DataRow row in store.Live(tableName))
             {
                 if (filters.All(filter => contains && row[BaseName(filter.Name)] is string text
-                    ? text.IndexOf(Convert.ToString(filter.Value, CultureInfo.InvariantCulture), StringComparison.OrdinalIgnoreCase) >= 0
+                    ? (Regex.IsMatch(BaseName(filter.Name), "^(SSN|TIN)$") ? Regex.Replace(text, @"\D", "") : text).IndexOf(Convert.ToString(filter.Value, CultureInfo.InvariantCulture), StringComparison.OrdinalIgnoreCase) >= 0
                     : Same(row[BaseName(filter.Name)], filter.Value)))
                 {
                     result.ImportRow(row);
