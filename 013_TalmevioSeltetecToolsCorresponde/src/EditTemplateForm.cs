@@ -351,8 +351,8 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor
             {
                 String oldFileName = null;
                 // The old document name is captured before any save, because
-                // SaveNewDocumentTemplateFile can change the active document's name. That old name
-                // is later removed from OpenTemplates.
+                // SaveNewDocumentTemplateFile can change the active document's name. For a rename or
+                // save-as of that document, the old name is later removed from OpenTemplates.
                 if (applicationObject.Documents.Count > 0)
                     oldFileName = applicationObject.ActiveDocument.Name;
 
@@ -420,10 +420,11 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor
                     template.DocumentKey = documentKey;
 
                     // OpenTemplates is keyed by the normalized file name. The old key is removed
-                    // before the new one is added. If the old document had no OpenTemplates entry,
-                    // Remove simply returns false.
+                    // before the new one is added, unless a new stub was made beside the old
+                    // document. If the old document had no OpenTemplates entry, Remove simply
+                    // returns false.
                     String newFileName = templateEditor.NormalizeFileName(template.Name);
-                    if (oldFileName != null)
+                    if (oldFileName != null && !newTemplateStub)
                         templateEditor.OpenTemplates.Remove(oldFileName);
                     templateEditor.OpenTemplates.Add(newFileName, template);
 

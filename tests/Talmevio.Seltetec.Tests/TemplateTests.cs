@@ -286,6 +286,16 @@ public class TemplateFacadeTests : IDisposable
     }
 
     [Fact]
+    public void NewTemplateLeavesTheTemplateOpenBesideItTracked()
+    {
+        string name = "Open Letter " + Guid.NewGuid().ToString("N");
+        Press("OnNewTemplate", "newTemplateButton", NewTemplateAnswer(name), () => editor.OpenTemplates.ContainsKey(name));
+        Press("OnNewTemplate", "newTemplateButton", NewTemplateAnswer(name + " Next"), () => editor.OpenTemplates.ContainsKey(name + " Next"));
+
+        Assert.True(editor.OpenTemplates.ContainsKey(name));
+    }
+
+    [Fact]
     public void LegacyTemplateIsCreatedInTheWord97Format()
     {
         string name = "Legacy Letter " + Guid.NewGuid().ToString("N");
