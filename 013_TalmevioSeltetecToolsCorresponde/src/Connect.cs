@@ -982,6 +982,8 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor
                         form.ShowDialog();
 
                         if (form.NewDocument != null) form.NewDocument.Activate();
+                        if (form.DialogResult == DialogResult.OK && templateInformationManager.IsVisible(form.NewDocument.ActiveWindow))
+                            DisplayCurrentTemplateInformationPane(form.NewDocument.ActiveWindow);
                         InvalidateTemplateRibbon();
                     }
                 });

@@ -25,16 +25,20 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor
 
     public void ShowTemplateInformation(Word.Window currentWindow, ITemplateRecord template)
     {
-      // One pane per window; a pane the user hid is shown again with the template it holds.
+      // One pane per window, shown with the template the window holds now (after Save As, the copy).
       var pane = activePanes.FirstOrDefault((ctp) => ctp.Window == currentWindow);
       if (pane == null)
       {
         pane = ctpFactory.CreateCTP("SeltetecTemplateEditorWord2007.TemplateInformationTaskPane", "Template Information", currentWindow);
-        var information = pane.ContentControl as ITemplateTaskPane;
-        information.TemplateEditor = templateEditor;
-        information.CurrentTemplate = template;
+        (pane.ContentControl as ITemplateTaskPane).TemplateEditor = templateEditor;
         pane.VisibleStateChange += OnTaskPaneVisibilityChanged;
         activePanes.Add(pane);
+      }
+      var information = pane.ContentControl as ITemplateTaskPane;
+      if (information.CurrentTemplate != template)
+      {
+        information.Close();
+        information.CurrentTemplate = template;
       }
       pane.Visible = true;
     }

@@ -40,9 +40,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Forms
         private Panel headerPanel;
         private PictureBox headerPicture;
         private Label headerLabel;
-        private ListView detailsList;
-        private ColumnHeader propertyColumn;
-        private ColumnHeader valueColumn;
+        private TextBox detailsText;
         #endregion
         #region Constructors
         public TemplateInformationTaskPane()
@@ -76,8 +74,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Forms
         #region Methods
 
         /// <summary>
-        /// Lists the template's details, one row each; hovering a row shows a value too long for
-        /// the pane.
+        /// Lists the template's details, one line each; a value too long for the pane wraps.
         /// </summary>
         private void UpdateDisplay()
         {
@@ -88,7 +85,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Forms
                 return;
             }
 
-            detailsList.Items.Clear();
+            detailsText.Clear();
             if (currentTemplate != null)
             {
                 headerLabel.Text = currentTemplate.Name;
@@ -98,21 +95,16 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Forms
                 AddDetail("Retain Hours", currentTemplate.RetainHours.ToString());
                 AddDetail("System Template", currentTemplate.SystemFlag ? "Yes" : "No");
                 AddDetail("Template ID", currentTemplate.TemplateID.ToString());
-                AddDetail("Document Key", currentTemplate.DocumentKey.ToString());
+                // A template opened from the back end holds its document key only once its
+                // settings were read or saved.
+                if (currentTemplate.DocumentKey != Guid.Empty)
+                    AddDetail("Document Key", currentTemplate.DocumentKey.ToString());
             }
         }
 
         private void AddDetail(string property, string value)
         {
-            ListViewItem item = detailsList.Items.Add(property);
-            item.SubItems.Add(value ?? string.Empty);
-            item.ToolTipText = value;
-        }
-
-        private void OnDetailsListResize(object sender, EventArgs e)
-        {
-            // The value column takes whatever width the property column leaves.
-            valueColumn.Width = Math.Max(50, detailsList.ClientSize.Width - propertyColumn.Width);
+            detailsText.AppendText((detailsText.TextLength > 0 ? Environment.NewLine : "") + property + ": " + value);
         }
         #endregion
 
@@ -121,9 +113,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Forms
             headerPanel = new Panel();
             headerPicture = new PictureBox();
             headerLabel = new Label();
-            detailsList = new ListView();
-            propertyColumn = new ColumnHeader();
-            valueColumn = new ColumnHeader();
+            detailsText = new TextBox();
             headerPanel.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)headerPicture).BeginInit();
             SuspendLayout();
@@ -160,35 +150,23 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Forms
             headerLabel.TabIndex = 1;
             headerLabel.TextAlign = ContentAlignment.MiddleLeft;
             // 
-            // detailsList
+            // detailsText
             // 
-            detailsList.Columns.AddRange(new ColumnHeader[] { propertyColumn, valueColumn });
-            detailsList.Dock = DockStyle.Fill;
-            detailsList.FullRowSelect = true;
-            detailsList.HeaderStyle = ColumnHeaderStyle.Nonclickable;
-            detailsList.Location = new Point(0, 56);
-            detailsList.Name = "detailsList";
-            detailsList.ShowItemToolTips = true;
-            detailsList.Size = new Size(292, 544);
-            detailsList.TabIndex = 1;
-            detailsList.View = View.Details;
-            detailsList.Resize += new EventHandler(OnDetailsListResize);
-            // 
-            // propertyColumn
-            // 
-            propertyColumn.Text = "Property";
-            propertyColumn.Width = 100;
-            // 
-            // valueColumn
-            // 
-            valueColumn.Text = "Value";
-            valueColumn.Width = 188;
+            detailsText.BackColor = SystemColors.Window;
+            detailsText.Dock = DockStyle.Fill;
+            detailsText.Location = new Point(0, 56);
+            detailsText.Multiline = true;
+            detailsText.Name = "detailsText";
+            detailsText.ReadOnly = true;
+            detailsText.ScrollBars = ScrollBars.Vertical;
+            detailsText.Size = new Size(292, 544);
+            detailsText.TabIndex = 1;
             // 
             // TemplateInformationTaskPane
             // 
             AutoScaleDimensions = new SizeF(6F, 13F);
             AutoScaleMode = AutoScaleMode.Font;
-            Controls.Add(detailsList);
+            Controls.Add(detailsText);
             Controls.Add(headerPanel);
             Name = "TemplateInformationTaskPane";
             Size = new Size(292, 600);
