@@ -409,6 +409,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor
                 try
                 {
                     Guid documentKey = await templateEditor.SaveTemplateAsync(template, businessAttributes, selectedLegacyOptions, persistedCategories.Values, selectedCategories.Values, selectedEDMIndexes, newTemplateStub);
+                    securityService.ForgetTemplateCategories(template.TemplateID);
 
                     if (nameChange || this.saveAsMode)
                         templateEditor.SaveNewDocumentTemplateFile(applicationObject.ActiveDocument, template.Name, (WdSaveFormat)this.applicationObject.ActiveDocument.SaveFormat);

@@ -13,6 +13,7 @@ using Talmevio.Seltetec.Client.Profiles;
 using Talmevio.Seltetec.Client.Profiles.Security;
 using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor;
 using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Forms;
+using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Security;
 using WordHost.Model;
 using WordHost.Shell;
 using Xunit;
@@ -293,6 +294,44 @@ public class TemplateFacadeTests : IDisposable
         Press("OnNewTemplate", "newTemplateButton", NewTemplateAnswer(name + " Next"), () => editor.OpenTemplates.ContainsKey(name + " Next"));
 
         Assert.True(editor.OpenTemplates.ContainsKey(name));
+    }
+
+    [Fact]
+    public void MovingATemplateOutOfADeniedCategoryGivesItsRightsAtOnce()
+    {
+        var security = (SecurityService)typeof(Connect).GetField("securityService", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(connect);
+        string name = "Payroll Letter " + Guid.NewGuid().ToString("N");
+        Press("OnNewTemplate", "newTemplateButton", NewTemplateAnswer(name, "Payroll"), () => editor.OpenTemplates.ContainsKey(name));
+        Guid templateId = editor.OpenTemplates[name].TemplateID;
+        Assert.False(Wait(() => security.AuthorizedAsync(templateId, TemplateEditorPermission.Author)));
+
+        bool moved = false;
+        Press("OnEditTemplate", "editTemplateButton", form =>
+        {
+            if (form is ViewTemplateCategories && !moved)
+            {
+                var nodes = ((TreeView)form.Controls.Find("categoryTreeView", true)[0]).Nodes;
+                Node(nodes, "Payroll").Checked = false;
+                Node(nodes, "Benefits").Checked = moved = true;
+                ProfileTests.Click(form, "okButton");
+            }
+            else if (form is EditTemplateForm)
+                ProfileTests.Click(form, moved ? "saveButton" : "selectCategoriesButton");
+        }, () => moved && !Open<EditTemplateForm>());
+
+        Assert.True(Wait(() => security.AuthorizedAsync(templateId, TemplateEditorPermission.Author)));
+    }
+
+    [Fact]
+    public void PermissionLoadCutOffByADisconnectIsNoFailure()
+    {
+        var security = (SecurityService)typeof(Connect).GetField("securityService", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(connect);
+        Assert.True(Wait(() =>
+        {
+            var load = security.InitializeAsync();
+            editor.GetAdapter().Disconnect();
+            return load;
+        }));
     }
 
     [Fact]

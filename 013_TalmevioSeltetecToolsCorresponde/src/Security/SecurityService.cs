@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Talmevio.Seltetec.Client.Security;
 using Talmevio.Seltetec.Common.Logging;
@@ -28,14 +29,19 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Security
         /// </summary>
         private SecurityManager securityManager;
         /// <summary>
-        /// Category paths per template, fetched once per permission load. A later check of the same
-        /// template then completes at once, as the ribbon getters need when they ask again.
+        /// Category paths per template, fetched once per permission load or save of the template's
+        /// categories. A later check of the same template then completes at once, as the ribbon
+        /// getters need when they ask again.
         /// </summary>
         private readonly ConcurrentDictionary<Guid, Task<string[]>> templateCategoryPaths = new ConcurrentDictionary<Guid, Task<string[]>>();
         /// <summary>
         /// Ends when the first load ends.
         /// </summary>
         private readonly TaskCompletionSource<bool> firstLoad = new TaskCompletionSource<bool>();
+        /// <summary>
+        /// Counts the loads started, so a load knows when a newer one replaced it.
+        /// </summary>
+        private int loads;
 
         public SecurityService(TemplateEditor templateEditor, ILoggingService loggingService)
         {
@@ -49,14 +55,29 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Security
         /// </summary>
         public async Task<bool> InitializeAsync()
         {
+            int load = Interlocked.Increment(ref loads);
+            var adapter = templateEditor.GetAdapter();
             var manager = new SecurityManager(SecurityRoot);
-            bool success = await manager.InitializeAsync(templateEditor.GetAdapter().PermissionRetriever);
+            bool success = await manager.InitializeAsync(adapter.PermissionRetriever);
+            // A load that a newer one replaced, or that a profile switch or disconnect cut off, is
+            // no failure, and its result is not kept: the newer load, or the one the next
+            // connection starts, decides.
+            if (load != Volatile.Read(ref loads) || (!success && (templateEditor.GetAdapter() != adapter || !adapter.IsConnected)))
+                return true;
             if (!success)
                 logger?.Error("Failed to retrieve permissions", manager.InitializationException);
             templateCategoryPaths.Clear();
             securityManager = manager;
             firstLoad.TrySetResult(success);
             return success;
+        }
+
+        /// <summary>
+        /// The template's categories were saved: its paths are fetched again at its next check.
+        /// </summary>
+        public void ForgetTemplateCategories(Guid templateId)
+        {
+            templateCategoryPaths.TryRemove(templateId, out _);
         }
 
         /// <summary>
