@@ -61,9 +61,9 @@ public class TaskPaneTests : IDisposable
 
         connect.OnTemplateInformationButtonToggled(toggle, true);
         Assert.True(connect.OnGetTemplateInformationButtonPressed(toggle));
-        var details = (ListView)Pane<TemplateInformationTaskPane>().Controls.Find("detailsList", true)[0];
-        Assert.Equal(template.Name, details.Items[0].SubItems[1].Text);
-        Assert.Equal("Pane test letter", details.Items[1].SubItems[1].Text);
+        var details = Pane<TemplateInformationTaskPane>().Controls.Find("detailsText", true)[0].Text.Split(new[] { Environment.NewLine }, StringSplitOptions.None);
+        Assert.Equal("Name: " + template.Name, details[0]);
+        Assert.Equal("Description: Pane test letter", details[1]);
 
         CloseDocument();
         Assert.Empty(loader.TaskPanes.Panes);
