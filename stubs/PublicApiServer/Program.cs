@@ -14,10 +14,11 @@ namespace PublicApiServer
     {
         private static SignIn signIn;
         private static PublicApi publicApi;
+        private static string discoveryDocument;
 
         /// <summary>
         /// Settings come from PublicApiServer.exe.config and may be overridden as --port N, --store DIR,
-        /// --data FILE, --user NAME, --client-id ID, --token-minutes N. Runs until the process is ended.
+        /// --data FILE, --user NAME, --client-id ID, --token-minutes N, --facade-url URL. Runs until the process is ended.
         /// </summary>
         public static int Main(string[] args)
         {
@@ -29,6 +30,8 @@ namespace PublicApiServer
             signIn = new SignIn(store, $"http://127.0.0.1:{port}/signin", Setting(args, "user", "SignInUser"), Setting(args, "client-id", "ClientId"),
                 TimeSpan.FromMinutes(double.Parse(Setting(args, "token-minutes", "AccessTokenMinutes"))));
             publicApi = new PublicApi(new FacadeService(store), signIn);
+            discoveryDocument = Discovery.Document(Setting(args, "facade-url", "FacadeUrl"), $"http://127.0.0.1:{port}/", signIn.Authority, Setting(args, "application", "Application"),
+                Setting(args, "client-id", "ClientId"), Setting(args, "scopes", "Scopes"), PathSetting(args, "discovery-key", "DiscoveryKeyFile"));
 
             HttpListener listener = new HttpListener();
             listener.Prefixes.Add($"http://127.0.0.1:{port}/");
@@ -49,6 +52,10 @@ namespace PublicApiServer
                 if (path == "signin" || path.StartsWith("signin/"))
                 {
                     signIn.Handle(context, path.Substring("signin".Length).TrimStart('/'));
+                }
+                else if (path.Equals("Discovery.xml", StringComparison.OrdinalIgnoreCase))
+                {
+                    Write(context.Response, 200, "text/xml", discoveryDocument);
                 }
                 else if (path.StartsWith(PublicApi.RoutePrefix))
                 {
