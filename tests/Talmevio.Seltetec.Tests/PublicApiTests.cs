@@ -11,6 +11,7 @@ using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Office.Interop.Word;
 using Microsoft.Win32;
+using Talmevio.Seltetec.Client.Discovery;
 using Talmevio.Seltetec.Client.Profiles;
 using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor;
 using Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Adapters;
@@ -44,7 +45,7 @@ public class PublicApiServer : IDisposable
         listener.Stop();
         StoreFolder = storeFolder;
         string exe = Path.Combine(FacadeTests.Root, "stubs", "PublicApiServer", "bin", "Debug", "PublicApiServer.exe");
-        process = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" --port {Port} --store \"{StoreFolder}\"") { UseShellExecute = false, RedirectStandardOutput = true });
+        process = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" --port {Port} --store \"{StoreFolder}\" --facade-url {FacadeUrl}") { UseShellExecute = false, RedirectStandardOutput = true });
         Assert.StartsWith("Public API stand-in listening", process.StandardOutput.ReadLine());
         Task.Run(() => process.StandardOutput.ReadToEnd());
     }
@@ -54,6 +55,8 @@ public class PublicApiServer : IDisposable
     public string StoreFolder { get; }
 
     public string Authority => $"http://127.0.0.1:{Port}/signin";
+
+    public string FacadeUrl => $"http://127.0.0.1:{Port}/FacadeService";
 
     /// <summary>
     /// Adds a Generic OAuth profile for this stand-in to the add-in's profiles in the registry.
@@ -65,7 +68,7 @@ public class PublicApiServer : IDisposable
         {
             key.SetValue("Name", name);
             key.SetValue("OAuth", 1);
-            key.SetValue("FacadeUrl", $"http://127.0.0.1:{Port}/FacadeService");
+            key.SetValue("FacadeUrl", FacadeUrl);
             api.SetValue("Url", $"http://127.0.0.1:{Port}/");
             api.SetValue("OAuthProviderType", "Generic");
             api.SetValue("OAuthAuthority", Authority);
@@ -79,6 +82,48 @@ public class PublicApiServer : IDisposable
         process.Kill();
         process.WaitForExit();
         Directory.Delete(StoreFolder, true);
+    }
+}
+
+/// <summary>
+/// 010's discovery of a profile's settings from the replacement's signed Discovery.xml.
+/// </summary>
+public class DiscoveryTests : IClassFixture<PublicApiServer>
+{
+    private readonly PublicApiServer server;
+
+    public DiscoveryTests(PublicApiServer server) { this.server = server; }
+
+    [Fact]
+    public async Task DiscoverFillsTheFacadeUrlFromTheServersDiscoveryDocument()
+    {
+        var profile = new SeltetecConnectionProfile { Url = $"http://127.0.0.1:{server.Port}/" };
+        var result = await new DiscoveryAgent(new UrlDiscoverySource()).DiscoverConnectionAsync(profile);
+
+        Assert.True(result.Success);
+        Assert.Equal(server.FacadeUrl, profile.FacadeUrl);
+    }
+
+    [Fact]
+    public async Task ADocumentChangedAfterItWasSignedIsRefused()
+    {
+        var profile = new SeltetecConnectionProfile { Url = $"http://127.0.0.1:{server.Port}/Discovery.xml" };
+        var result = await new DiscoveryAgent(new ChangedSource()).DiscoverConnectionAsync(profile);
+
+        Assert.False(result.Success);
+        Assert.Equal(DiscoveryResult.ProbeResult.NotAuthentic, Assert.Single(result.ProbeHistory).ProbeResult);
+        Assert.Equal("", profile.FacadeUrl);
+    }
+
+    /// <summary>
+    /// The server's document with another Facade URL in place of the one signed.
+    /// </summary>
+    private class ChangedSource : IDiscoverySource
+    {
+        public System.Threading.Tasks.Task<string> Fetch(Uri uri) => Fetch(uri, CancellationToken.None);
+
+        public async System.Threading.Tasks.Task<string> Fetch(Uri uri, CancellationToken cancellationToken) =>
+            (await new UrlDiscoverySource().Fetch(uri, cancellationToken)).Replace("/FacadeService<", "/OtherService<");
     }
 }
 
