@@ -30,11 +30,11 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor
       if (pane == null)
       {
         pane = ctpFactory.CreateCTP("SeltetecTemplateEditorWord2007.TemplateInformationTaskPane", "Template Information", currentWindow);
-        (pane.ContentControl as ITemplateTaskPane).TemplateEditor = templateEditor;
         pane.VisibleStateChange += OnTaskPaneVisibilityChanged;
         activePanes.Add(pane);
       }
       var information = pane.ContentControl as ITemplateTaskPane;
+      information.TemplateEditor = templateEditor;
       if (information.CurrentTemplate != template)
       {
         information.Close();

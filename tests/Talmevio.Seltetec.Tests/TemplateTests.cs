@@ -101,6 +101,7 @@ public class TemplateFacadeTests : IDisposable
     private readonly AddInLoader loader;
     private readonly Connect connect;
     private readonly TemplateEditor editor;
+    private readonly SecurityService security;
     private readonly List<string> messages = new List<string>();
 
     public TemplateFacadeTests()
@@ -122,6 +123,7 @@ public class TemplateFacadeTests : IDisposable
         loader.Start(typeof(Connect).Assembly.Location);
         connect = (Connect)loader.AddIn;
         editor = (TemplateEditor)typeof(Connect).GetField("templateEditor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(connect);
+        security = (SecurityService)typeof(Connect).GetField("securityService", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(connect);
         // Connected, with alice's permissions loaded.
         var newTemplate = new ProfileTests.RibbonControl { Id = "newTemplateButton", Tag = "p:Author" };
         ProfileTests.AnswerDialogs(form => { }, () => { }, () => connect.GetCurrentProfileLabel(null) == "Local (connected)" && connect.UserHasAccess(newTemplate));
@@ -299,7 +301,6 @@ public class TemplateFacadeTests : IDisposable
     [Fact]
     public void MovingATemplateOutOfADeniedCategoryGivesItsRightsAtOnce()
     {
-        var security = (SecurityService)typeof(Connect).GetField("securityService", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(connect);
         string name = "Payroll Letter " + Guid.NewGuid().ToString("N");
         Press("OnNewTemplate", "newTemplateButton", NewTemplateAnswer(name, "Payroll"), () => editor.OpenTemplates.ContainsKey(name));
         Guid templateId = editor.OpenTemplates[name].TemplateID;
@@ -325,7 +326,6 @@ public class TemplateFacadeTests : IDisposable
     [Fact]
     public void PermissionLoadCutOffByADisconnectIsNoFailure()
     {
-        var security = (SecurityService)typeof(Connect).GetField("securityService", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(connect);
         Assert.True(Wait(() =>
         {
             var load = security.InitializeAsync();
