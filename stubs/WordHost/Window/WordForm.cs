@@ -35,6 +35,7 @@ namespace WordHost.Shell
         private readonly ContextMenuStrip contextMenu = new ContextMenuStrip();
         private readonly ToolStripStatusLabel documentStatus = new ToolStripStatusLabel { Spring = true, TextAlign = ContentAlignment.MiddleLeft };
         private readonly ToolStripStatusLabel commandStatus = new ToolStripStatusLabel();
+        private readonly System.Threading.Thread windowThread = System.Threading.Thread.CurrentThread;
         private RibbonBar ribbon;
         private WordWindow shownWindow;
         private bool updatingEditor;
@@ -373,6 +374,9 @@ namespace WordHost.Shell
                 paneTabs.TabPages.Remove(page);
             }
 
+            // Shown first: a pane added while the panel is hidden is laid out at a size it does not keep, and
+            // Mono's text boxes then keep their lines wrapped for it.
+            panePanel.Visible = panes.Count > 0;
             foreach (TaskPane pane in panes.Where(p => !paneTabs.TabPages.Cast<TabPage>().Any(page => page.Tag == p)))
             {
                 var page = new TabPage(pane.Title) { Tag = pane };
@@ -380,8 +384,6 @@ namespace WordHost.Shell
                 page.Controls.Add(pane.Control);
                 paneTabs.TabPages.Add(page);
             }
-
-            panePanel.Visible = panes.Count > 0;
         }
 
         /// <summary>
@@ -453,15 +455,20 @@ namespace WordHost.Shell
             }
         }
 
+        /// <summary>
+        /// Runs the action on the window's thread and waits for it. Mono's InvokeRequired answers false on any
+        /// thread, and its Invoke then runs the action on the caller's: a ribbon group shown there would get its
+        /// window on that thread, where nothing paints it or reads its clicks.
+        /// </summary>
         private void Send(Action action)
         {
-            if (!InvokeRequired)
+            if (System.Threading.Thread.CurrentThread == windowThread)
             {
                 action();
             }
             else if (IsHandleCreated && !IsDisposed)
             {
-                Invoke(action);
+                EndInvoke(BeginInvoke(action));
             }
         }
 
