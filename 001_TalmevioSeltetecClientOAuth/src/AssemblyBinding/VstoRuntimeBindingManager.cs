@@ -82,8 +82,8 @@ namespace Talmevio.Seltetec.Client.OAuth.AssemblyBinding
                     return System.Reflection.Assembly.LoadFrom(pathHint);
                 }
 
-                // Try local folder
-                return System.Reflection.Assembly.LoadFrom("System.Security.Cryptography.ProtectedData.dll");
+                // Not found beside the add-in; let the runtime report the failure
+                return null;
             }
 
             // Manual redirect?
