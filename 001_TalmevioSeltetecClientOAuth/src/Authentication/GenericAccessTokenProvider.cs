@@ -193,9 +193,20 @@ namespace Talmevio.Seltetec.Client.OAuth.Authentication
                 // Open the default browser to open the web page to login
                 Process.Start(loginState.StartUrl);
 
-                // Waits for the browser to hit the loopback redirect. The token only stops waiting
-                // to start the task, not the pending GetContextAsync.
-                var context = await Task.Run(() => listener.GetContextAsync(), cancellationToken);
+                // Waits for the browser to hit the loopback redirect. Cancelling the token closes
+                // the listener, which ends the pending GetContextAsync.
+                HttpListenerContext context;
+                using (cancellationToken.Register(() => listener.Close()))
+                {
+                    try
+                    {
+                        context = await listener.GetContextAsync();
+                    }
+                    catch (Exception) when (cancellationToken.IsCancellationRequested)
+                    {
+                        throw new OperationCanceledException(cancellationToken);
+                    }
+                }
                 try
                 {
                     // The raw URL carries the code and state that must match loginState.
