@@ -45,7 +45,7 @@ namespace Talmevio.Seltetec.Security {
                         settings.Schemas.Add(null, xsdReader);
                         settings.ValidationFlags = XmlSchemaValidationFlags.None;  // We'll do all identity constraint validation on the calling side.
 
-                        XmlReader vr = XmlReader.Create(memoryStream, settings);
+                        XmlReader vr = XmlReader.Create(new StringReader(xmlData), settings);
                         importValidationErrors.Clear();
                         while (vr.Read()) {
                             // Perform actual validation.
