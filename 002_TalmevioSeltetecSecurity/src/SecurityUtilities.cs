@@ -14,9 +14,8 @@ namespace Talmevio.Seltetec.Security
       get
       {
         return
-          SecurityProtocolType.Ssl3
           // Enables Tls 1.0.
-          | SecurityProtocolType.Tls
+          SecurityProtocolType.Tls
           // Enables Tls 1.1.
           | SecurityProtocolType.Tls11
           // Enables Tls 1.2.
