@@ -162,7 +162,15 @@ namespace Talmevio.Seltetec.Common.Caching
 		public void Flush()
 		{
 			// Flush replaces the callback lists and timers, so all subscribers are removed; the
-			// old timers are not disposed and keep firing.
+			// old timers are disposed first.
+			if (cacheRefreshTimer != null)
+			{
+				cacheRefreshTimer.Dispose();
+			}
+			if (usageRefreshTimer != null)
+			{
+				usageRefreshTimer.Dispose();
+			}
 			Initialize();
 		}
 
