@@ -81,8 +81,8 @@ namespace Talmevio.Seltetec.Common.Caching
         private void LoadSchema(int numberOfSchema, IList<SeltetecContractUsageInfo<IdType>> schemaInfo,
                                        ref int curListIndex)
         {
-            for (int i = curListIndex;
-                 i >= 0 && i >= curListIndex - (numberOfSchema - 1);
+            for (int i = curListIndex, lastIndex = curListIndex - (numberOfSchema - 1);
+                 i >= 0 && i >= lastIndex;
                  i--)
             {
                 if (stopLoading) break;
