@@ -5,7 +5,7 @@ namespace Talmevio.Seltetec.Common.CatalogObjects
 {
 	[Serializable]
 	public class SeltetecCatalogCollectionParent<ParentType, ItemType>
-		: SeltetecCatalogCollection<ItemType>,  IOwnable<ParentType>, IOwnable
+		: SeltetecCatalogCollection<ItemType>,  IOwnable<ParentType>, ICloneable, IOwnable
 		where ParentType : class, ISeltetecCatalogObject
 		where ItemType : class, ISeltetecCatalogObject, IOwnable<ParentType>, new()
 	{
