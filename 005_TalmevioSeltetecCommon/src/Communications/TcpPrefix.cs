@@ -318,9 +318,14 @@ namespace Talmevio.Seltetec.Common.Communications
 		{
 			try
 			{
-				// EndReceive returning zero is not treated as closed here; ProcessAsync then asks
-				// for the same remaining bytes again.
-				receivedCount += socket.EndReceive(result);
+				// EndReceive returning zero means the remote side closed the connection before
+				// the full prefix arrived; that is reported to the callback as an error.
+				int received = socket.EndReceive(result);
+				if (received == 0)
+				{
+					throw new SocketException((int)SocketError.ConnectionReset);
+				}
+				receivedCount += received;
 				ProcessAsync();
 			}
 			catch (Exception ex)
