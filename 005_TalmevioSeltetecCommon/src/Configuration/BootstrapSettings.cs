@@ -92,7 +92,11 @@ namespace Talmevio.Seltetec.Common.Configuration
         {
             if (string.IsNullOrEmpty(connString))
             {
-                this.LoadSettingsFromConfiguration();
+                lock (this.lockObject)
+                {
+                    this.connectionString = string.Empty;
+                    this.LoadSettingsFromConfiguration();
+                }
                 return;
             }
 
