@@ -19,6 +19,7 @@ namespace Talmevio.Seltetec.Common.Maintenance
         private bool? maintenanceRequired;
         private volatile bool stopRequested = false;
         private volatile bool isExecuting = false;
+        private readonly object performLock = new object();
         private Enum currentMaintenanceMode;
 
         public abstract Type MaintenanceModesEnumType { get; }
@@ -141,13 +142,17 @@ namespace Talmevio.Seltetec.Common.Maintenance
         }
 
         /// <summary>
-        /// The isExecuting check is only set once the worker starts, so two calls in quick
-        /// succession can both queue a worker.
+        /// The isExecuting flag is set before the worker is queued, so a second call made before
+        /// the worker starts returns without queuing another.
         /// </summary>
         public void PerformMaintenance()
         {
-            if (isExecuting)
-                return;
+            lock (performLock)
+            {
+                if (isExecuting)
+                    return;
+                isExecuting = true;
+            }
 
             ThreadPool.QueueUserWorkItem(MaintenanceWorker);
         }
@@ -156,7 +161,10 @@ namespace Talmevio.Seltetec.Common.Maintenance
         {
             // A stop requested before the worker starts means no tasks are built or run.
             if (stopRequested)
+            {
+                isExecuting = false;
                 return;
+            }
 
             var taskQueue = new Queue<ServiceMaintenanceTask>();
             PopulateTaskQueue(taskQueue, MaintenanceMode);
@@ -198,7 +206,7 @@ namespace Talmevio.Seltetec.Common.Maintenance
                 }
             }
             isExecuting = false;
-            return true;
+            return maintenanceQueue.Count == 0;
         }
 
         void OnTaskProgress(object sender, ServiceMaintenanceTaskProgressEventArgs e)
