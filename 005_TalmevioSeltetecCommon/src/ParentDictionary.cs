@@ -59,13 +59,14 @@ namespace Talmevio.Seltetec.Common
         }
 
         /// <summary>
-        /// This overload and the two-argument Add keyed form never set the value's Parent, unlike
-        /// the KeyValuePair overloads.
+        /// Like the KeyValuePair overloads, this overload and the two-argument Add keyed form set
+        /// the value's Parent.
         /// </summary>
         public void Add(KeyType key, ContainedType value, object tag)
         {
             if (OnBeforeInsert(key, tag))
             {
+                value.Parent = parent;
                 internalCollection.Add(key, value);
                 OnAfterInsert(key, tag);
             }
@@ -119,15 +120,16 @@ namespace Talmevio.Seltetec.Common
         {
             bool success = false;
 
-            // Only the key is checked and removed; the value passed in has its Parent cleared even
-            // if a different value was stored under that key.
-            if (OnBeforeRemove(item.Key))
+            // The entry is removed only when the stored value equals item.Value; the stored value
+            // has its Parent cleared.
+            ContainedType stored;
+            if (internalCollection.TryGetValue(item.Key, out stored) && EqualityComparer<ContainedType>.Default.Equals(stored, item.Value) && OnBeforeRemove(item.Key))
             {
                 success = internalCollection.Remove(item.Key);
 
                 if (success)
                 {
-                    ContainedType xx = item.Value;
+                    ContainedType xx = stored;
                     xx.Parent = default(ParentType);
                     OnAfterRemove(item.Key);
                 }
@@ -164,6 +166,7 @@ namespace Talmevio.Seltetec.Common
         {
             if (OnBeforeInsert(key, null))
             {
+                value.Parent = parent;
                 internalCollection.Add(key, value);
                 OnAfterInsert(key, null);
             }
@@ -180,15 +183,17 @@ namespace Talmevio.Seltetec.Common
         }
 
         /// <summary>
-        /// Removing by key raises the events but leaves the removed value's Parent unchanged.
+        /// Removing by key raises the events and clears the removed value's Parent.
         /// </summary>
         public bool Remove(KeyType key)
         {
             if (OnBeforeRemove(key))
             {
-                bool success = internalCollection.Remove(key);
+                ContainedType removed;
+                bool success = internalCollection.TryGetValue(key, out removed) && internalCollection.Remove(key);
                 if (success)
                 {
+                    removed.Parent = default(ParentType);
                     OnAfterRemove(key);
                 }
 
@@ -212,8 +217,19 @@ namespace Talmevio.Seltetec.Common
             }
             set
             {
-                // The setter adds or replaces without events and sets no Parent.
-                internalCollection[key] = value;
+                // The setter raises the insert events, clears the replaced value's Parent and sets
+                // the new value's Parent.
+                if (OnBeforeInsert(key, null))
+                {
+                    ContainedType old;
+                    if (internalCollection.TryGetValue(key, out old))
+                    {
+                        old.Parent = default(ParentType);
+                    }
+                    value.Parent = parent;
+                    internalCollection[key] = value;
+                    OnAfterInsert(key, null);
+                }
             }
         }
 
@@ -382,15 +398,15 @@ namespace Talmevio.Seltetec.Common
         {
             bool success = false;
 
-            if (OnBeforeRemove(item.Key))
+            ContainedType stored;
+            if (internalCollection.TryGetValue(item.Key, out stored) && EqualityComparer<ContainedType>.Default.Equals(stored, item.Value) && OnBeforeRemove(item.Key))
             {
                 success = internalCollection.Remove(item.Key);
 
                 if (success)
                 {
-                    // The Parent is cleared on the value passed in, which may not be the instance
-                    // that was stored under the key.
-                    ContainedType xx = item.Value;
+                    // The Parent is cleared on the instance that was stored under the key.
+                    ContainedType xx = stored;
                     xx.Parent = null;
                     OnAfterRemove(item.Key);
                 }
@@ -444,7 +460,7 @@ namespace Talmevio.Seltetec.Common
         }
 
         /// <summary>
-        /// Removing by key raises the events but leaves the removed value's Parent unchanged.
+        /// Removing by key raises the events and clears the removed value's Parent.
         /// </summary>
         public bool Remove(KeyType key)
         {
@@ -452,9 +468,11 @@ namespace Talmevio.Seltetec.Common
 
             if (OnBeforeRemove(key))
             {
-                success = internalCollection.Remove(key);
+                ContainedType removed;
+                success = internalCollection.TryGetValue(key, out removed) && internalCollection.Remove(key);
                 if (success)
                 {
+                    removed.Parent = null;
                     OnAfterRemove(key);
                 }
             }
@@ -476,8 +494,19 @@ namespace Talmevio.Seltetec.Common
             }
             set
             {
-                // The setter adds or replaces without events and sets no Parent.
-                internalCollection[key] = value;
+                // The setter raises the insert events, clears the replaced value's Parent and sets
+                // the new value's Parent.
+                if (OnBeforeInsert(key, null))
+                {
+                    ContainedType old;
+                    if (internalCollection.TryGetValue(key, out old))
+                    {
+                        old.Parent = null;
+                    }
+                    value.Parent = parent;
+                    internalCollection[key] = value;
+                    OnAfterInsert(key, null);
+                }
             }
         }
 
