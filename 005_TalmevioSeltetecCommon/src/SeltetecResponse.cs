@@ -171,12 +171,14 @@ namespace Talmevio.Seltetec.Common
         {
             if (toCopy.Result != null)
             {
-                this.result = toCopy.Result.Clone();
+                this.result = toCopy.Result.Copy();
             }
             else
             {
                 this.result = null;
             }
+            this.resultError = toCopy.resultError;
+            this.childResponses = toCopy.childResponses == null ? null : new SeltetecResponseCollection(toCopy.childResponses);
         }
         #endregion
         //---------------------------------------------------------------------
