@@ -118,7 +118,7 @@ namespace Talmevio.Seltetec.Common
             this.configuration.Clear();
             using (SqlCommand sqlCmd = sqlConnection.CreateCommand())
             {
-                sqlCmd.CommandText = "SELECT keyname, keyvalue FROM mc_seltetec_service_config where (esfsvcid=@esfsvcid or esfsvcid=0)";
+                sqlCmd.CommandText = "SELECT keyname, keyvalue FROM mc_seltetec_service_config where (esfsvcid=@esfsvcid or esfsvcid=0) ORDER BY CASE WHEN esfsvcid=0 THEN 0 ELSE 1 END";
                 sqlCmd.Parameters.AddWithValue("@esfsvcid", inId);
 
                 SqlDataReader rs = sqlCmd.ExecuteReader();
@@ -141,7 +141,7 @@ namespace Talmevio.Seltetec.Common
             using (SqlCommand sqlCmd = sqlConnection.CreateCommand())
             {
                 // update the configuration table
-                sqlCmd.CommandText = "UPDATE mc_seltetec_service_config SET keyvalue=@keyvalue WHERE SeltetecSvcId=@esfsvcid AND keyname=@keyname";
+                sqlCmd.CommandText = "UPDATE mc_seltetec_service_config SET keyvalue=@keyvalue WHERE esfsvcid=@esfsvcid AND keyname=@keyname";
                 sqlCmd.Parameters.AddWithValue("@keyname", keyName);
                 sqlCmd.Parameters.AddWithValue("@keyvalue", value);
                 sqlCmd.Parameters.AddWithValue("@esfsvcid", seltetecServiceId);
