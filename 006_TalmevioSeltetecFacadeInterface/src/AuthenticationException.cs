@@ -9,6 +9,7 @@ namespace Talmevio.Seltetec.Facade.Interface
     /// binary-serialization boundaries; any field added later would also need GetObjectData to
     /// survive that trip.
     /// </summary>
+    [Serializable]
     public class AuthenticationException : Exception
     {
         /// <summary>
