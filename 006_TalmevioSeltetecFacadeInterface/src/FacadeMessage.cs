@@ -34,8 +34,8 @@ namespace Talmevio.Seltetec.Facade.Interface
         private int seltetecUser;
         private string originatingHost;
         /// <summary>
-        /// The explicit name lets the private field keep its data-contract element, since the
-        /// public property has only a getter.
+        /// The explicit name keeps the private field's data-contract element named after the
+        /// public property.
         /// </summary>
         [DataMember(Name = "CreatedByVersion")]
         private string createdByVersion;
@@ -205,12 +205,13 @@ namespace Talmevio.Seltetec.Facade.Interface
         }
 
         /// <summary>
-        /// Gets the application verions used to create the message.
+        /// Gets or sets the application verions used to create the message.
         /// </summary>
         /// <value>The created by version.</value>
         public string CreatedByVersion
         {
             get { return this.createdByVersion; }
+            set { this.createdByVersion = value; }
         }
 
         /// <summary>
