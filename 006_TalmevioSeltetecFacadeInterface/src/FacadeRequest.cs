@@ -77,11 +77,14 @@ namespace Talmevio.Seltetec.Facade.Interface
 				}
 			}
 
-			// Child requests are cloned recursively. A null Requests throws here, and a cycle in
-			// the tree never ends.
-			foreach (FacadeRequest request in copy.Requests)
+			// Child requests are cloned recursively. A null Requests leaves the copy with an empty
+			// collection, and a cycle in the tree never ends.
+			if (copy.Requests != null)
 			{
-				this.childRequests.Add(request.Clone() as FacadeRequest);
+				foreach (FacadeRequest request in copy.Requests)
+				{
+					this.childRequests.Add(request.Clone() as FacadeRequest);
+				}
 			}
 		}
 
