@@ -188,10 +188,10 @@ namespace Talmevio.Seltetec.Facade.Interface.Client
             if (response.Count > 0)
             {
                 var ds = response[0].Body;
-                if (ds != null && ds.Tables.Count > 0 && ds.Tables.Contains("Authentication") && ds.Tables["Authentication"] != null)
+                if (ds != null && ds.Tables.Count > 0 && ds.Tables.Contains("Authentication") && ds.Tables["Authentication"] != null && ds.Tables["Authentication"].Rows.Count > 0)
                 {
                     // Only the first row is read; column 0 must be an int, or the cast throws. An
-                    // empty table throws on Rows[0].
+                    // empty table is skipped.
                     result.Add("SeltetecUserId", (int)ds.Tables["Authentication"].Rows[0].ItemArray[0]);
                     // Starts at column 1 because column 0 is already stored as SeltetecUserId. A later
                     // column named "SeltetecUserId" in any case would make Add throw for a duplicate
