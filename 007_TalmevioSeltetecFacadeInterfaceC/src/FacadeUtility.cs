@@ -318,9 +318,8 @@ namespace Talmevio.Seltetec.Facade.Interface.Client
                 // caller.
                 if (Options.ContainsKey("WindowsAuth") && (bool)Options["WindowsAuth"])
                 {
-					// Only the cached user is replaced; the retry still sends with the seltetecUser
-					// argument and the soapClient built from it, so the new session is used only
-					// when seltetecUser is not the current user object.
+					// The cached user is replaced, and the retry sends with its new session through
+					// the soapClient built from the seltetecUser argument.
 					user = SeltetecUser.Authenticate(this.FacadeUri.ToString(), this.FacadeServicePrincipalName, this.SeltetecDomainID, OverrideConfigFile);
                 }
                 else
@@ -336,7 +335,7 @@ namespace Talmevio.Seltetec.Facade.Interface.Client
 						OverrideConfigFile);
                 }
 
-                return InternalSendMessage(message, seltetecUser, soapClient, raiseErrors, errorHandler);
+                return InternalSendMessage(message, this.user, soapClient, raiseErrors, errorHandler);
             }
         }
 
@@ -381,7 +380,7 @@ namespace Talmevio.Seltetec.Facade.Interface.Client
 						OverrideConfigFile);
                 }
 
-				return await InternalSendMessageAsync(message, seltetecUser, soapClient, raiseErrors, errorHandler);
+				return await InternalSendMessageAsync(message, this.user, soapClient, raiseErrors, errorHandler);
             }
         }
 
