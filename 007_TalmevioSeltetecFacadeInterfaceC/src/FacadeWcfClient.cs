@@ -100,7 +100,7 @@ namespace Talmevio.Seltetec.Facade.Interface.Client
             if (string.IsNullOrEmpty(servicePrincipalName))
             {
                 Uri remoteServer;
-                if (Uri.TryCreate(remoteAddress, UriKind.RelativeOrAbsolute, out remoteServer))
+                if (Uri.TryCreate(remoteAddress, UriKind.Absolute, out remoteServer))
                 {
                     servicePrincipalName = $"FACADE/{remoteServer.Host}";
                 }
