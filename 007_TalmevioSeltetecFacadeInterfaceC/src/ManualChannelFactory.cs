@@ -241,7 +241,7 @@ namespace Talmevio.Seltetec.Facade.Interface.Client
             }
 
             // Without a mode, the first identity attribute set explicitly in the file wins, in
-            // this order: UPN, SPN, DNS, RSA, certificate. If none is set, an exception is thrown.
+            // this order: UPN, SPN, DNS, RSA, certificate. If none is set, no identity is used.
             if (properties["userPrincipalName"].ValueOrigin != PropertyValueOrigin.Default)
             {
                 return EndpointIdentity.CreateUpnIdentity(element.UserPrincipalName.Value);
@@ -277,7 +277,7 @@ namespace Talmevio.Seltetec.Facade.Interface.Client
                 return EndpointIdentity.CreateX509CertificateIdentity(primaryCertificate, supportingCertificates);
             }
 
-            throw new NotSupportedException("Unable to determine endpoint identity to create.");
+            return null;
         }
 
         /// <summary>
