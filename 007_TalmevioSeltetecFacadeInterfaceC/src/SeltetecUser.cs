@@ -88,8 +88,8 @@ namespace Talmevio.Seltetec.Facade.Interface.Client
             {
                 return new SeltetecUser(client, userName)
                 {
-                    BindingName = FacadeConfig.GetStandardAuthBindingName(configFile),
-                    EndpointName = FacadeConfig.GetStandardAuthEndpointName(configFile),
+                    BindingName = bindingName,
+                    EndpointName = endpointName,
                     FacadeUri = facadeUri
                 };
             }
