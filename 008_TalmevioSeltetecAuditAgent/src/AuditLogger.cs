@@ -79,7 +79,7 @@ namespace Talmevio.Seltetec.Audit.Agent
 
         public void LogWarning(Guid id, Exception ex, int seltetecDomainId, int seltetecUserId, Dictionary<string, string> contextProperties)
         {
-            LogTraceEventHelper.LogTraceEvent(id, TraceVisibilityEnum.Warning, ex.Source, ex.Message, contextProperties);
+            LogTraceEventHelper.LogTraceEvent(id, TraceVisibilityEnum.Warning, ex.Source, ex.Message, seltetecDomainId, seltetecUserId, contextProperties);
         }
 
 
