@@ -70,13 +70,13 @@ namespace Talmevio.Seltetec.Audit.Agent
             }
 
             int count = 0;
-            // Each parameter value is converted with ToString. A null Value throws
-            // NullReferenceException, and a null parameters array does as well; both end up in the
+            // Each parameter value is converted with Convert.ToString, so a null Value becomes an
+            // empty string. A null parameters array throws NullReferenceException, which ends up in the
             // event log entry.
             KeyValuePair<string, string>[] parameterStrings = new KeyValuePair<string, string>[parameters.Length];
             foreach (KeyValuePair<string, object> para in parameters)
             {
-                KeyValuePair<string, string> paraConverted = new KeyValuePair<string, string>(para.Key, para.Value.ToString());
+                KeyValuePair<string, string> paraConverted = new KeyValuePair<string, string>(para.Key, Convert.ToString(para.Value));
                 parameterStrings[count] = paraConverted;
                 count++;
             }
