@@ -251,8 +251,8 @@ namespace Talmevio.Seltetec.Audit.Agent
                 if (!contextProperties.ContainsKey(ContextConstants.TransactionID))
                     contextProperties.Add(ContextConstants.TransactionID, transactionID.ToString());
 
-                // A failed compensation is marked RollbackAttempt in the context property, but the
-                // TransactionInfo row still says Rollback.
+                // A failed compensation is marked RollbackAttempt in the context property and in the
+                // TransactionInfo row.
                 if (!contextProperties.ContainsKey(ContextConstants.TransactionStatus))
                     if (success)
                         contextProperties.Add(ContextConstants.TransactionStatus, "Rollback");
@@ -268,7 +268,7 @@ namespace Talmevio.Seltetec.Audit.Agent
                 table.Columns.Add("Status", typeof(String));
                 table.Columns.Add("ParentTransactionID", typeof(Guid));
 
-                table.Rows.Add(new object[] { transactionID, "Compensated", "Rollback", Guid.Empty });
+                table.Rows.Add(new object[] { transactionID, "Compensated", success ? "Rollback" : "RollbackAttempt", Guid.Empty });
 
                 SendDataTransactionAuditRequests(id, "TransactionInfo", table, seltetecDomainId, seltetecUserId, contextProperties);
 
