@@ -24,19 +24,27 @@ namespace Talmevio.Seltetec.Audit.Agent
         /// </summary>
         static LogMessageEventHelper()
         {
-            // Copy LogMessage.Enabled and LogMessage.Mode into static variables.
-            logEnabled = Convert.ToBoolean(SeltetecAuditConfiguration.Instance.GetConfigurationValue("LogMessage.Enabled"));
-
-            // Verbose is turned on only when the value is a string equal to "verbose" in any
-            // letter case. Any other value, or a missing value, leaves normal mode.
-            object modeValue = SeltetecAuditConfiguration.Instance.GetConfigurationValue("LogMessage.Mode");
-            if (modeValue != null && modeValue is string)
+            try
             {
-                string modeValueString = (string)modeValue;
-                if (modeValueString.ToLower() == "verbose")
+                // Copy LogMessage.Enabled and LogMessage.Mode into static variables.
+                logEnabled = Convert.ToBoolean(SeltetecAuditConfiguration.Instance.GetConfigurationValue("LogMessage.Enabled"));
+
+                // Verbose is turned on only when the value is a string equal to "verbose" in any
+                // letter case. Any other value, or a missing value, leaves normal mode.
+                object modeValue = SeltetecAuditConfiguration.Instance.GetConfigurationValue("LogMessage.Mode");
+                if (modeValue != null && modeValue is string)
                 {
-                    modeVerbose = true;
+                    string modeValueString = (string)modeValue;
+                    if (modeValueString.ToLower() == "verbose")
+                    {
+                        modeVerbose = true;
+                    }
                 }
+            }
+            catch (Exception ex)
+            {
+                logEnabled = false;
+                EventLogHelper.WriteLogEntry("Error in LogMessageEventHelper: " + ex.ToString());
             }
         }
 
