@@ -2,6 +2,7 @@ namespace Talmevio.Seltetec.Common.Version
 {
     using System;
     using System.Reflection;
+    using System.Runtime.CompilerServices;
 
     /// <summary>
     /// Singleton which provides strings extracted from attributes on
@@ -11,6 +12,7 @@ namespace Talmevio.Seltetec.Common.Version
     {
         private static IVersionInfo instance;
         private static readonly object instanceLock = new object();
+        private static Assembly callingAssembly;
 
         /// <summary>
         /// Private singleton constructor setting readonly properties by reading property attributes
@@ -22,7 +24,7 @@ namespace Talmevio.Seltetec.Common.Version
             // details depend on who calls first. Each of the following lines throws
             // NullReferenceException if that assembly lacks the attribute, and the throw happens
             // inside the Instance getter.
-            var parent = Assembly.GetCallingAssembly();
+            var parent = callingAssembly;
             ProductTitle = (Attribute.GetCustomAttribute(parent, typeof(AssemblyTitleAttribute), false) as AssemblyTitleAttribute).Title;
             Description = (Attribute.GetCustomAttribute(parent, typeof(AssemblyDescriptionAttribute), false) as AssemblyDescriptionAttribute).Description;
             ProductName = (Attribute.GetCustomAttribute(parent, typeof(AssemblyProductAttribute), false) as AssemblyProductAttribute).Product;
@@ -40,6 +42,7 @@ namespace Talmevio.Seltetec.Common.Version
         /// </summary>
         public static IVersionInfo Instance
         {
+            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 if (instance == null)
@@ -50,6 +53,7 @@ namespace Talmevio.Seltetec.Common.Version
                         {
                             // The constructor runs at most once. If it throws, instance stays null
                             // and the next access retries.
+                            callingAssembly = Assembly.GetCallingAssembly();
                             instance = new VersionInfo();
                         }
                     }
