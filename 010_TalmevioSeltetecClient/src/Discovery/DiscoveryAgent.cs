@@ -25,8 +25,7 @@ namespace Talmevio.Seltetec.Client.Discovery
             get { return discoveryPlan.AsReadOnly(); }
         }
         /// <summary>
-        /// Never cleared, so a second discovery call on the same instance appends a new set of
-        /// probes after the earlier ones and walks them all again.
+        /// Replaced on each discovery call, so it holds the probes of the most recent call only.
         /// </summary>
         private List<Uri> discoveryPlan = new List<Uri>();
 
@@ -64,9 +63,10 @@ namespace Talmevio.Seltetec.Client.Discovery
 
             // The plan is built before any fetch, so DiscoveryPlan shows every address that may be
             // tried, not only those actually probed.
-            discoveryPlan.AddRange(CreateProbeUris(profile.Url));
+            List<Uri> plan = CreateProbeUris(profile.Url);
+            discoveryPlan = plan;
 
-            foreach(Uri probeUri in discoveryPlan)
+            foreach(Uri probeUri in plan)
             {
                 string probeDetail = string.Empty;
 
