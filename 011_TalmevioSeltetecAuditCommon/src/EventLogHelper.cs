@@ -57,9 +57,9 @@ namespace Talmevio.Seltetec.Audit.Common
 
 			try
 			{
-				// Text is cut to 32766 characters, the longest entry kept; a null text is passed
+				// Text is cut to 31839 characters, the longest entry kept; a null text is passed
 				// through unchanged.
-				EventLog.WriteEntry(sourceApplicationName, logText == null ? logText : (logText.Length <= 32766) ? logText : logText.Substring(0, 32766));
+				EventLog.WriteEntry(sourceApplicationName, logText == null ? logText : (logText.Length <= 31839) ? logText : logText.Substring(0, 31839));
 			}
             catch (System.Security.SecurityException)
             { }
@@ -91,7 +91,7 @@ namespace Talmevio.Seltetec.Audit.Common
 
             try
             {
-                EventLog.WriteEntry(sourceApplicationName, logText == null ? logText : (logText.Length <= 32766) ? logText : logText.Substring(0, 32766), type);
+                EventLog.WriteEntry(sourceApplicationName, logText == null ? logText : (logText.Length <= 31839) ? logText : logText.Substring(0, 31839), type);
             }
             catch (System.Security.SecurityException)
             { }
