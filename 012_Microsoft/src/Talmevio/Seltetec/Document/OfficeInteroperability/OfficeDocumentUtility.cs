@@ -88,11 +88,20 @@ namespace Talmevio.Seltetec.Document.OfficeInteroperability
             }
 
             PackagePart metaDataPart = wordDocumentPart.Package.CreatePart(uriForMetadata, "application/xml");
-            // These set the whole package's core properties, so every save overwrites the
-            // document's Creator, Description and Title.
-            metaDataPart.Package.PackageProperties.Creator = productName;
-            metaDataPart.Package.PackageProperties.Description = $"Custom metadata used for {productName} office integration.";
-            metaDataPart.Package.PackageProperties.Title = $"{productName} metadata.";
+            // These set the whole package's core properties, but only where the document has no
+            // Creator, Description or Title of its own.
+            if (string.IsNullOrEmpty(metaDataPart.Package.PackageProperties.Creator))
+            {
+                metaDataPart.Package.PackageProperties.Creator = productName;
+            }
+            if (string.IsNullOrEmpty(metaDataPart.Package.PackageProperties.Description))
+            {
+                metaDataPart.Package.PackageProperties.Description = $"Custom metadata used for {productName} office integration.";
+            }
+            if (string.IsNullOrEmpty(metaDataPart.Package.PackageProperties.Title))
+            {
+                metaDataPart.Package.PackageProperties.Title = $"{productName} metadata.";
+            }
 
             using (var packageStream = metaDataPart.GetStream(FileMode.Create, FileAccess.ReadWrite))
             {
@@ -206,9 +215,9 @@ namespace Talmevio.Seltetec.Document.OfficeInteroperability
             object missing = Type.Missing;
             var properties = wordDocument.CustomDocumentProperties as DocumentProperties;
 
-            // If the property exists but holds a non-string value, the lookup returns null and Add
-            // is attempted with an existing name.
-            if (GetCustomProperty(wordDocument, propertyName) == null)
+            // Add is used only when no property with this name exists, ignoring case and value
+            // type.
+            if (!CustomPropertyExists(wordDocument, properties, propertyName))
             {
                 properties.Add(propertyName, false, MsoDocProperties.msoPropertyTypeString, propertyValue, missing);
             }
@@ -223,6 +232,24 @@ namespace Talmevio.Seltetec.Document.OfficeInteroperability
                     }
                 }
             }
+        }
+
+        private bool CustomPropertyExists(Microsoft.Office.Interop.Word.Document wordDocument, DocumentProperties properties, string propertyName)
+        {
+            if (properties == null)
+            {
+                return GetCustomProperty(wordDocument, propertyName) != null;
+            }
+
+            foreach (DocumentProperty property in properties)
+            {
+                if (property.Name.Equals(propertyName, OrdinalIgnoreCase))
+                {
+                    return true;
+                }
+            }
+
+            return false;
         }
 
         /// <summary>
