@@ -719,7 +719,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Adapters.Facade
             // The template is saved first, so the child requests are built with the TemplateID it
             // assigns to a new template.
             await SaveTemplateAsync(template);
-            FacadeRequestCollection childRequests = this.GetChildRecordSaveRequests(template, businessAttributes, legacyOptions, persistedCategories, selectedCategories, edmIndexes);
+            FacadeRequestCollection childRequests = this.GetChildRecordSaveRequests(isNewTemplate ? null : template, businessAttributes, legacyOptions, persistedCategories, selectedCategories, edmIndexes);
             foreach (var childRequest in childRequests)
             {
                 foreach (var param in childRequest.Parameters)
@@ -1262,12 +1262,12 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Adapters.Facade
             message.Requests.Add(new FacadeRequest("RenderIndividualCorrespondence"));
             message.Requests[0].ActionType = "Execute";
             message.Requests[0].Parameters.AddWithValue("TemplateID", templateRecord.TemplateID);
-            // The same LastUsedParameters are sent twice, once prefixed "DataQueryParameters$" and
+            // The same parameters are sent twice, once prefixed "DataQueryParameters$" and
             // once "CorrespondenceParameters$".
-            foreach (DynamicUIParameter parm in templateRecord.LastUsedParameters)
+            foreach (DynamicUIParameter parm in parameters)
                 message.Requests[0].Parameters.AddWithValue("DataQueryParameters$" + parm.Name, parm.Value);
             message.Requests[0].Parameters.AddWithValue("CorrespondenceName", templateRecord.Name);
-            foreach (DynamicUIParameter parm in templateRecord.LastUsedParameters)
+            foreach (DynamicUIParameter parm in parameters)
                 message.Requests[0].Parameters.AddWithValue("CorrespondenceParameters$" + parm.Name, parm.Value);
 
             FacadeResponse response = (await FacadeUtility.Instance.SendMessageAsync(message, FacadeErrorHandler.WithDescriptiveText)).Single();
