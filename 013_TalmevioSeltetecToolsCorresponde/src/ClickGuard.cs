@@ -35,7 +35,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor
       {
         // The key is removed in a continuation, so it is released even if the handler's task
         // faults or is canceled.
-        await handler().ContinueWith(t => activeGuards.TryRemove(controlId, out _));
+        await handler().ContinueWith(t => { activeGuards.TryRemove(controlId, out _); return t; }).Unwrap();
       }
     }
 
@@ -60,7 +60,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor
       {
         // A click that arrives while this owner's handler is still running returns at once,
         // without queuing the handler.
-        await handler().ContinueWith(t => activeGuards.TryRemove(id, out _));
+        await handler().ContinueWith(t => { activeGuards.TryRemove(id, out _); return t; }).Unwrap();
       }
     }
   }
