@@ -48,12 +48,12 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor
             
             if (facadeMessage.Requests[0].Parameters.Contains("AdditionalDistributionParameters$DistributionMethod"))
             {
-               distributionMethod =  facadeMessage.Requests[0].Parameters["AdditionalDistributionParameters$DistributionMethod"].Value as string;
+               distributionMethod =  facadeMessage.Requests[0].Parameters["AdditionalDistributionParameters$DistributionMethod"].Value as string ?? String.Empty;
             }
 
             // Matching ignores case; any other text, including an empty string, leaves
-            // DistributionType null. A non-string value becomes null through "as" and would make
-            // Equals throw.
+            // DistributionType null. A null or non-string value is treated as an empty string and
+            // also leaves DistributionType null.
             if (distributionMethod.Equals("Email", StringComparison.OrdinalIgnoreCase))
             {
                 DistributionType = DistributionMethodType.Email;
