@@ -319,7 +319,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor
             this.documentNameComboBox.Location = new System.Drawing.Point(102, 59);
             this.documentNameComboBox.Name = "documentNameComboBox";
             this.documentNameComboBox.Size = new System.Drawing.Size(273, 21);
-            this.documentNameComboBox.Sorted = true;
+            this.documentNameComboBox.Sorted = false;
             this.documentNameComboBox.TabIndex = 2;
             this.documentNameComboBox.SelectedIndexChanged += new System.EventHandler(this.documentNameComboBox_SelectedIndexChanged);
             // 
