@@ -84,6 +84,10 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Forms
             if (!allowNoDistribution)
             {
                 this.distributionMethodComboBox.Items.RemoveAt(2);
+                if (this.distributionMethodComboBox.SelectedIndex == -1)
+                {
+                    this.distributionMethodComboBox.SelectedIndex = 0;
+                }
             }
 
             // Yields -1 when the stored printer is not in the list, which clears the selection.
