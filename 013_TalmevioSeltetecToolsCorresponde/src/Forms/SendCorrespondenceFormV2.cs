@@ -105,6 +105,11 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Forms
             {
                 this.Enabled = false;
                 await this.LoadDistributionMethodAsync(this.wordDocument);
+                this.distributionMethodComboBox.Text = "Save and Review";
+                if (this.distributionMethodComboBox.SelectedIndex < 0 && this.distributionMethodComboBox.Items.Count > 0)
+                {
+                    this.distributionMethodComboBox.SelectedIndex = 0;
+                }
                 await this.LoadReviewStatusAsync();
                 this.SetFormSize();
             }
@@ -187,7 +192,8 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Forms
 
         private void OnEmailCCAddressTextBoxChanged(object sender, EventArgs e)
         {
-            this.okButton.Enabled = emailValidationRegEx.IsMatch(this.emailCCAddressTextBox.Text);
+            this.okButton.Enabled = emailValidationRegEx.IsMatch(this.emailAddressTextBox.Text)
+                && (this.emailCCAddressTextBox.Text.Length == 0 || emailValidationRegEx.IsMatch(this.emailCCAddressTextBox.Text));
         }
 
         /// <summary>
@@ -355,10 +361,15 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Forms
             switch (this.distributionMethodComboBox.SelectedItem.ToString())
             {
                 case "Save and Review":
+                    // A review status must be chosen from the list before the message is built.
+                    ComboBoxItem reviewStatus = this.reviewStatusComboBox.SelectedItem as ComboBoxItem;
+                    if (reviewStatus == null)
+                    {
+                        ErrorMessageBox.Show("Please select a review status from the list.", this);
+                        return false;
+                    }
                     this.SetFacadeParameter(this.message, "DistributionMethod", "Review");
-                    // Assumes the review status list has a selected item. The cast throws if the
-                    // list is empty or nothing is selected.
-                    this.SetFacadeParameter(this.message, "ReviewStatusCd", ((ComboBoxItem)this.reviewStatusComboBox.SelectedItem).Key);
+                    this.SetFacadeParameter(this.message, "ReviewStatusCd", reviewStatus.Key);
                     // Comments that are only whitespace are not sent, and any ReviewItemComment
                     // already in the message is left as it was.
                     if (this.versionCommentsTextBox.Text.Trim().Length > 0)
