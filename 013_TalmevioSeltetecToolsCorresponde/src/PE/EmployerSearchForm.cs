@@ -146,11 +146,12 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.PE
         /// <param name="e">The event's args.</param>
         private void OnOkButtonClick(object sender, EventArgs e)
         {
-            // OK closes with DialogResult OK even when no row was selected and Employer stays
-            // null.
+            // OK closes only when SelectEmployer has recorded an employer and set DialogResult OK.
             SelectEmployer();
-            this.DialogResult = DialogResult.OK;
-            Close();
+            if (this.DialogResult == DialogResult.OK)
+            {
+                Close();
+            }
         }
 
         /// <summary>
