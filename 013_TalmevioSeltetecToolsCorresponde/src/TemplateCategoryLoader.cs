@@ -12,16 +12,25 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor
     public abstract class TemplateCategoryLoader
     {
         public TemplateCategoryLoader() {
-            // PublicationOnly means a load that fails is not cached, so a later access runs the
-            // load again; concurrent first calls may each load, and only one result is kept.
-            AllTemplateCategoriesAsync = new Lazy<Task<Dictionary<Guid, TemplateCategory>>>(async () => {
-                var categories = await GetAllCategoriesCoreAsync();
-                //Populate the path based on the parent category
-                foreach (var item in categories.Values) {
-                    // Cached paths are always fully qualified, e.g. "Root:{id}\Letters:{id}".
-                    item.Path = GetCategoryPathAsync(item.CategoryID, true, categories);
+            AllTemplateCategoriesAsync = CreateAllTemplateCategoriesLazy();
+        }
+
+        private Lazy<Task<Dictionary<Guid, TemplateCategory>>> CreateAllTemplateCategoriesLazy() {
+            // A load that fails replaces the Lazy, so a later access runs the load again;
+            // concurrent first calls may each load, and only one result is kept.
+            return new Lazy<Task<Dictionary<Guid, TemplateCategory>>>(async () => {
+                try {
+                    var categories = await GetAllCategoriesCoreAsync();
+                    //Populate the path based on the parent category
+                    foreach (var item in categories.Values) {
+                        // Cached paths are always fully qualified, e.g. "Root:{id}\Letters:{id}".
+                        item.Path = GetCategoryPathAsync(item.CategoryID, true, categories);
+                    }
+                    return categories;
+                } catch {
+                    AllTemplateCategoriesAsync = CreateAllTemplateCategoriesLazy();
+                    throw;
                 }
-                return categories;
             }, System.Threading.LazyThreadSafetyMode.PublicationOnly);
         }
 
