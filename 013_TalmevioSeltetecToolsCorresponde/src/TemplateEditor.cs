@@ -213,7 +213,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor
                 byte[] buffer = Convert.FromBase64String(template.TemplateData);
                 // For example, profile "Test" and template "Invoice" give the file "Test -
                 // Invoice.doc".
-                string filename = $"{profileName} - {template.Name}.doc";
+                string filename = string.Join("", $"{profileName} - {template.Name}.doc".Split(Path.GetInvalidFileNameChars()));
                 string folderPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
                 Directory.CreateDirectory(folderPath);
 
@@ -378,7 +378,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor
         /// </summary>
         public Task<Guid> SaveTemplateAsync(TemplateRecord template, TemplateBusinessAttributes businessAttributes, TemplateLegacyOptions legacyOptions, IEnumerable<TemplateCategory> persistedCategories, IEnumerable<TemplateCategory> selectedCategories, EdmIndexes edmIndexes, bool isNewTemplate)
         {
-            return GetAdapter().SaveTemplateAsync(template, businessAttributes, legacyOptions, persistedCategories, selectedCategories, edmIndexes, false);
+            return GetAdapter().SaveTemplateAsync(template, businessAttributes, legacyOptions, persistedCategories, selectedCategories, edmIndexes, isNewTemplate);
         }
 
         public void SaveNewDocumentTemplateFile(Microsoft.Office.Interop.Word.Document document, string templateName, Microsoft.Office.Interop.Word.WdSaveFormat documentSaveFormat)
@@ -463,11 +463,18 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor
             {
                 // The download must happen while the chosen profile is active, and the original
                 // profile is restored before Word does the slow compare.
-                FileInfo compareToFile = await DownloadTemplateForCompareAsync(chosenProfile.Name, currentTemplateID);
-                if (switched)
+                FileInfo compareToFile;
+                try
                 {
-                    await SwitchToProfileAsync(profileSwitcher, currentProfile)
-                        .ShowWaitAfter(500, $"Reconnecting to {currentProfile.Name}...", invoker);
+                    compareToFile = await DownloadTemplateForCompareAsync(chosenProfile.Name, currentTemplateID);
+                }
+                finally
+                {
+                    if (switched)
+                    {
+                        await SwitchToProfileAsync(profileSwitcher, currentProfile)
+                            .ShowWaitAfter(500, $"Reconnecting to {currentProfile.Name}...", invoker);
+                    }
                 }
 
                 if (compareToFile != null)
