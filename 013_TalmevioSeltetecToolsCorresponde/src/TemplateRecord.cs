@@ -82,12 +82,12 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor
         }
 
         /// <summary>
-        /// Carries the UI state across when a record is reloaded, so the merge parameters and
-        /// context menu survive a refresh.
+        /// Carries the UI state across when a record is reloaded, so the merge parameters
+        /// survive a refresh; the context menu stays bound to this record.
         /// </summary>
         public void CopySystemDataFrom(TemplateRecord template)
         {
-            contextMenuManager = template.contextMenuManager;
+            contextMenuManager = new ContextMenuManager(this);
             LastUsedParameters = template.LastUsedParameters;
             LastUsedDataContract = template.LastUsedDataContract;
             MergeDatabase = template.MergeDatabase;
