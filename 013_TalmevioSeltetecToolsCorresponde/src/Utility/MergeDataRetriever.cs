@@ -42,7 +42,10 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Utility
 		{
 			try
 			{
+				object previousData = template.MergeDatabase;
 				await LoadDataForTemplateAsync(template, templateEditor, false);
+				if (previousData != null && ReferenceEquals(template.MergeDatabase, previousData) || template.MergeDatabase == null)
+					return;
 
 				byte[] documentBytes = await templateEditor.GetAdapter().RenderTemplateAsync(template, template.LastUsedParameters);
 
