@@ -77,18 +77,18 @@ namespace Talmevio.Seltetec.Common.Id {
 		public override bool Equals(object obj) {
 			if ( obj is SeltetecId<T> ) {
 				SeltetecId<T> comp = (SeltetecId<T>)obj;
-				return Value.Equals(comp.Value);
+				return object.Equals(Value, comp.Value);
 			} else if ( obj is T ) {
-				return Value.Equals((T)obj);
+				return object.Equals(Value, (T)obj);
 			} else {
 				return false;
 			}
 		}
 		public override int GetHashCode() {
-			return Value.GetHashCode();
+			return Value == null ? 0 : Value.GetHashCode();
 		}
 		public override string ToString() {
-			return Value.ToString();
+			return Value == null ? string.Empty : Value.ToString();
 		}
 		public object Clone() {
 			return new SeltetecId<T>(this);
