@@ -60,7 +60,7 @@ namespace Talmevio.Seltetec.Facade.Interface.Client
             {
                 this.overrideSpnProvided = false;
                 Uri calculatedUri;
-                if (Uri.TryCreate(remoteAddress, UriKind.RelativeOrAbsolute, out calculatedUri))
+                if (Uri.TryCreate(remoteAddress, UriKind.Absolute, out calculatedUri))
                 {
                     this.servicePrincipalName = string.Format("FACADE/{0}", calculatedUri.Host);
                 }

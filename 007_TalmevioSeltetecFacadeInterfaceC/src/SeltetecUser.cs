@@ -64,7 +64,7 @@ namespace Talmevio.Seltetec.Facade.Interface.Client
             // An https address needs the TLS variant of both binding and endpoint, e.g.
             // "ActiveBinding" becomes "ActiveBindingTLS". The EndsWith test stops a name already
             // configured as TLS from becoming "...TLSTLS".
-            if (Uri.TryCreate(facadeUri, UriKind.RelativeOrAbsolute, out Uri facadeAddress) &&
+            if (Uri.TryCreate(facadeUri, UriKind.Absolute, out Uri facadeAddress) &&
                 facadeAddress.Scheme.StartsWith("https", StringComparison.InvariantCultureIgnoreCase) &&
                 !bindingName.EndsWith("TLS", StringComparison.InvariantCultureIgnoreCase))
             {
@@ -114,7 +114,7 @@ namespace Talmevio.Seltetec.Facade.Interface.Client
             var endpointName = FacadeConfig.GetIntegratedAuthEndpointName(configFile);
 
             //Adjust binding name to allow for TLS
-            if (Uri.TryCreate(facadeUri, UriKind.RelativeOrAbsolute, out Uri facadeAddress) &&
+            if (Uri.TryCreate(facadeUri, UriKind.Absolute, out Uri facadeAddress) &&
                 facadeAddress.Scheme.StartsWith("https", StringComparison.InvariantCultureIgnoreCase) &&
                 !bindingName.EndsWith("TLS", StringComparison.InvariantCultureIgnoreCase))
             {

@@ -448,7 +448,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor
         /// </summary>
         private string CreateNewProfileName(string pensionGoldUri)
         {
-            if (Uri.TryCreate(pensionGoldUri, UriKind.RelativeOrAbsolute, out var uri))
+            if (Uri.TryCreate(pensionGoldUri, UriKind.Absolute, out var uri))
             {
                 return string.Join(" ", uri.Host.Split(new[] { '.' }).Take(3));
             }
