@@ -19,12 +19,19 @@ namespace Talmevio.Seltetec.Audit.Agent
         #region Construction
         /// <summary>
         /// The flag is read once per process. A configuration value that Convert.ToBoolean cannot
-        /// parse makes the type initializer fail, and every later use of the class then throws
-        /// TypeInitializationException.
+        /// parse turns logging off and is written to the event log.
         /// </summary>
         static LogBusinessEventHelper()
         {
-            logEnabled = Convert.ToBoolean(SeltetecAuditConfiguration.Instance.GetConfigurationValue("LogBusiness.Enabled"));
+            try
+            {
+                logEnabled = Convert.ToBoolean(SeltetecAuditConfiguration.Instance.GetConfigurationValue("LogBusiness.Enabled"));
+            }
+            catch (Exception ex)
+            {
+                logEnabled = false;
+                EventLogHelper.WriteLogEntry("Error in LogBusinessEventHelper: " + ex.ToString());
+            }
         }
 
         #endregion

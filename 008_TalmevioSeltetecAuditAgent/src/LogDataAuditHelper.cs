@@ -20,11 +20,19 @@ namespace Talmevio.Seltetec.Audit.Agent
 
         #region Construction
         /// <summary>
-        /// As with the other helpers, a bad LogDataAudit.Enabled value breaks the type initializer.
+        /// As with the other helpers, a bad LogDataAudit.Enabled value turns logging off.
         /// </summary>
         static LogDataAuditHelper()
         {
-            logEnabled = Convert.ToBoolean(SeltetecAuditConfiguration.Instance.GetConfigurationValue("LogDataAudit.Enabled"));
+            try
+            {
+                logEnabled = Convert.ToBoolean(SeltetecAuditConfiguration.Instance.GetConfigurationValue("LogDataAudit.Enabled"));
+            }
+            catch (Exception ex)
+            {
+                logEnabled = false;
+                EventLogHelper.WriteLogEntry("Error in LogDataAuditHelper: " + ex.ToString());
+            }
         }
         #endregion
 

@@ -20,9 +20,16 @@ namespace Talmevio.Seltetec.Audit.Agent
         #region Construction
         static LogMetricEventHelper()
         {
-            // A value that cannot be parsed breaks the type initializer, just as in the other
-            // helpers.
-            logEnabled = Convert.ToBoolean(SeltetecAuditConfiguration.Instance.GetConfigurationValue("LogMetric.Enabled"));
+            try
+            {
+                // A value that cannot be parsed turns logging off, as in the other helpers.
+                logEnabled = Convert.ToBoolean(SeltetecAuditConfiguration.Instance.GetConfigurationValue("LogMetric.Enabled"));
+            }
+            catch (Exception ex)
+            {
+                logEnabled = false;
+                EventLogHelper.WriteLogEntry("Error in LogMetricEventHelper: " + ex.ToString());
+            }
         }
         #endregion
 

@@ -23,8 +23,16 @@ namespace Talmevio.Seltetec.Audit.Agent
         /// </summary>
         static LogNotificationEventHelper()
         {
-            // load the configuration mode
-            logEnabled = Convert.ToBoolean(SeltetecAuditConfiguration.Instance.GetConfigurationValue("LogNotification.Enabled"));
+            try
+            {
+                // load the configuration mode
+                logEnabled = Convert.ToBoolean(SeltetecAuditConfiguration.Instance.GetConfigurationValue("LogNotification.Enabled"));
+            }
+            catch (Exception ex)
+            {
+                logEnabled = false;
+                EventLogHelper.WriteLogEntry("Error in LogNotificationEventHelper: " + ex.ToString());
+            }
         }
 
 		/// <summary>

@@ -18,12 +18,20 @@ namespace Talmevio.Seltetec.Audit.Agent
 
         /// <summary>
         /// A missing setting converts to false and disables security logging; an invalid value
-        /// throws during type initialization.
+        /// does too, and is written to the event log.
         /// </summary>
         static LogSecurityEventHelper()
         {
-            // load the configuration mode
-            logEnabled = Convert.ToBoolean(SeltetecAuditConfiguration.Instance.GetConfigurationValue("LogSecurity.Enabled"));
+            try
+            {
+                // load the configuration mode
+                logEnabled = Convert.ToBoolean(SeltetecAuditConfiguration.Instance.GetConfigurationValue("LogSecurity.Enabled"));
+            }
+            catch (Exception ex)
+            {
+                logEnabled = false;
+                EventLogHelper.WriteLogEntry("Error in LogSecurityEventHelper: " + ex.ToString());
+            }
         }
 
 		/// <summary>

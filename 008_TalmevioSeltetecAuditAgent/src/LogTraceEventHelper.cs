@@ -27,17 +27,25 @@ namespace Talmevio.Seltetec.Audit.Agent
         /// </summary>
         static LogTraceEventHelper()
         {
-            // load the logging mode
-            logEnabled = Convert.ToBoolean(SeltetecAuditConfiguration.Instance.GetConfigurationValue("LogTrace.Enabled"));
-
-            // if configured to run in verbose mode, then trace event records with a low trace visibility will be logged
-            // by default, it is in the mode without "debug" records
-            object configValue = SeltetecAuditConfiguration.Instance.GetConfigurationValue("LogTrace.Mode");
-            // Only a string equal to "verbose" in any letter case turns on verbose mode; null,
-            // other types and any other text keep the default.
-            if (configValue != null && configValue is string && ((string)configValue).ToLower() == "verbose")
+            try
             {
-                modeVerbose = true;
+                // load the logging mode
+                logEnabled = Convert.ToBoolean(SeltetecAuditConfiguration.Instance.GetConfigurationValue("LogTrace.Enabled"));
+
+                // if configured to run in verbose mode, then trace event records with a low trace visibility will be logged
+                // by default, it is in the mode without "debug" records
+                object configValue = SeltetecAuditConfiguration.Instance.GetConfigurationValue("LogTrace.Mode");
+                // Only a string equal to "verbose" in any letter case turns on verbose mode; null,
+                // other types and any other text keep the default.
+                if (configValue != null && configValue is string && ((string)configValue).ToLower() == "verbose")
+                {
+                    modeVerbose = true;
+                }
+            }
+            catch (Exception ex)
+            {
+                logEnabled = false;
+                EventLogHelper.WriteLogEntry("Error in LogTraceEventHelper: " + ex.ToString());
             }
         }
 
