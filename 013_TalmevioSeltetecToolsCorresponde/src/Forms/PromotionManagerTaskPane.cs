@@ -500,7 +500,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Forms
                     {
                         // A GUID in the name keeps repeated previews of the same template from
                         // clashing with a copy still open.
-                        string filePath = Path.Combine( Path.GetTempPath(), string.Format( "{0} - {1}.{2}", template.Name, Guid.NewGuid(), "doc" ) );
+                        string filePath = Path.Combine( Path.GetTempPath(), string.Format( "{0} - {1}.{2}", string.Join( "", template.Name.Split( Path.GetInvalidFileNameChars() ) ), Guid.NewGuid(), "doc" ) );
 
                         File.WriteAllBytes( filePath, template.RawDocument );
 
