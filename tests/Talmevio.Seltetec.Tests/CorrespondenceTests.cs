@@ -120,8 +120,8 @@ public class CorrespondenceTests : IDisposable
         if (form is SendCorrespondenceFormV2)
         {
             var methods = (ComboBox)form.Controls.Find("distributionMethodComboBox", true)[0];
+            // The method is left as the form chose it once its list was filled.
             if (methods.Items.Count == 0) return;
-            methods.SelectedItem = "Save and Review";
             Click(form, "okButton");
         }
         else if (form is SendCorrespondenceForm || form is OldSendCorrespondenceForm)

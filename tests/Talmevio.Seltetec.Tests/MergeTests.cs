@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
@@ -319,5 +320,27 @@ public class MergeTests : IDisposable
         string pdf = File.ReadAllText(File.ReadAllLines(log).Single());
         string text = string.Join("\n", Regex.Matches(pdf, @"\((.*)\) Tj").Cast<Match>().Select(line => Regex.Unescape(line.Groups[1].Value)));
         Assert.Equal("Dear John Smith,\nNormal Retirement: 2150.00\nSurvivor Annuity: 1075.00\nPayee: First National Bank\nPayment to payee", text);
+    }
+
+    [Fact]
+    public void PreviewWhosePromptIsCancelledEndsWithNoLetterAndNoError()
+    {
+        string logFolder = Path.Combine(Path.GetTempPath(), "MergeTests" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(logFolder);
+        Environment.SetEnvironmentVariable("XDG_OPEN_LOG_DIR", logFolder);
+        OpenTemplate("BenefitPaymentLetter", "Dear «FirstName»,");
+
+        var running = (ConcurrentDictionary<string, bool>)typeof(ClickGuard).GetField("activeGuards", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        bool cancelled = false;
+        string shownAfter = null;
+        Until(() => cancelled && !running.ContainsKey("previewLetterButton"), form =>
+        {
+            if (form is ParameterPromptForm) { cancelled = true; ProfileTests.Click(form, "cancelButton"); }
+            // The wait form of the template's connection closes by itself.
+            else if (form.GetType().Name != "WaitForm") { shownAfter = shownAfter ?? form.Text; form.DialogResult = DialogResult.OK; }
+        }, () => connect.OnPreviewLetter(new ProfileTests.RibbonControl { Id = "previewLetterButton" }));
+
+        Assert.Null(shownAfter);
+        Assert.False(File.Exists(Path.Combine(logFolder, "xdg-open.log")));
     }
 }
