@@ -48,8 +48,7 @@ namespace Talmevio.Seltetec.Common
             // allowed.
             if (OnBeforeInsert(item.Key, tag))
             {
-                ContainedType xx = item.Value;
-                xx.Parent = parent;
+                item.Value.Parent = parent;
                 // Dictionary.Add throws on a duplicate key after the value's Parent has already
                 // been set, and AfterInsert is then not raised.
                 internalCollection.Add(item.Key, item.Value);
@@ -78,8 +77,7 @@ namespace Talmevio.Seltetec.Common
         {
             if (OnBeforeInsert(item.Key, null))
             {
-                ContainedType xx = item.Value;
-                xx.Parent = parent;
+                item.Value.Parent = parent;
                 internalCollection.Add(item.Key, item.Value);
 
                 OnAfterInsert(item.Key, null);
@@ -129,8 +127,7 @@ namespace Talmevio.Seltetec.Common
 
                 if (success)
                 {
-                    ContainedType xx = stored;
-                    xx.Parent = default(ParentType);
+                    stored.Parent = default(ParentType);
                     OnAfterRemove(item.Key);
                 }
             }
@@ -329,8 +326,7 @@ namespace Talmevio.Seltetec.Common
         {
             if (OnBeforeInsert(item.Key, tag))
             {
-                ContainedType xx = item.Value;
-                xx.Parent = parent;
+                item.Value.Parent = parent;
                 internalCollection.Add(item.Key, item.Value);
 
                 OnAfterInsert(item.Key, tag);
@@ -356,8 +352,7 @@ namespace Talmevio.Seltetec.Common
         {
             if (OnBeforeInsert(item.Key, null))
             {
-                ContainedType xx = item.Value;
-                xx.Parent = parent;
+                item.Value.Parent = parent;
                 internalCollection.Add(item.Key, item.Value);
 
                 OnAfterInsert(item.Key, null);
@@ -406,8 +401,7 @@ namespace Talmevio.Seltetec.Common
                 if (success)
                 {
                     // The Parent is cleared on the instance that was stored under the key.
-                    ContainedType xx = stored;
-                    xx.Parent = null;
+                    stored.Parent = null;
                     OnAfterRemove(item.Key);
                 }
             }
