@@ -76,18 +76,18 @@ namespace Talmevio.Seltetec.Facade.Interface.Client
         /// </summary>
         public void Shutdown()
         {
-            List<ICommunicationObject> placeholder = new List<ICommunicationObject>();
+            List<ICommunicationObject> clientsToClose = new List<ICommunicationObject>();
             // The queue is drained under the lock and closed outside it, so slow Close calls do
             // not block GetClient or ReleaseClient.
             lock (this.clientsLock)
             {
                 while (this.clients.Count > 0)
                 {
-                    placeholder.Add(this.clients.Dequeue());
+                    clientsToClose.Add(this.clients.Dequeue());
                 }
             }
 
-            placeholder.ForEach(c =>
+            clientsToClose.ForEach(c =>
             {
                 try
                 {
@@ -163,30 +163,30 @@ namespace Talmevio.Seltetec.Facade.Interface.Client
             }
 
             // Now lets see of the pool has been re-sized
-            int temp;
+            int configuredPoolSize;
             // FacadeWcfClientPoolSize is the number of idle clients the timer keeps. A value that
             // fails to parse keeps the default of 1.
             if (ConfigurationManager.AppSettings["FacadeWcfClientPoolSize"] != null)
             {
-                if (Int32.TryParse(ConfigurationManager.AppSettings["FacadeWcfClientPoolSize"], out temp))
+                if (Int32.TryParse(ConfigurationManager.AppSettings["FacadeWcfClientPoolSize"], out configuredPoolSize))
                 {
-                    this.defaultSize = temp;
+                    this.defaultSize = configuredPoolSize;
                 }
             }
 
             // Let's see if we have tracing enabled
-            bool tempTrace;
+            bool configuredTrace;
             if (ConfigurationManager.AppSettings["FacadeWcfClientPoolTrace"] != null)
             {
-                if (bool.TryParse(ConfigurationManager.AppSettings["FacadeWcfClientPoolTrace"], out tempTrace))
+                if (bool.TryParse(ConfigurationManager.AppSettings["FacadeWcfClientPoolTrace"], out configuredTrace))
                 {
-                    this.traceEnabled = tempTrace;
+                    this.traceEnabled = configuredTrace;
                 }
             }
 
             this.CreateEventSource();
-            string placeholder = string.Format("Creating FacadeWcfClientPool for remote address:{0}, endpoint:{1}, servicePrincipal:{2}", this.remoteAddress, this.endpointName, this.servicePrincipalName);
-            this.WriteEventLog(placeholder);
+            string message = string.Format("Creating FacadeWcfClientPool for remote address:{0}, endpoint:{1}, servicePrincipal:{2}", this.remoteAddress, this.endpointName, this.servicePrincipalName);
+            this.WriteEventLog(message);
             if (this.clientType != ClientTypeEnum.Undetermined)
             {
                 this.WriteTraceLog("ClientType determined: " + this.clientType.ToString());
@@ -420,8 +420,7 @@ namespace Talmevio.Seltetec.Facade.Interface.Client
             {
                 // Takes one usage sample per tick; once the window is full, the oldest sample is
                 // dropped.
-                int activeConnectionsCopy = activeConnections;
-                inUseHistory.Add(activeConnectionsCopy);
+                inUseHistory.Add(activeConnections);
                 if (inUseHistory.Count > maxHistoryLength)
                 {
                     inUseHistory.RemoveAt(0);
@@ -447,8 +446,8 @@ namespace Talmevio.Seltetec.Facade.Interface.Client
             }
             catch (Exception ex)
             {
-                string placeholder = string.Format("{0}:{1}", this.endpointName, ex.ToString());
-                this.WriteEventLog(placeholder);
+                string message = string.Format("{0}:{1}", this.endpointName, ex.ToString());
+                this.WriteEventLog(message);
             }
         }
 
@@ -514,8 +513,8 @@ namespace Talmevio.Seltetec.Facade.Interface.Client
                             // on this tick.
                             if (previousPoolStats.AverageSize < poolStats.AverageSize)
                             {
-                                string placeholderMessage = string.Format("FacadeWcfClientPool has detected a spike in traffic since the last check.  Releasing no connections. Previous Average Connections: {0}; Previous Standard Deviation: {1}; Current Average: {4}; Current Standard Deviation: {5}; Current pool size: {2}; Current active: {3}", previousPoolStats.AverageSize, previousPoolStats.StandardDeviation, this.clients.Count, activeConnectionsCopy, poolStats.AverageSize, poolStats.StandardDeviation);
-                                this.WriteEventLog(placeholderMessage);
+                                string message = string.Format("FacadeWcfClientPool has detected a spike in traffic since the last check.  Releasing no connections. Previous Average Connections: {0}; Previous Standard Deviation: {1}; Current Average: {4}; Current Standard Deviation: {5}; Current pool size: {2}; Current active: {3}", previousPoolStats.AverageSize, previousPoolStats.StandardDeviation, this.clients.Count, activeConnectionsCopy, poolStats.AverageSize, poolStats.StandardDeviation);
+                                this.WriteEventLog(message);
                             }
                             else
                             {
@@ -527,14 +526,14 @@ namespace Talmevio.Seltetec.Facade.Interface.Client
 
                                 if (calculatedPoolSize < this.clients.Count)
                                 {
-                                    string placeholderMessage = string.Format("Client has exceeded desired pool size of {0}. Current pool size is {1}, Busy connections = {2}, Resizing pool size to {3} based on usage. Average: {4}; Standard Deviation: {5}", declaredSize.ToString(), this.clients.Count.ToString(), activeConnectionsCopy, calculatedPoolSize, poolStats.AverageSize, poolStats.StandardDeviation);
+                                    string message = string.Format("Client has exceeded desired pool size of {0}. Current pool size is {1}, Busy connections = {2}, Resizing pool size to {3} based on usage. Average: {4}; Standard Deviation: {5}", declaredSize.ToString(), this.clients.Count.ToString(), activeConnectionsCopy, calculatedPoolSize, poolStats.AverageSize, poolStats.StandardDeviation);
                                     if (declaredSize > 0)
                                     {
-                                        this.WriteEventLog(placeholderMessage);
+                                        this.WriteEventLog(message);
                                     }
                                     else
                                     {
-                                        this.WriteTraceLog(placeholderMessage);
+                                        this.WriteTraceLog(message);
                                     }
 
                                     while (this.clients.Count > calculatedPoolSize)

@@ -147,8 +147,8 @@ namespace Talmevio.Seltetec.Common.Configuration
 
             // The path starts with //, so it searches the whole document, not only this
             // appSettings node; the first "ConnectionString" entry found anywhere is updated.
-            XmlElement xe1 = (XmlElement)node.SelectSingleNode(string.Format("//add[@key='{0}']", "ConnectionString"));
-            if (xe1 == null)
+            XmlElement connectionStringElement = (XmlElement)node.SelectSingleNode(string.Format("//add[@key='{0}']", "ConnectionString"));
+            if (connectionStringElement == null)
             {
                 throw new Exception("Unable to locate ConnectionString element in configuration file");
             }
@@ -159,7 +159,7 @@ namespace Talmevio.Seltetec.Common.Configuration
                 throw new Exception("Unable to set the ConnectionString element in configuration file");
             }
 
-            xe1.SetAttribute("value", this.connectionString);
+            connectionStringElement.SetAttribute("value", this.connectionString);
 
             doc.Save(configFile);
             // Refreshing the section makes later AppSettings reads see the saved file.
