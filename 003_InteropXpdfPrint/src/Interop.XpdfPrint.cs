@@ -29,29 +29,29 @@ namespace Interop.XpdfPrint
         /// </summary>
         public int m_dwCookie;
 
-        public void gdiOverlay(int a, int b, int c, int d, int e, int f)
+        public void gdiOverlay(int dc, int pageNum, int pageWidth, int pageHeight, int hDPI, int vDPI)
         {
             // Every advised sink receives every event, so this null check is what filters out
             // events this sink was not registered for.
             if (m_gdiOverlayDelegate != null)
             {
-                m_gdiOverlayDelegate(a, b, c, d, e, f);
+                m_gdiOverlayDelegate(dc, pageNum, pageWidth, pageHeight, hDPI, vDPI);
             }
         }
 
-        public void printStatus(int a, int b, int c)
+        public void printStatus(int nextPage, int firstPage, int lastPage)
         {
             if (m_printStatusDelegate != null)
             {
-                m_printStatusDelegate(a, b, c);
+                m_printStatusDelegate(nextPage, firstPage, lastPage);
             }
         }
 
-        public void errorMsg(int a, int b, string c)
+        public void errorMsg(int category, int pos, string msg)
         {
             if (m_errorMsgDelegate != null)
             {
-                m_errorMsgDelegate(a, b, c);
+                m_errorMsgDelegate(category, pos, msg);
             }
         }
 
@@ -97,7 +97,7 @@ namespace Interop.XpdfPrint
             ((IConnectionPointContainer)m_wkConnectionPointContainer.Target).FindConnectionPoint(ref eventsInterfaceId, out connectionPoint);
             // Stored only after FindConnectionPoint succeeds, so a failed lookup leaves the
             // provider uninitialized and the next add tries again.
-            m_ConnectionPoint = (IConnectionPoint)connectionPoint;
+            m_ConnectionPoint = connectionPoint;
             m_aEventSinkHelpers = new ArrayList();
         }
 

@@ -59,7 +59,7 @@ namespace Talmevio.Seltetec.Common
 						{
 							while (reader.Read())
 							{
-								string configXml = (string)reader.GetString("config");
+								string configXml = reader.GetString("config");
 
 								XmlDocument config = new XmlDocument();
 								// A null or empty config column gives an empty XmlDocument instead

@@ -283,13 +283,13 @@ namespace Talmevio.Seltetec.Audit.Agent
                 // Each result table is renamed with a Transaction prefix; for example, Orders
                 // becomes TransactionOrders. The shared contextProperties then has its Table Name
                 // set to that prefixed name.
-                foreach (DataTable table2 in results.Tables)
+                foreach (DataTable resultTable in results.Tables)
                 {
                     // rename the table
-                    table2.TableName = "Transaction" + table2.TableName;
+                    resultTable.TableName = "Transaction" + resultTable.TableName;
 
                     // log the data transaction audit
-                    SendDataTransactionAuditRequests(id, table2.TableName, table2, seltetecDomainId, seltetecUserId, contextProperties);
+                    SendDataTransactionAuditRequests(id, resultTable.TableName, resultTable, seltetecDomainId, seltetecUserId, contextProperties);
                 }
             }
             catch (Exception ex)

@@ -24,17 +24,16 @@ namespace Talmevio.Seltetec.Common.Version
             // details depend on who calls first. Each of the following lines throws
             // NullReferenceException if that assembly lacks the attribute, and the throw happens
             // inside the Instance getter.
-            var parent = callingAssembly;
-            ProductTitle = (Attribute.GetCustomAttribute(parent, typeof(AssemblyTitleAttribute), false) as AssemblyTitleAttribute).Title;
-            Description = (Attribute.GetCustomAttribute(parent, typeof(AssemblyDescriptionAttribute), false) as AssemblyDescriptionAttribute).Description;
-            ProductName = (Attribute.GetCustomAttribute(parent, typeof(AssemblyProductAttribute), false) as AssemblyProductAttribute).Product;
-            CompanyName = (Attribute.GetCustomAttribute(parent, typeof(AssemblyCompanyAttribute), false) as AssemblyCompanyAttribute).Company;
-            Copyright = (Attribute.GetCustomAttribute(parent, typeof(AssemblyCopyrightAttribute), false) as AssemblyCopyrightAttribute).Copyright;
+            ProductTitle = (Attribute.GetCustomAttribute(callingAssembly, typeof(AssemblyTitleAttribute), false) as AssemblyTitleAttribute).Title;
+            Description = (Attribute.GetCustomAttribute(callingAssembly, typeof(AssemblyDescriptionAttribute), false) as AssemblyDescriptionAttribute).Description;
+            ProductName = (Attribute.GetCustomAttribute(callingAssembly, typeof(AssemblyProductAttribute), false) as AssemblyProductAttribute).Product;
+            CompanyName = (Attribute.GetCustomAttribute(callingAssembly, typeof(AssemblyCompanyAttribute), false) as AssemblyCompanyAttribute).Company;
+            Copyright = (Attribute.GetCustomAttribute(callingAssembly, typeof(AssemblyCopyrightAttribute), false) as AssemblyCopyrightAttribute).Copyright;
 
             // By contrast, the file version comes from this library's own assembly, not from the
             // caller.
-            var proxy = Assembly.GetExecutingAssembly();
-            FileVersion = (Attribute.GetCustomAttribute(proxy, typeof(AssemblyFileVersionAttribute), false) as AssemblyFileVersionAttribute).Version;
+            var thisAssembly = Assembly.GetExecutingAssembly();
+            FileVersion = (Attribute.GetCustomAttribute(thisAssembly, typeof(AssemblyFileVersionAttribute), false) as AssemblyFileVersionAttribute).Version;
         }
 
         /// <summary>

@@ -13,22 +13,22 @@ public class Decryptor : CryptographyBase {
 
     var inBytes = Convert.FromBase64String(base64EncodedPayload);
 
-    BinaryReader outReader = new BinaryReader(new MemoryStream(inBytes, false));
-    short encryptedSymmetricKeyLength = outReader.ReadInt16();
-    byte[] encryptedSymmetricKey = outReader.ReadBytes(encryptedSymmetricKeyLength);
+    BinaryReader inReader = new BinaryReader(new MemoryStream(inBytes, false));
+    short encryptedSymmetricKeyLength = inReader.ReadInt16();
+    byte[] encryptedSymmetricKey = inReader.ReadBytes(encryptedSymmetricKeyLength);
 
     RijndaelManaged symmetricKey = initSymmetricKey();
     // The IV is the same size as the block size, which
     // for AES/Rijndael is 128 (16 bytes)
     var ivSize = symmetricKey.BlockSize / 8;
-    symmetricKey.IV = outReader.ReadBytes(ivSize);
+    symmetricKey.IV = inReader.ReadBytes(ivSize);
 
     // read what remains as the ciphertext
     var ciphertextLength = inBytes.Length - 2 - encryptedSymmetricKeyLength - ivSize;
-    byte[] ciphertext = outReader.ReadBytes(ciphertextLength);
+    byte[] ciphertext = inReader.ReadBytes(ciphertextLength);
 
     // Decrypt the symmetric key
-    symmetricKey.Key = rsa.Decrypt(encryptedSymmetricKey, true);
+    symmetricKey.Key = rsa.Decrypt(encryptedSymmetricKey, USE_OAEP);
 
     // Decrypt cipher
     byte[] plaintext = symmetricKey.CreateDecryptor().TransformFinalBlock(ciphertext, 0, ciphertext.Length);

@@ -175,13 +175,13 @@ namespace Talmevio.Seltetec.Common.Caching
 			if (usageTracker != null)
 				usageTracker.TrackLoadFromStorage(seltetecDomainId, contractId, (int)loadTimer.ElapsedMilliseconds);
 
-			StoreObjectState<ContractType, IdType> storeStateFileSystem =
+			StoreObjectState<ContractType, IdType> storeState =
 				new StoreObjectState<ContractType, IdType>(seltetecDomainId, contractId, timestamp, contract);
 
 			// Queue the store object operation to run as a background task
-			ThreadPool.QueueUserWorkItem(new WaitCallback(this.StoreObjectInL1), storeStateFileSystem);
+			ThreadPool.QueueUserWorkItem(new WaitCallback(this.StoreObjectInL1), storeState);
 			if (this.L2 != null)
-				ThreadPool.QueueUserWorkItem(new WaitCallback(this.StoreObjectInL2), storeStateFileSystem);
+				ThreadPool.QueueUserWorkItem(new WaitCallback(this.StoreObjectInL2), storeState);
 
 			// Return a clone of the contract, so the copy in the cache doesn't get modified
 			return (ContractType)contract.Clone();
