@@ -333,7 +333,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor
                         // The ribbon is refreshed after every outcome, including errors, so button
                         // states follow the final permission result.
                         InvalidateTemplateRibbon();
-                    }), 500, "Connecting to PensionGold...", null, null).ConfigureAwait(false);
+                    }), Talmevio.Seltetec.Facade.Interface.Client.Async.ShowWaitDelay.Long, "Connecting to PensionGold...", null, null).ConfigureAwait(false);
             }
             catch (Exception ex)
             {
@@ -403,8 +403,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor
                             try
                             {
                                 object saveChanges = false;
-                                var window2 = document.ActiveWindow;
-                                window2.Close(ref saveChanges, ref missing);
+                                document.ActiveWindow.Close(ref saveChanges, ref missing);
                             }
                             finally
                             {

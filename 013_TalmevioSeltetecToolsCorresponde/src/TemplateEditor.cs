@@ -455,7 +455,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor
             {
                 // The wait indicator only appears if the connection takes longer than 500 ms.
                 switched = await SwitchToProfileAsync(profileSwitcher, chosenProfile)
-                    .ShowWaitAfter(500, $"Connecting to {chosenProfile.Name}...", invoker);
+                    .ShowWaitAfter(ShowWaitDelay.Long, $"Connecting to {chosenProfile.Name}...", invoker);
             }
 
             // If the switch fails, nothing is compared and no message is shown.
@@ -473,7 +473,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor
                     if (switched)
                     {
                         await SwitchToProfileAsync(profileSwitcher, currentProfile)
-                            .ShowWaitAfter(500, $"Reconnecting to {currentProfile.Name}...", invoker);
+                            .ShowWaitAfter(ShowWaitDelay.Long, $"Reconnecting to {currentProfile.Name}...", invoker);
                     }
                 }
 

@@ -135,7 +135,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Promotion
                         OriginDate = (DateTime?)d.Element("OriginDate"),
                         OfflineId = (Guid)d.Element("OfflineID"),
                         OnlineId = (Guid)d.Element("OnlineID"),
-                        Metadata = (XElement)d.Element("Metadata")
+                        Metadata = d.Element("Metadata")
                     }).FirstOrDefault();
                 if (query != null)
                 {

@@ -166,11 +166,11 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Promotion
                 if (currentWindow != null)
                 {
                     // Panes are matched to their window by comparing the window references.
-                    var tppToDelete = activePanes.FirstOrDefault(ctp => ctp.Window == currentWindow);
-                    if (tppToDelete != null)
+                    var paneToDelete = activePanes.FirstOrDefault(ctp => ctp.Window == currentWindow);
+                    if (paneToDelete != null)
                     {
-                        tppToDelete.Delete();
-                        activePanes.Remove(tppToDelete);
+                        paneToDelete.Delete();
+                        activePanes.Remove(paneToDelete);
 
                     }
                 }
@@ -178,11 +178,11 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Promotion
                 {
                     // The loop runs over a copy because panes are removed while iterating. The
                     // finally block removes each pane from the list even when Delete throws.
-                    foreach (var tpp in activePanes.ToList())
+                    foreach (var pane in activePanes.ToList())
                     {
                         try
                         {
-                            tpp.Delete();
+                            pane.Delete();
                         }
                         catch (System.Runtime.InteropServices.COMException)
                         {
@@ -190,7 +190,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Promotion
                         }
                         finally
                         {
-                            activePanes.Remove(tpp);
+                            activePanes.Remove(pane);
                         }
                     }
 
@@ -276,8 +276,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Promotion
 
         public Task DownloadAsync(Microsoft.Office.Interop.Word.Document document)
         {
-            var tr = templateEditor.OpenTemplates[document.Name];
-            return DownloadAsync(tr);
+            return DownloadAsync(templateEditor.OpenTemplates[document.Name]);
         }
 
         private async Task StartPromotionUISequenceAsync(ISynchronizeInvoke invoker, IEnumerable<IOfflineTemplate> chosen)
@@ -288,7 +287,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Promotion
             {
                 var cts = new CancellationTokenSource();
                 // The wait message appears only if gathering takes longer than 500 ms.
-                var contexts = await CalculatePromotionStatusAsync(chosen, cts.Token).ShowWaitAfter(500, "Gathering template information...", invoker);
+                var contexts = await CalculatePromotionStatusAsync(chosen, cts.Token).ShowWaitAfter(ShowWaitDelay.Long, "Gathering template information...", invoker);
 
                 using(var templatePromoteForm = new TemplateUploadForm(contexts, profileService, this))
                 {
@@ -309,16 +308,13 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Promotion
 
             try
             {
-                var chosen = offlineTemplatesToPromote;
-
-                var chosenProfile = targetEnvironment;
-                if (chosenProfile != null)
+                if (targetEnvironment != null)
                 {
 
                     // short circuit if they picked the same profile we're on anyway....
-                    if (chosenProfile == profileService.ActiveProfile)
+                    if (targetEnvironment == profileService.ActiveProfile)
                     {
-                        await StartPromotionUISequenceAsync(invoker, chosen);
+                        await StartPromotionUISequenceAsync(invoker, offlineTemplatesToPromote);
                     }
                     else
                     {
@@ -331,15 +327,15 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Promotion
                             // A false result from the switch is turned into an exception here. It
                             // then goes through the same restore-and-rethrow path as any other
                             // failure.
-                            if (await SwitchToProfile(chosenProfile).ShowWaitAfter(500, $"Connecting to {chosenProfile.Name}...", invoker))
+                            if (await SwitchToProfile(targetEnvironment).ShowWaitAfter(ShowWaitDelay.Long, $"Connecting to {targetEnvironment.Name}...", invoker))
                             {
-                                await StartPromotionUISequenceAsync(invoker, chosen);
+                                await StartPromotionUISequenceAsync(invoker, offlineTemplatesToPromote);
 
                             }
                             else
                             {
 
-                                throw new Exception($"Unable to connect to the {chosenProfile.Name} environment.  Check your credentials and ensure the environment is reachable.");
+                                throw new Exception($"Unable to connect to the {targetEnvironment.Name} environment.  Check your credentials and ensure the environment is reachable.");
 
                             }
                         }
@@ -354,7 +350,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Promotion
                             // held in caught and rethrown only after the reconnect has finished,
                             // so the caller never sees the error while still connected to the
                             // target environment.
-                            await SwitchToProfile(originalProfile).ShowWaitAfter(500, $"Reconnecting to {originalProfile.Name}...", invoker);
+                            await SwitchToProfile(originalProfile).ShowWaitAfter(ShowWaitDelay.Long, $"Reconnecting to {originalProfile.Name}...", invoker);
                         }
 
                         if (caught != null)

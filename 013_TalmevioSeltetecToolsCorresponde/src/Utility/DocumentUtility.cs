@@ -135,17 +135,17 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Utility
             // Change the file extension to "doc."
             string temporaryDocumentName = Path.ChangeExtension(Path.GetTempFileName(), "doc");
             // Save the document for the reader with a new file name.
-            ((IPersistFile)document).Save(temporaryDocumentName.ToString(), false);
-            if (!File.Exists(temporaryDocumentName.ToString()))
+            ((IPersistFile)document).Save(temporaryDocumentName, false);
+            if (!File.Exists(temporaryDocumentName))
             {
-                throw new FileNotFoundException("Microsoft Word (PensionGold) failed saving the document to a temporary location.", temporaryDocumentName.ToString());
+                throw new FileNotFoundException("Microsoft Word (PensionGold) failed saving the document to a temporary location.", temporaryDocumentName);
             }
 
             // The temp file is deleted only on success; if reading throws, it is left behind.
-            byte[] documentData = File.ReadAllBytes(temporaryDocumentName.ToString());
-            if (File.Exists(temporaryDocumentName.ToString()))
+            byte[] documentData = File.ReadAllBytes(temporaryDocumentName);
+            if (File.Exists(temporaryDocumentName))
             {
-                File.Delete(temporaryDocumentName.ToString());
+                File.Delete(temporaryDocumentName);
             }
             return documentData;
         }
