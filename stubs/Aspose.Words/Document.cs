@@ -31,11 +31,11 @@ namespace Aspose.Words
                 foreach (XElement paragraph in body.Descendants(W + "p"))
                 {
                     var text = new StringBuilder();
-                    foreach (XElement run in paragraph.Descendants())
+                    foreach (XElement element in paragraph.Descendants())
                     {
-                        if (run.Name == W + "t")
-                            text.Append(run.Value);
-                        else if (run.Name == W + "tab")
+                        if (element.Name == W + "t")
+                            text.Append(element.Value);
+                        else if (element.Name == W + "tab")
                             text.Append("    ");
                     }
                     paragraphs.Add(text.ToString());

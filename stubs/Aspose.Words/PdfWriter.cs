@@ -37,9 +37,9 @@ namespace Aspose.Words
             var kids = new StringBuilder();
             foreach (string content in pages)
             {
-                int pageNumber = objects.Count + 1;
-                kids.Append(pageNumber).Append(" 0 R ");
-                objects.Add($"<< /Type /Page /Parent 2 0 R /MediaBox [0 0 595 842] /Resources << /Font << /F1 3 0 R >> >> /Contents {pageNumber + 1} 0 R >>");
+                int pageObject = objects.Count + 1;
+                kids.Append(pageObject).Append(" 0 R ");
+                objects.Add($"<< /Type /Page /Parent 2 0 R /MediaBox [0 0 595 842] /Resources << /Font << /F1 3 0 R >> >> /Contents {pageObject + 1} 0 R >>");
                 objects.Add($"<< /Length {Latin1.GetByteCount(content)} >>\nstream\n{content}\nendstream");
             }
             objects[1] = $"<< /Type /Pages /Kids [{kids.ToString().Trim()}] /Count {pages.Count} >>";

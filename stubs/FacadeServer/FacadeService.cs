@@ -404,7 +404,7 @@ namespace FacadeServer
                 case "Create":
                     DataRow created = table.NewRow();
                     Assign(created, request);
-                    created[keyColumn] = emptyKey ? (object)Guid.NewGuid() : ToColumnType(table.Columns[keyColumn], key);
+                    created[keyColumn] = emptyKey ? Guid.NewGuid() : ToColumnType(table.Columns[keyColumn], key);
                     table.Rows.Add(created);
                     return Body(Copy(created));
                 case "Update":

@@ -145,7 +145,7 @@ namespace WordHost.Model
                 if (next < ordered.Count && ordered[next].Start == position)
                 {
                     WordField field = ordered[next++];
-                    paragraph.Add(new XElement(W + "fldSimple", new XAttribute(W + "instr", field.CodeText), Runs(text.Substring(field.Start, field.Length))));
+                    paragraph.Add(new XElement(W + "fldSimple", new XAttribute(W + "instr", field.CodeText), Run(text.Substring(field.Start, field.Length))));
                     position = field.End;
                 }
                 else if (text[position] == '\r')
@@ -158,7 +158,7 @@ namespace WordHost.Model
                 {
                     int stop = text.IndexOf('\r', position);
                     stop = Math.Min(stop < 0 ? text.Length : stop, next < ordered.Count ? ordered[next].Start : text.Length);
-                    paragraph.Add(Runs(text.Substring(position, stop - position)));
+                    paragraph.Add(Run(text.Substring(position, stop - position)));
                     position = stop;
                 }
             }
@@ -256,7 +256,7 @@ namespace WordHost.Model
         /// <summary>
         /// One run for a piece of text, with tabs and line breaks ('\v') as their own elements.
         /// </summary>
-        private static XElement Runs(string text)
+        private static XElement Run(string text)
         {
             var run = new XElement(W + "r");
             foreach (string piece in System.Text.RegularExpressions.Regex.Split(text, "([\t\v])"))

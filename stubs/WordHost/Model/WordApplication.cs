@@ -85,11 +85,9 @@ namespace WordHost.Model
                 return document;
             }
 
-            byte[] package;
             try
             {
-                package = File.ReadAllBytes(fileName);
-                document = new WordDocument(this, package, fileName, null);
+                document = new WordDocument(this, File.ReadAllBytes(fileName), fileName, null);
             }
             catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException || ex is InvalidDataException || ex is FormatException || ex is System.Xml.XmlException)
             {

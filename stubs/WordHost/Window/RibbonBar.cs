@@ -150,13 +150,13 @@ namespace WordHost.Shell
             switch (element.Name.LocalName)
             {
                 case "button":
-                    item = inMenu ? new ToolStripMenuItem() : (ToolStripItem)new ToolStripButton();
+                    item = inMenu ? new ToolStripMenuItem() : new ToolStripButton();
                     item.Click += (s, e) => OnAction(element, false);
                     break;
 
                 case "toggleButton":
                 case "checkBox":
-                    item = inMenu ? new ToolStripMenuItem() : (ToolStripItem)new ToolStripButton();
+                    item = inMenu ? new ToolStripMenuItem() : new ToolStripButton();
                     item.Click += (s, e) =>
                     {
                         bool pressed = !IsChecked(item);
@@ -170,7 +170,7 @@ namespace WordHost.Shell
                     break;
 
                 case "menu":
-                    item = inMenu ? new ToolStripMenuItem() : (ToolStripItem)new ToolStripDropDownButton();
+                    item = inMenu ? new ToolStripMenuItem() : new ToolStripDropDownButton();
                     ((ToolStripDropDownItem)item).DropDownItems.AddRange(element.Elements().SelectMany(e => CreateItems(e, true, keep)).ToArray());
                     break;
 
