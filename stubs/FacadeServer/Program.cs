@@ -1,4 +1,4 @@
-// Stands in for the back end's Facade WCF service: hosts 007's IFacadeService (006's types) with Mono's WCF
+// Stands in for the back end's Facade WCF service: hosts Talmevio.Seltetec.Facade.Interface.Client's IFacadeService (Talmevio.Seltetec.Facade.Interface's types) with Mono's WCF
 // on 127.0.0.1 over basicHttpBinding, user name and password sent as HTTP Basic credentials (checked by
 // FacadeService, see Refused there).
 using System;
@@ -60,7 +60,7 @@ namespace FacadeServer
 
     /// <summary>
     /// Checks the Basic credentials of a request: "domain\user" and the password the client encrypted
-    /// with the AuthenticationKey public key, decrypted here with 002's Decryptor from a key container
+    /// with the AuthenticationKey public key, decrypted here with Talmevio.Seltetec.Security's Decryptor from a key container
     /// holding the private half.
     /// </summary>
     public class PasswordValidator

@@ -1,7 +1,7 @@
-// Stands in for the back end's web server's discovery document, read by 010's DiscoveryAgent at
+// Stands in for the back end's web server's discovery document, read by Talmevio.Seltetec.Client's DiscoveryAgent at
 // http://127.0.0.1:<Port>/Discovery.xml: the Facade URL and the Public API with its sign-in, from this stand-in's
-// settings, valid against 010's Schemas/Discovery.xsd and signed (enveloped XML signature) with the private half
-// of the key pair whose public half 010 embeds as Discovery/Keys/SELTETECSignature.xml.
+// settings, valid against Talmevio.Seltetec.Client's Schemas/Discovery.xsd and signed (enveloped XML signature) with the private half
+// of the key pair whose public half Talmevio.Seltetec.Client embeds as Discovery/Keys/SELTETECSignature.xml.
 using System.Security.Cryptography;
 using System.Security.Cryptography.Xml;
 using System.Xml;

@@ -8,7 +8,7 @@ using Xunit;
 namespace Talmevio.Seltetec.Tests
 {
     /// <summary>
-    /// Folder 012's OfficeDocumentUtility on documents served by the Word stand-in.
+    /// Talmevio.Seltetec.Document.OfficeInteroperability's OfficeDocumentUtility on documents served by the Word stand-in.
     /// </summary>
     public class OfficeDocumentUtilityTests
     {

@@ -86,7 +86,7 @@ public class PublicApiServer : IDisposable
 }
 
 /// <summary>
-/// 010's discovery of a profile's settings from the replacement's signed Discovery.xml.
+/// Talmevio.Seltetec.Client's discovery of a profile's settings from the replacement's signed Discovery.xml.
 /// </summary>
 public class DiscoveryTests : IClassFixture<PublicApiServer>
 {

@@ -1,4 +1,4 @@
-// Stand-in for a Word document's custom document properties, served as the DocumentProperties and DocumentProperty interfaces folder 012 declares.
+// Stand-in for a Word document's custom document properties, served as the DocumentProperties and DocumentProperty interfaces Talmevio.Seltetec.Document.OfficeInteroperability declares.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,9 +11,9 @@ using Talmevio.Seltetec.Document.OfficeInteroperability;
 namespace WordHost.Model
 {
     /// <summary>
-    /// Folder 012 declares DocumentProperties and DocumentProperty as embedded interop types, which
+    /// Talmevio.Seltetec.Document.OfficeInteroperability declares DocumentProperties and DocumentProperty as embedded interop types, which
     /// no other assembly can name at compile time. The collection and each property are therefore
-    /// handed out as proxies of 012's interfaces that forward every call to these classes.
+    /// handed out as proxies of Talmevio.Seltetec.Document.OfficeInteroperability's interfaces that forward every call to these classes.
     /// </summary>
     public class WordCustomProperties
     {
