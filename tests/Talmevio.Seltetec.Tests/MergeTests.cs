@@ -336,8 +336,8 @@ public class MergeTests : IDisposable
         Until(() => cancelled && !running.ContainsKey("previewLetterButton"), form =>
         {
             if (form is ParameterPromptForm) { cancelled = true; ProfileTests.Click(form, "cancelButton"); }
-            // The wait form of the template's connection closes by itself.
-            else if (form.GetType().Name != "WaitForm") { shownAfter = shownAfter ?? form.Text; form.DialogResult = DialogResult.OK; }
+            // The wait form of the template's connection closes by itself; a box left by an earlier test is closed.
+            else if (form.GetType().Name != "WaitForm") { if (cancelled) shownAfter = shownAfter ?? form.Text; form.DialogResult = DialogResult.OK; }
         }, () => connect.OnPreviewLetter(new ProfileTests.RibbonControl { Id = "previewLetterButton" }));
 
         Assert.Null(shownAfter);
