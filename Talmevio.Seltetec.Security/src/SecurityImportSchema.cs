@@ -28,32 +28,25 @@ namespace Talmevio.Seltetec.Security {
                 throw new Exception("Unable to load the schema to validate import document.");
             }
             using (XmlReader xsdReader = XmlReader.Create(xsdStream)) {
-                using (MemoryStream memoryStream = new MemoryStream()) {
-                    using (StreamWriter sw = new StreamWriter(memoryStream)) {
-                        sw.Write(xmlData);
-                        sw.Flush();
-                        memoryStream.Position = 0;
-                        XmlReaderSettings settings = new XmlReaderSettings();
-                        settings.ValidationType = ValidationType.Schema;
+                XmlReaderSettings settings = new XmlReaderSettings();
+                settings.ValidationType = ValidationType.Schema;
 
-                        // Flag validation errors to the collection
-                        // for return to the caller.
-                        settings.ValidationEventHandler += (o, e) => {
-                            importValidationErrors.Add(string.Format("Line {0}: {1}", e.Exception.LineNumber, e.Message));
-                        };
+                // Flag validation errors to the collection
+                // for return to the caller.
+                settings.ValidationEventHandler += (o, e) => {
+                    importValidationErrors.Add(string.Format("Line {0}: {1}", e.Exception.LineNumber, e.Message));
+                };
 
-                        settings.Schemas.Add(null, xsdReader);
-                        settings.ValidationFlags = XmlSchemaValidationFlags.None;  // We'll do all identity constraint validation on the calling side.
+                settings.Schemas.Add(null, xsdReader);
+                settings.ValidationFlags = XmlSchemaValidationFlags.None;  // We'll do all identity constraint validation on the calling side.
 
-                        XmlReader vr = XmlReader.Create(new StringReader(xmlData), settings);
-                        importValidationErrors.Clear();
-                        while (vr.Read()) {
-                            // Perform actual validation.
-                        }
-
-                        return importValidationErrors.Count == 0;
-                    }
+                XmlReader vr = XmlReader.Create(new StringReader(xmlData), settings);
+                importValidationErrors.Clear();
+                while (vr.Read()) {
+                    // Perform actual validation.
                 }
+
+                return importValidationErrors.Count == 0;
             }
         }
     }
