@@ -45,20 +45,19 @@ namespace Talmevio.Seltetec.Common
                     // The row count precedes the schema, matching the read order in
                     // DeserializeTable. Rows deleted but not yet accepted are left out: their
                     // values can't be read, and the reader loads every row as unchanged.
-                    int rowCount = 0;
+                    List<DataRow> rows = new List<DataRow>();
                     foreach (DataRow row in table.Rows)
                         if (row.RowState != DataRowState.Deleted)
-                            rowCount++;
-                    writer.Write(rowCount);
+                            rows.Add(row);
+                    writer.Write(rows.Count);
 
                     SerializeTableSchema(table, writer);
 
                     // Values are written in column order with no per-value type tag; the reader
                     // relies on the schema written above.
-                    foreach (DataRow row in table.Rows)
-                        if (row.RowState != DataRowState.Deleted)
-                            for (int index = 0; index < table.Columns.Count; index++)
-                                WriteBinaryValue(row[index], table.Columns[index].DataType, writer);
+                    foreach (DataRow row in rows)
+                        for (int index = 0; index < table.Columns.Count; index++)
+                            WriteBinaryValue(row[index], table.Columns[index].DataType, writer);
                                                                       
                     // Extended properties and primary keys follow the rows; relations are written
                     // after all tables so both sides exist when they are rebuilt.
