@@ -12,13 +12,12 @@ namespace Talmevio.Seltetec.Common.Version
     {
         private static IVersionInfo instance;
         private static readonly object instanceLock = new object();
-        private static Assembly callingAssembly;
 
         /// <summary>
         /// Private singleton constructor setting readonly properties by reading property attributes
         /// from the calling assembly.
         /// </summary>
-        private VersionInfo()
+        private VersionInfo(Assembly callingAssembly)
         {
             // The calling assembly is whichever assembly first touches Instance, so the product
             // details depend on who calls first. Each of the following lines throws
@@ -52,8 +51,7 @@ namespace Talmevio.Seltetec.Common.Version
                         {
                             // The constructor runs at most once. If it throws, instance stays null
                             // and the next access retries.
-                            callingAssembly = Assembly.GetCallingAssembly();
-                            instance = new VersionInfo();
+                            instance = new VersionInfo(Assembly.GetCallingAssembly());
                         }
                     }
                 }
