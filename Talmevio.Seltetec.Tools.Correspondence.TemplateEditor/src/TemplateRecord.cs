@@ -83,11 +83,10 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor
 
         /// <summary>
         /// Carries the UI state across when a record is reloaded, so the merge parameters
-        /// survive a refresh; the context menu stays bound to this record.
+        /// survive a refresh; the context menu made with this record stays bound to it.
         /// </summary>
         public void CopySystemDataFrom(TemplateRecord template)
         {
-            contextMenuManager = new ContextMenuManager(this);
             LastUsedParameters = template.LastUsedParameters;
             LastUsedDataContract = template.LastUsedDataContract;
             MergeDatabase = template.MergeDatabase;
