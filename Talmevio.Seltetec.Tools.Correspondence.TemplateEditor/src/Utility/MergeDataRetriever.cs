@@ -44,7 +44,8 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Utility
 			{
 				object previousData = template.MergeDatabase;
 				await LoadDataForTemplateAsync(template, templateEditor, false);
-				if (previousData != null && ReferenceEquals(template.MergeDatabase, previousData) || template.MergeDatabase == null)
+				// A cancelled prompt or a failed load leaves the merge data as it was.
+				if (template.MergeDatabase == null || ReferenceEquals(template.MergeDatabase, previousData))
 					return;
 
 				byte[] documentBytes = await templateEditor.GetAdapter().RenderTemplateAsync(template, template.LastUsedParameters);
