@@ -116,6 +116,23 @@ public class MergeTests : IDisposable
         }
     }
 
+    [Fact]
+    public void ValuesHeldAsTextAreShownAndAFacadeListOfAnotherShapeDoesNotStopOk()
+    {
+        string key = "Member Key " + Guid.NewGuid().ToString("N"), flag = "Certified " + Guid.NewGuid().ToString("N"), due = "Due " + Guid.NewGuid().ToString("N");
+        var parameters = Parameters(key);
+        parameters.Add(new DynamicUIParameter { Id = Guid.NewGuid(), Name = flag, DisplayName = flag, DataType = { Value = SeltetecDataTypeEnum.String }, Category = DynamicUIParameterCategory.Boolean, Value = "True" });
+        parameters.Add(new DynamicUIParameter { Id = Guid.NewGuid(), Name = due, DisplayName = due, DataType = { Value = SeltetecDataTypeEnum.String }, Category = DynamicUIParameterCategory.Date, Value = new DateTime(2026, 12, 31).ToString() });
+        parameters.Add(new DynamicUIParameter { Id = Guid.NewGuid(), Name = "Region", DisplayName = "Region", DataType = { Value = SeltetecDataTypeEnum.Int32 }, Category = DynamicUIParameterCategory.Facade, SubCategory = "Region" });
+        using (var prompt = Prompt(parameters))
+        {
+            Assert.True(((CheckBox)Find(prompt, flag.Replace(" ", "") + "FieldControl")).Checked);
+            Assert.Equal(new DateTime(2026, 12, 31), ((DateTimePicker)Find(prompt, due.Replace(" ", "") + "FieldControl")).Value);
+            Assert.Null(Answer(prompt, key, "42"));
+            Assert.Equal(DialogResult.OK, prompt.DialogResult);
+        }
+    }
+
     public void Dispose()
     {
         loader?.Shutdown();

@@ -128,9 +128,10 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Forms
         private object ExtractParameterValue(DynamicUIParameter parameterDefinition)
         {
             object value = null;
+            // A parameter that was given no control (a facade list of another shape) gives null.
             Control control = this.parametersPanel.Controls.Find(
                 parameterDefinition.Name.Replace(" ", "") + FIELD_CONTROL,
-                true)[0];
+                true).FirstOrDefault();
 
             if (control != null)
             {
@@ -213,7 +214,8 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Forms
             paramValue.Name = parameter.Name.Replace(" ", "") + FIELD_CONTROL;
             this.parametersPanel.Controls.Add(paramValue, column, row);
             // An explicit value wins; the saved option is used only when the parameter has none.
-            paramValue.Checked = parameter.Value != null ? (bool)parameter.Value : false;
+            // A value held as text, such as "True" from a test case or a text data type, is converted.
+            paramValue.Checked = parameter.Value != null ? Convert.ToBoolean(parameter.Value) : false;
             if (parameter.Value == null && options.ContainsKey("Parameter_" + parameter.Name))
             {
                 parameter.Value = options["Parameter_" + parameter.Name];
@@ -221,7 +223,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Forms
 
             if (parameter.Value != null)
             {
-                paramValue.Checked = (bool)parameter.Value;
+                paramValue.Checked = Convert.ToBoolean(parameter.Value);
             }
         }
 
@@ -270,14 +272,14 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Forms
             // culture.
             paramValue.MinDate = DateTime.Parse("01/01/1901");
             this.parametersPanel.Controls.Add(paramValue, column, row);
-            paramValue.Value = parameter.Value != null ? (DateTime)parameter.Value : DateTime.Today;
+            paramValue.Value = parameter.Value != null ? Convert.ToDateTime(parameter.Value) : DateTime.Today;
             if (parameter.Value == null && options.ContainsKey("Parameter_" + parameter.Name))
             {
                 parameter.Value = options["Parameter_" + parameter.Name];
             }
             if (parameter.Value != null)
             {
-                paramValue.Value = (DateTime)parameter.Value;
+                paramValue.Value = Convert.ToDateTime(parameter.Value);
             }
             else
             {
@@ -688,7 +690,7 @@ namespace Talmevio.Seltetec.Tools.Correspondence.TemplateEditor.Forms
                     {
                         if (parameter.DependentId == masterParam.Id)
                         {
-                            ComboBox slaveParam = (this.parametersPanel.Controls.Find(parameter.Name.Replace(" ", "") + FIELD_CONTROL, true)[0]) as ComboBox;
+                            ComboBox slaveParam = this.parametersPanel.Controls.Find(parameter.Name.Replace(" ", "") + FIELD_CONTROL, true).FirstOrDefault() as ComboBox;
                             if (slaveParam != null)
                             {
                                 DataView dataView = (slaveParam.DataSource as DataTable).DefaultView;
