@@ -175,6 +175,12 @@ namespace Talmevio.Seltetec.Facade.Interface.Client
                 if (configurationElement != null)
                 {
                     Binding binding = this.GetBinding(configurationElement);
+                    // An element GetBinding does not list, or one derived from a listed one (such as
+                    // ws2007HttpBinding), gets the binding type its section names.
+                    if (binding == null || binding.GetType() != bindingElementCollection.BindingType)
+                    {
+                        binding = (Binding)Activator.CreateInstance(bindingElementCollection.BindingType);
+                    }
                     configurationElement.ApplyConfiguration(binding);
                     return binding;
                 }
