@@ -71,12 +71,18 @@ namespace Talmevio.Seltetec.Audit.Common
 						if (!intialized)
 						{
 							instance = new SeltetecAuditConfiguration();
-							// The flag is set before Load runs, so if Load throws, later callers
-							// get an instance that is only partly loaded rather than a retry.
-							intialized = true;
-
-							//allow the instance to load itself
-							instance.Load();
+							// The flag is set once Load has run, so no reader skips the lock while it
+							// runs; if Load throws, later callers get an instance that is only partly
+							// loaded rather than a retry.
+							try
+							{
+								//allow the instance to load itself
+								instance.Load();
+							}
+							finally
+							{
+								intialized = true;
+							}
 						}
 					}
 				}
