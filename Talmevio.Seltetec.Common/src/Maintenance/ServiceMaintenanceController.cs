@@ -60,8 +60,8 @@ namespace Talmevio.Seltetec.Common.Maintenance
             if (mode.CompareTo(Enum.ToObject(mode.GetType(), 0)) == 0)
                 return false;
 
-            // MaintenanceMode must be non-null here; CompareTo on a null current mode throws.
-            if (isExecuting || MaintenanceMode.CompareTo(Enum.ToObject(MaintenanceMode.GetType(), 0)) != 0)
+            // No current mode yet (IsMaintenanceRequired has not read it) means none is pending.
+            if (isExecuting || (MaintenanceMode != null && MaintenanceMode.CompareTo(Enum.ToObject(MaintenanceMode.GetType(), 0)) != 0))
                 return false;
 
             MaintenanceMode = mode;
