@@ -101,7 +101,7 @@ namespace Talmevio.Seltetec.Security
 
 
     /// <summary>
-    /// Takes a login of the form domain\user or domain@user and returns the SID of the user
+    /// Takes a login of the form domain\user or user@domain and returns the SID of the user
     /// </summary>
     public static byte[] GetSIDBytes(string strLogin, SidLookupMethod lookupMethod)
     {
@@ -113,9 +113,9 @@ namespace Talmevio.Seltetec.Security
       string user;
       if (i != -1)
       {
-        // account name is at least part qualified.
-        domain = strLogin.Substring(0, i);
-        user = strLogin.Substring(i + 1);
+        // account name is at least part qualified: the domain comes before a backslash, after an at sign.
+        domain = strLogin[i] == '@' ? strLogin.Substring(i + 1) : strLogin.Substring(0, i);
+        user = strLogin[i] == '@' ? strLogin.Substring(0, i) : strLogin.Substring(i + 1);
       }
       else
       {
