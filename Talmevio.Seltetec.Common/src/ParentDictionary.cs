@@ -86,7 +86,12 @@ namespace Talmevio.Seltetec.Common
 
         public void Clear()
         {
-            internalCollection.Clear();
+            // Each key goes through Remove, so the remove events are raised and each value's Parent
+            // is cleared; a removal that BeforeRemove cancels keeps its entry.
+            foreach (KeyType key in new List<KeyType>(internalCollection.Keys))
+            {
+                Remove(key);
+            }
         }
 
         public bool Contains(KeyValuePair<KeyType, ContainedType> item)
@@ -361,7 +366,12 @@ namespace Talmevio.Seltetec.Common
 
         public void Clear()
         {
-            internalCollection.Clear();
+            // Each key goes through Remove, so the remove events are raised and each value's Parent
+            // is cleared; a removal that BeforeRemove cancels keeps its entry.
+            foreach (KeyType key in new List<KeyType>(internalCollection.Keys))
+            {
+                Remove(key);
+            }
         }
 
         public bool Contains(KeyValuePair<KeyType, ContainedType> item)

@@ -138,8 +138,12 @@ namespace Talmevio.Seltetec.Common
 
         public void Clear()
         {
-            // Clears without raising events or resetting the Parent of the removed items.
-            internalCollection.Clear();
+            // Each item goes through Remove, so the remove events are raised and each item's Parent
+            // is cleared; a removal that BeforeRemove cancels keeps its item.
+            foreach (ContainedType item in new List<ContainedType>(internalCollection))
+            {
+                Remove(item);
+            }
         }
 
         public bool Contains(ContainedType item)
@@ -380,8 +384,12 @@ namespace Talmevio.Seltetec.Common
 
         public void Clear()
         {
-            // Clears without raising events or resetting the Parent of the removed items.
-            internalCollection.Clear();
+            // Each item goes through Remove, so the remove events are raised and each item's Parent
+            // is cleared; a removal that BeforeRemove cancels keeps its item.
+            foreach (ContainedType item in new List<ContainedType>(internalCollection))
+            {
+                Remove(item);
+            }
         }
 
         public bool Contains(ContainedType item)

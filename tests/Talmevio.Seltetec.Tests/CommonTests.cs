@@ -64,4 +64,25 @@ public class CommonTests
         store.Secrets["_token"] = "{\"AccessTokenExpiration\":\"" + DateTimeOffset.UtcNow.AddMinutes(-5).ToString("o") + "\"}";
         Assert.False(provider.HasNonExpiredToken());
     }
+
+    private class Owned : IOwnable<CommonTests>
+    {
+        public CommonTests Parent { get; set; }
+    }
+
+    [Fact]
+    public void ClearingAnOwnedDictionaryReleasesEachValueAndRaisesItsRemove()
+    {
+        var values = new ParentDictionary<CommonTests, string, Owned> { Parent = this };
+        var value = new Owned();
+        values.Add("first", value);
+        var removed = new List<string>();
+        values.AfterRemove += (sender, e) => removed.Add(e.Value);
+
+        values.Clear();
+
+        Assert.Empty(values);
+        Assert.Null(value.Parent);
+        Assert.Equal(new[] { "first" }, removed);
+    }
 }
